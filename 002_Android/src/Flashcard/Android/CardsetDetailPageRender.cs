@@ -1,0 +1,28 @@
+using Android.App;
+using Android.Content;
+using Android.Net;
+using Android.OS;
+using Android.Provider;
+using Android.Views.InputMethods;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Android.Gms.Analytics;
+using Android.Gms.Analytics.HitBuilders;
+
+namespace Flashcard.Android
+{
+    /// <summary>
+    /// Renderer for the cardset detail page; it reports the "CardsetDetailPage" screen name to
+    /// analytics.
+    /// </summary>
+    public class CardsetDetailPageRender : PageRenderer
+    {
+        protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
+        {
+            // A fresh tracker is built for each call, using the shared App.TrackingID.
+            Tracker tracker = GoogleAnalytics.GetInstance(Context).NewTracker(App.TrackingID);
+            tracker.SetScreenName("CardsetDetailPage");
+            tracker.Send(new ScreenViewBuilder().Build());
+        }
+    }
+}

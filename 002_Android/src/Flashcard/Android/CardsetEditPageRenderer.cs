@@ -1,0 +1,24 @@
+using Android.App;
+using Android.Content;
+using Android.Gms.Analytics;
+using Android.Gms.Analytics.HitBuilders;
+using Android.Views.InputMethods;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+namespace Flashcard.Android
+{
+    /// <summary>
+    /// Renderer for the cardset editor; it only sends a "CardsetEditPage" screen view.
+    /// </summary>
+    public class CardsetEditPageRenderer : PageRenderer
+    {
+        protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
+        {
+            // A screen view is sent on every element change, with no check on e.NewElement.
+            Tracker tracker = GoogleAnalytics.GetInstance(Context).NewTracker(App.TrackingID);
+            tracker.SetScreenName("CardsetEditPage");
+            tracker.Send(new ScreenViewBuilder().Build());
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using Android.App;
+using Android.Content;
+using Android.Gms.Analytics;
+using Android.Gms.Analytics.HitBuilders;
+using Android.Views.InputMethods;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+namespace Flashcard.Android
+{
+    /// <summary>
+    /// Renderer for the premium features page; its only job is reporting one screen view per
+    /// element change.
+    /// </summary>
+    public class PremiumFeaturesPageRenderer : PageRenderer
+    {
+        protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
+        {
+            // A new tracker is created on every element change, so each attach sends its own hit.
+            Tracker tracker = GoogleAnalytics.GetInstance(Context).NewTracker(App.TrackingID);
+            tracker.SetScreenName("PremiumFeaturesPage");
+            tracker.Send(new ScreenViewBuilder().Build());
+        }
+    }
+}

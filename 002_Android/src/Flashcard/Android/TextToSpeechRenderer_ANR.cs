@@ -1,0 +1,150 @@
+using Android.Content;
+using Android.Speech.Tts;
+using Xamarin.Forms;
+using Flashcard.Portable;
+using System;
+using Android.Runtime;
+using Android.Widget;
+using System.Collections.Generic;
+
+namespace Flashcard.Android
+{
+    /// <summary>
+    /// Speech helper: it creates the engine lazily and also serves as the engine's own init
+    /// listener, so the first Speak call only starts setup.
+    /// </summary>
+    public class TextToSpeechRenderer_ANR : Java.Lang.Object, TextToSpeech.IOnInitListener, ITextToSpeech
+    {
+        /// <summary>
+        /// Tracks whether speech is in progress through App.SlideShowSpeaking, which is set on
+        /// start and cleared on done; errors leave the flag unchanged.
+        /// </summary>
+        public class utteranceProgressListener : UtteranceProgressListener
+        {
+            public override void OnStart(String utteranceId)
+            {
+                App.SlideShowSpeaking = true;
+            }
+
+            public override void OnError(String utteranceId)
+            {
+                System.Console.WriteLine("TTS Error Occured");
+            }
+
+            public override void OnDone(String utteranceId)
+            {
+                App.SlideShowSpeaking = false;
+             
+            }
+
+        }
+        
+        private TextToSpeech _textToSpeech;
+        private string _words;
+
+        /// <summary>
+        /// Text is stored in _words before the null check, so OnInit can speak it once the engine
+        /// finishes setup.
+        /// </summary>
+        public void Speak(string text)
+        {
+            Context context = Xamarin.Forms.Forms.Context;
+            _words = text;
+            if (_textToSpeech == null)
+            {
+                // Engine setup is asynchronous, so the first call returns here and OnInit speaks
+                // the stored text.
+                _textToSpeech = new TextToSpeech(context, this);
+                return;
+            }           
+                bool isLanguageSupported = false;
+                // This value is passed to SetSpeechRate, not to a pitch setter, so it slows speech
+                // slightly.
+                float pitch = 0.9f;
+                Java.Util.Locale locale = new Java.Util.Locale(App.language);
+                // When TTSSupport was true on a previous call, the language check is skipped and
+                // the text is spoken directly.
+                if (App.TTSSupport)
+                {
+                if (_textToSpeech == null)
+                {
+                    _textToSpeech = new TextToSpeech(context, this);
+                    return;
+                }
+                    _textToSpeech.SetLanguage(locale);
+                    var supportedMap = new Dictionary<string, string>();
+                    supportedMap.Add(TextToSpeech.Engine.KeyParamUtteranceId, "SpeakingWords");
+                    _textToSpeech.SetSpeechRate(pitch);
+                    // Flush replaces anything still queued, so a new card interrupts the previous
+                    // one.
+                    _textToSpeech.Speak(_words, QueueMode.Flush, supportedMap);
+                    return;
+                }
+                    // Country or variant matches also count as supported, so a language is
+                    // accepted when the device has any of its forms.
+                    switch (_textToSpeech.IsLanguageAvailable(locale))
+                    {
+                        case LanguageAvailableResult.Available:
+                            isLanguageSupported = true;
+                            break;
+                        case LanguageAvailableResult.CountryVarAvailable:
+                            isLanguageSupported = true;
+                            break;
+                        case LanguageAvailableResult.CountryAvailable:
+                            isLanguageSupported = true;
+                            break;
+                    }
+                    // For an unsupported language, nothing is spoken and only a toast is shown.
+                    if (!isLanguageSupported)
+                    {
+                        Toast.MakeText(Xamarin.Forms.Forms.Context, "Defualt Language : English, Language Not Supported By Your Device", ToastLength.Long).Show();
+                    }
+                    else
+                    {
+                        if (_textToSpeech == null)
+                        {
+                            _textToSpeech = new TextToSpeech(context, this);
+                            App.TTSSupport = isLanguageSupported;
+                            return;
+                        }
+                        _textToSpeech.SetLanguage(locale);
+                        var map = new Dictionary<string, string>();
+                        map.Add(TextToSpeech.Engine.KeyParamUtteranceId, "SpeakingWords");
+                        _textToSpeech.SetSpeechRate(pitch);
+                        _textToSpeech.Speak(_words, QueueMode.Flush, map);
+                    }                   
+                // The result is saved so later calls take the fast path only when the check
+                // passed.
+                App.TTSSupport = isLanguageSupported;            
+        }
+
+        /// <summary>
+        /// Speaks the text queued by the first Speak call, but only when the engine reports
+        /// success.
+        /// </summary>
+        public void OnInit(OperationResult status)
+        {            
+            if (status.Equals(OperationResult.Success))
+            {
+                var map = new Dictionary<string, string>();
+                _textToSpeech.Speak(_words, QueueMode.Flush, map);
+                // The progress listener is attached after the first Speak, so that utterance may
+                // not update SlideShowSpeaking.
+                _textToSpeech.SetOnUtteranceProgressListener(new utteranceProgressListener());                
+            }
+        }
+
+        /// <summary>
+        /// When no engine exists yet, this starts one instead of stopping; OnInit will then speak
+        /// whatever text is stored in _words.
+        /// </summary>
+        public void StopSpeak()
+        {
+            Context context = Xamarin.Forms.Forms.Context;
+            if (_textToSpeech != null)
+                _textToSpeech.Stop();
+            else
+                _textToSpeech = new TextToSpeech(context, this);
+        }
+    }
+}

@@ -1,0 +1,246 @@
+using System;
+using Xamarin.Forms;
+using System.Collections.ObjectModel;
+using Plugin.Media;
+
+namespace Flashcard.Portable
+{
+	/// <summary>
+	/// Used both to create a cardset (cardsetId 0) and to edit an existing one; currentCardsetId
+	/// turns nonzero once a set exists.
+	/// </summary>
+	public class CardsetNewPage : ContentPage
+	{
+		private Entry nameEtr;
+		private Entry descriptionEtr;
+		private Button addNewCard;
+		private ListView cardListView = new ListView();
+		public ObservableCollection<sf_card> cards { get; set; }
+
+		CardsetItemDatabase cardsetDatabase = new CardsetItemDatabase ();
+		CardItemDatabase cardItemDatabase = new CardItemDatabase ();
+
+		sf_cardset currentCardset = new sf_cardset();
+		private int currentCardsetId;
+
+		public CardsetNewPage (int folderId, int cardsetId)
+		{
+			Title = "Edit cardset";
+			NavigationPage.SetHasNavigationBar (this, true);
+
+			nameEtr = new Entry ();
+			nameEtr.Focus ();
+			this.descriptionEtr = new Entry ();
+			// A cardsetId of 0 means a new set; the fields stay empty and nothing is loaded.
+			if (cardsetId != 0) {
+				this.currentCardsetId = cardsetId;
+				currentCardset = cardsetDatabase.GetItemById (cardsetId);
+				nameEtr.Text = currentCardset.cardset_name;
+				descriptionEtr.Text = currentCardset.cardset_description;
+			}
+
+			this.addNewCard = new Button { 
+				Text = "Add new card",
+				BorderWidth = 0.5,
+			};
+
+			// Height is still unset while the constructor runs, so the value copied here is the
+			// Entry's unmeasured default; it does not follow later layout.
+			addNewCard.HeightRequest = descriptionEtr.Height;
+			addNewCard.Clicked += (object sender, EventArgs e) => {
+				if (!string.IsNullOrEmpty (nameEtr.Text)) {
+					if (currentCardsetId == 0) {
+						// Cards need a stored cardset id, so a new set is inserted before its
+						// cards page opens. If the insert is refused (blank or duplicate name) the
+						// id stays 0 and the cards page still opens with 0.
+						currentCardsetId = InsertCardset (folderId);
+					}
+					AddNewCardsPage addNewCardsPage = new AddNewCardsPage (currentCardsetId);
+					Navigation.PushAsync(addNewCardsPage); 
+				}
+				else {
+					this.DisplayAlert("Name field can not be null", "Please input cardset's name", "OK");
+					nameEtr.Focus();
+				}
+			};
+
+			cards = new ObservableCollection<sf_card>();
+			DataTemplate cellTemplate = new DataTemplate (typeof(ListCard));
+
+			cardListView.ItemTemplate = cellTemplate;
+			cardListView.HasUnevenRows = true;
+			cardListView.SeparatorColor = Color.FromHex ("#ddd");
+			cardListView.ItemTapped += listView_ItemTapped;
+
+			ToolbarItem addBtn = null;
+
+			if (Device.OS != TargetPlatform.WinPhone) 
+			{
+				addBtn = new ToolbarItem ("Save", String.Empty, async () => {
+					App.homepageFlag = true;
+					if (currentCardsetId == 0) {
+						// The returned id is not kept, so the save path never changes
+						// currentCardsetId; the page is popped right after.
+						InsertCardset(folderId);
+					}
+					else {
+						UpdateCardset(folderId);
+					}
+					// The page is popped even when the insert or update was refused, so the alert
+					// shows while the page closes.
+					await Navigation.PopAsync();
+				}, ToolbarItemOrder.Default, 0);
+
+			}
+			else {
+				addBtn = new ToolbarItem ("Create", "Assets\\create.png", async () => {
+					App.homepageFlag = true;
+					if (currentCardsetId == 0) {
+						InsertCardset(folderId);
+					}
+					else {
+						UpdateCardset(folderId);
+					}
+					await Navigation.PopAsync();
+				}, ToolbarItemOrder.Default, 0);
+			}
+			ToolbarItems.Add (addBtn);
+			var content = new StackLayout ();
+			if (Device.OS == TargetPlatform.WinPhone) {
+				content.Children.Add (new Label {
+					Text = "New cardset",
+					FontAttributes = FontAttributes.Bold,
+					FontSize = Device.GetNamedSize (NamedSize.Large, typeof(Label))
+				});
+			}
+			content.Orientation = StackOrientation.Vertical;
+			content.Padding = new Thickness (20, 20, 20, 20);
+			content.Spacing = 10;
+			content.Children.Add (new Label { 
+				Text = "name", 
+				FontSize = Device.GetNamedSize (NamedSize.Small, typeof(Label))
+			});
+			content.Children.Add (nameEtr);
+			content.Children.Add (new Label { 
+				Text = "description", 
+				FontSize = Device.GetNamedSize (NamedSize.Small, typeof(Label))
+			});
+			content.Children.Add (descriptionEtr);
+			content.Children.Add (addNewCard);
+			content.Children.Add (cardListView);
+			Content = content;
+
+			// The subscriptions are keyed to this page instance, so every constructed page adds
+			// its own handlers.
+			MessagingCenter.Subscribe<sf_card> (this, "AddHint", campaignController => {
+				try{
+					var tmpPage = new HintNewPage(campaignController.card_id);
+					tmpPage.BindingContext = campaignController;
+					if (Device.OS == TargetPlatform.WinPhone) {
+						Navigation.PushModalAsync (tmpPage);
+					} else {
+						Navigation.PushAsync (tmpPage);
+					}
+				}catch(Exception ex){
+				}
+			},null);
+
+			// Removes the card from the shown list first, then deletes its row by card_id.
+			MessagingCenter.Subscribe<sf_card> (this, "delete", campaignController => {
+				cards.Remove (campaignController);
+				cardItemDatabase.DeleteItem(campaignController.card_id);
+			},null);
+		}
+
+		protected int InsertCardset(int folderId) {
+			// Whitespace-only names are refused here, while the "Add new card" click tests only
+			// for null or empty.
+			if (string.IsNullOrWhiteSpace (nameEtr.Text)) {
+				this.DisplayAlert("Name field can not be null", "Please input cardset's name", "OK");
+				nameEtr.Focus();
+				return 0;
+			}
+
+			// The lookup trims trailing spaces but the name is stored untrimmed, so "Spanish " is
+			// refused if "Spanish" exists, yet "Spanish " itself is saved as typed.
+			if (cardsetDatabase.CheckCardsetNameExist (nameEtr.Text.TrimEnd())) {
+				this.DisplayAlert("This cardset name is already exists", "Please input another name", "OK");
+				nameEtr.Focus();
+				return 0;
+			}
+
+			sf_cardset currentCardset = new sf_cardset ();
+			currentCardset.folder_id = folderId;
+			currentCardset.cardset_name = nameEtr.Text;
+			currentCardset.cardset_description = descriptionEtr.Text;
+			currentCardset.last_review = DateTime.Now.ToString ("yyyy-MM-dd HH:mm:ss");
+			cardsetDatabase.InsertItem (currentCardset);
+
+			if (nameEtr.IsFocused) {
+				nameEtr.Unfocus ();
+			}
+
+			if (descriptionEtr.IsFocused) {
+				descriptionEtr.Unfocus ();
+			}
+			
+			// Read after InsertItem, so the id is whatever the database set on this object during
+			// the insert.
+			return currentCardset.cardset_id;
+		}
+
+		protected int UpdateCardset(int folderId) {
+			if (string.IsNullOrWhiteSpace (nameEtr.Text)) {
+				this.DisplayAlert("Name field can not be null", "Please input cardset's name", "OK");
+				nameEtr.Focus();
+				return 0;
+			}
+
+			var currentCardset = cardsetDatabase.GetItemById (currentCardsetId);
+			currentCardset.cardset_name = nameEtr.Text;
+			currentCardset.cardset_description = descriptionEtr.Text;
+			// last_review is refreshed on every save, with a local time formatted like "2024-03-05
+			// 14:07:09".
+			currentCardset.last_review = DateTime.Now.ToString ("yyyy-MM-dd HH:mm:ss");
+			cardsetDatabase.UpdateItem (currentCardset);
+
+			if (nameEtr.IsFocused) {
+				nameEtr.Unfocus ();
+			}
+
+			if (descriptionEtr.IsFocused) {
+				descriptionEtr.Unfocus ();
+			}
+
+			return currentCardset.cardset_id;
+		}
+
+		protected override void OnAppearing ()
+		{
+			base.OnAppearing ();
+		}
+
+		protected override void OnDisappearing ()
+		{
+			base.OnDisappearing ();
+		}
+
+		public async void listView_ItemTapped(object sender, ItemTappedEventArgs e) {
+			try{
+				if (e.Item != null) {
+					((ListView)sender).SelectedItem = null;
+					var singleCardPage = new CardPage (((sf_card)e.Item).front, ((sf_card)e.Item).back, ((sf_card)e.Item).card_id);
+
+					if (Device.OS == TargetPlatform.WinPhone) {
+						await Navigation.PushModalAsync (singleCardPage);
+					} else {
+						await Navigation.PushAsync (singleCardPage, true);
+					}
+
+					singleCardPage = null;
+				}
+			}catch(Exception ex){
+			}
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace Flashcard.Portable
+{
+    /// <summary>
+    /// Editor subclass with no added behaviour.
+    /// </summary>
+    public class MyEditor: Editor
+    {
+        public MyEditor()
+        {
+        }
+    }
+}
