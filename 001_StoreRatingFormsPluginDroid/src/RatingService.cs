@@ -2,7 +2,7 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.Net;
-using StoreRating.Forms.Plugin.Abstractions;
+using Flashcard.Portable;
 
 namespace StoreRating.Forms.Plugin.Droid
 {

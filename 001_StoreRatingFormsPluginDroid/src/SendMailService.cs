@@ -1,5 +1,5 @@
 using Android.Content;
-using StoreRating.Forms.Plugin.Abstractions;
+using Flashcard.Portable;
 
 namespace StoreRating.Forms.Plugin.Droid
 {

@@ -162,12 +162,12 @@ namespace Flashcard.Portable
 			{
 				if (Device.OS == TargetPlatform.WinPhone)
 				{
-					var pageModal = new CardsetEditDetailPage(item.cardset_id);
+					var pageModal = new CardsetNewPage(App.currentFolderID, item.cardset_id);
 					this.Navigation.PushModalAsync(pageModal);
 				}
 				else
 				{
-					var page = new CardsetEditDetailPage(item.cardset_id);
+					var page = new CardsetNewPage(App.currentFolderID, item.cardset_id);
 					this.Navigation.PushAsync(page);
 				}
 			}

@@ -1,4 +1,3 @@
-using Flashcard.Portable.Database;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;

@@ -23,6 +23,14 @@ namespace Flashcard.Portable
 		sf_cardset currentCardset = new sf_cardset();
 		private int currentCardsetId;
 
+		public CardsetNewPage () : this (App.currentFolderID, 0)
+		{
+		}
+
+		public CardsetNewPage (int folderId) : this (folderId, 0)
+		{
+		}
+
 		public CardsetNewPage (int folderId, int cardsetId)
 		{
 			Title = "Edit cardset";
@@ -65,7 +73,7 @@ namespace Flashcard.Portable
 			};
 
 			cards = new ObservableCollection<sf_card>();
-			DataTemplate cellTemplate = new DataTemplate (typeof(ListCard));
+			DataTemplate cellTemplate = new DataTemplate (typeof(CardItemCell));
 
 			cardListView.ItemTemplate = cellTemplate;
 			cardListView.HasUnevenRows = true;

@@ -6,8 +6,7 @@ using System.IO;
 using System.Linq;
 using FFImageLoading.Forms;
 using Xamarin.Forms;
-using SQLite.Net;
-using SQLite.Net.Attributes;
+using SQLite;
 using System.Collections.Generic;
 
 namespace Flashcard.Portable
@@ -42,6 +41,10 @@ namespace Flashcard.Portable
 
 		ScrollView sv;
 		StackLayout layout;
+
+		public CardsetPage(int cardsetId, bool isFromHome) : this(isFromHome)
+		{
+		}
 
 		public CardsetPage(bool isFromHome)
 		{
@@ -292,7 +295,7 @@ namespace Flashcard.Portable
 		void editCardset_Tapped(object sender, EventArgs e)
 		{
 
-			Navigation.PushAsync(new CardsetEditDetailPage(currentCardsetID));
+			Navigation.PushAsync(new CardsetNewPage(App.currentFolderID, currentCardsetID));
 		}
 
 		/// <summary>
@@ -605,12 +608,12 @@ namespace Flashcard.Portable
 
 		void studyBtn_Clicked(object sender, EventArgs e)
 		{
-			StudyModePage studyPage;
+			StudyModePageIOS studyPage;
 			if (Device.OS == TargetPlatform.WinPhone)
 			{
 				// On WinPhone the study page loads cards itself by deck id. Other platforms get
 				// the cached list.
-				studyPage = new StudyModePage(currentCardsetID, false, false);
+				studyPage = new StudyModePageIOS(cardItem.GetCardByCardsetId(currentCardsetID), false, false);
 				Navigation.PushAsync(studyPage);
 				return;
 			}
@@ -695,12 +698,12 @@ namespace Flashcard.Portable
 		public void OnCardsetDetail(object sender, EventArgs e)
 		{
 
-			Navigation.PushAsync(new CardsetEditDetailPage(currentCardsetID));
+			Navigation.PushAsync(new CardsetNewPage(App.currentFolderID, currentCardsetID));
 		}
 
 		public void OnStudy(object sender, EventArgs e)
 		{
-			var studyPage = new StudyModePage(currentCardsetID, false, false);
+			var studyPage = new StudyModePageIOS(cardItem.GetCardByCardsetId(currentCardsetID), false, false);
 			Navigation.PushAsync(studyPage);
 		}
 	}

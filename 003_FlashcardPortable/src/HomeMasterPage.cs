@@ -34,7 +34,7 @@ namespace Flashcard.Portable
 				ToolbarItem itemAdsRemove = new ToolbarItem () {
 					Text = "Ads Removal", Order=ToolbarItemOrder.Secondary,Command = new Command (() => {
 
-						Navigation.PushAsync(new AdsRemovePage());
+						Navigation.PushAsync(new SubscribedPage ());
 					})
 				};
 				ToolbarItem itemSettings = new ToolbarItem () {

@@ -66,7 +66,7 @@ namespace Flashcard.Portable
             // for the check on going back.
             cardset_id = App.currentCardsetID;
 
-            listView.ItemTemplate = new DataTemplate(typeof(ListCard));
+            listView.ItemTemplate = new DataTemplate(typeof(CardItemCell));
             listView.HasUnevenRows = true;
             listView.SeparatorColor = Color.FromHex("#ddd");
             Content = new StackLayout

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Microsoft.WindowsAzure.MobileServices;
 using Media.Plugin;
-using Flashcard.Portable.Quizlet;
 
 namespace Flashcard.Portable{
 	/// <summary>

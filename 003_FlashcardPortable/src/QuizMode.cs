@@ -50,8 +50,8 @@ namespace Flashcard.Portable
     {
       // Times are stored as text in a fixed sortable format; study type 3 marks a quiz session.
       this.currentStudySession.start_time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-      this.currentStudySession.study_type = new int?(3);
-      this.currentStudySession.cardset_id = new int?(this.currentCardsetId);
+      this.currentStudySession.study_type = 3;
+      this.currentStudySession.cardset_id = this.currentCardsetId;
       // Falls back to the device id when no user id is stored.
       this.currentStudySession.user_id = !string.IsNullOrEmpty(this.user.user_id) ? this.user.user_id : App.DeviceID;
       base.OnAppearing();

@@ -797,13 +797,13 @@ namespace Flashcard.Portable
 			// A card_reviewed_count of -1 means the ad-removal page hasn't been offered yet.
 			// Setting it to 0 after showing the page offers it only once by this branch.
 			if (user.card_reviewed_count == -1&&!user.ads_removed &&totalReviewedCount>=100) {
-				Navigation.PushModalAsync (new AdsRemovePage ());
+				Navigation.PushModalAsync (new SubscribedPage ());
 
 				user.card_reviewed_count = 0;
 				userInfoItemDatabase.SaveUserInfo (user);
 
 			} else if(user.card_reviewed_count == 0&&!user.ads_removed&&user.card_reviewed_count >= 50) {
-				Navigation.PushModalAsync (new AdsRemovePage ());
+				Navigation.PushModalAsync (new SubscribedPage ());
 			}else{
 
 				// "never" means the user hasn't been asked to rate. Once check_rate is set to

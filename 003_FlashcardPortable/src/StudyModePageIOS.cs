@@ -30,7 +30,7 @@ namespace Flashcard.Portable
         Button boxPickerBtn,textSizebtn;
         Dictionary<string, NamedSize> nameToNamedSize;
         StackLayout result, layout, header;
-        ScrollView scrollView;
+        Xamarin.Forms.ScrollView scrollView;
         FileImageSource forgotImg, flipImg, gotitImg;
         Dictionary<string, Color> nameToColor;
         int cardsCount;
@@ -61,7 +61,7 @@ namespace Flashcard.Portable
             textSizebtn = new Button() { VerticalOptions = LayoutOptions.CenterAndExpand, Text="Size", HorizontalOptions = LayoutOptions.Fill,Font = Font.SystemFontOfSize(NamedSize.Medium) };
             result = new StackLayout() { Orientation = StackOrientation.Vertical };
             layout = new StackLayout() { Padding = new Thickness(0, 0, 0, 0) };
-            scrollView = new ScrollView();
+            scrollView = new Xamarin.Forms.ScrollView();
             forgotImg = new FileImageSource() { File = Device.OnPlatform<string>("forgotBtn.png", "forgotBtn.png", "Assets\\forgotBtn.png") };
             flipImg = new FileImageSource() { File = Device.OnPlatform<string>("flipBtn.png", "flipBtn.png", "Assets\\flip.png") };
             gotitImg = new FileImageSource() { File = Device.OnPlatform<string>("gotitBtn.png", "gotitBtn.png", "Assets\\gotitBtn.png") };

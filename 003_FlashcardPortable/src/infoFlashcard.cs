@@ -1,5 +1,5 @@
 using Xamarin.Forms;
-using SQLite.Net.Attributes;
+using SQLite;
 
 namespace Flashcard.Portable
 {

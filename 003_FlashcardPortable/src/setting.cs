@@ -39,8 +39,8 @@ namespace Flashcard.Portable
         /// <summary>
         /// Both attributes are needed for SQLite.Net to create an auto-numbered primary key column.
         /// </summary>
-        [SQLite.Net.Attributes.AutoIncrementAttribute]
-        [SQLite.Net.Attributes.PrimaryKey]
+        [SQLite.AutoIncrementAttribute]
+        [SQLite.PrimaryKey]
         public int id
         {
             get;

@@ -1,7 +1,7 @@
 using Xamarin.Forms;
 using System;
 using Newtonsoft.Json;
-using SQLite.Net.Attributes;
+using SQLite;
 
 namespace Flashcard.Portable
 {

@@ -116,6 +116,11 @@ namespace Flashcard
 			return new NavigationPage(new Flashcard.Portable.HomeMasterPage());
 		}
 
+		public static bool WillShowAds()
+		{
+			return true;
+		}
+
 		public static void LoadInitData()
 		{
 			UserInfoItemDatabase userInfoItemDatabase = new UserInfoItemDatabase();

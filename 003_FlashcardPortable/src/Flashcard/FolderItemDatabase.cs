@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using SQLite.Net;
+using SQLite;
 using Flashcard.Portable;
 using Xamarin.Forms;
 

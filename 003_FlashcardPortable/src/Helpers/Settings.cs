@@ -26,6 +26,7 @@ namespace Flashcard.Portable.Helpers
     #region Setting Constants
     
     private const string SettingsKey = "settings_key";
+    private const string DeviceIDKey = "device_id";
     /// <summary>
     /// Returned when nothing has been stored under the key yet.
     /// </summary>
@@ -49,5 +50,22 @@ namespace Flashcard.Portable.Helpers
       }
     }
 
+
+    /// <summary>
+    /// Made once per install and kept in the settings, so later starts read the same id.
+    /// </summary>
+    public static string DeviceID
+    {
+      get
+      {
+        var id = AppSettings.GetValueOrDefault<string>(DeviceIDKey, SettingsDefault);
+        if (string.IsNullOrEmpty(id))
+        {
+          id = System.Guid.NewGuid().ToString();
+          AppSettings.AddOrUpdateValue<string>(DeviceIDKey, id);
+        }
+        return id;
+      }
+    }
   }
 }

@@ -13,7 +13,7 @@ using Android.Speech;
 using Android.Gms.Ads.Mediation;
 using Java.Util;
 
-[assembly: ExportRenderer(typeof(AdViewPage), typeof(AdmobPageRenderer))]
+[assembly: ExportRenderer(typeof(Flashcard.Portable.AdmobPage), typeof(AdmobPageRenderer))]
 namespace Flashcard.Android
 {
 	public class AdmobPageRenderer: PageRenderer

@@ -6,6 +6,7 @@ using Android.Views.InputMethods;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Flashcard.Portable.ListCardBox), typeof(Flashcard.Android.CardListPageRenderer))]
 namespace Flashcard.Android
 {
     /// <summary>

@@ -9,6 +9,7 @@ using Xamarin.Forms.Platform.Android;
 using Android.Gms.Analytics;
 using Android.Gms.Analytics.HitBuilders;
 
+[assembly: ExportRenderer(typeof(Flashcard.Portable.CardsetPage), typeof(Flashcard.Android.CardsetDetailPageRender))]
 namespace Flashcard.Android
 {
     /// <summary>

@@ -9,11 +9,12 @@ using Android.Provider;
 using Android.Views.InputMethods;
 using Android.Widget;
 using Android.Runtime;
-using SQLite.Net;
+using SQLite;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Android.Gms.Plus.Model.People;
 
+[assembly: ExportRenderer(typeof(Flashcard.Portable.CardsetListPage), typeof(Flashcard.Android.CardsetListPageRenderer))]
 namespace Flashcard.Android
 {
     /// <summary>

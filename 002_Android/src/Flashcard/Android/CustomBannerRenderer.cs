@@ -14,7 +14,7 @@ using Android.Speech;
 using Android.Gms.Ads.Mediation;
 using Java.Util;
 
-[assembly: ExportRenderer (typeof(AdView), typeof(CustomBannerRenderer))]
+[assembly: ExportRenderer (typeof(Flashcard.Portable.MyBanner), typeof(CustomBannerRenderer))]
 namespace Flashcard.Android
 {
 	public class CustomBannerRenderer: ViewRenderer

@@ -14,11 +14,12 @@ using Android.Speech;
 using Android.Gms.Ads.Mediation;
 using Java.Util;
 using Android.Content.Res;
+using Flashcard.Portable;
 
 [assembly: ExportRenderer(typeof(AboutPage), typeof(AboutPageRenderer))]
 [assembly: ExportRenderer(typeof(ActivitiesXaml), typeof(ActivitiesXamlRenderer))]
-[assembly: ExportRenderer(typeof(ProgressPage2), typeof(ProgressPageRenderer))]
-[assembly: ExportRenderer(typeof(SystemSettingPage), typeof(SystemSettingPageRenderer))]
+[assembly: ExportRenderer(typeof(ProgressPage), typeof(ProgressPageRenderer))]
+[assembly: ExportRenderer(typeof(ListSystemSettingPage), typeof(SystemSettingPageRenderer))]
 namespace Flashcard.Android
 {
     /// <summary>
@@ -66,8 +67,8 @@ namespace Flashcard.Android
         protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
         {
             var t = GoogleAnalytics.GetInstance(base.Context).NewTracker(App.TrackingID);
-            // Reports ProgressPage2 by its class name, keeping the 2 in the screen name.
-            t.SetScreenName(nameof(ProgressPage2));
+            // Reports the Progress tab by its page class name.
+            t.SetScreenName(nameof(ProgressPage));
             t.Send(new global::Android.Gms.Analytics.HitBuilders.ScreenViewBuilder().Build());
         }
     }
@@ -81,7 +82,7 @@ namespace Flashcard.Android
         protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
         {
             var t = GoogleAnalytics.GetInstance(base.Context).NewTracker(App.TrackingID);
-            t.SetScreenName(nameof(SystemSettingPage));
+            t.SetScreenName(nameof(ListSystemSettingPage));
             t.Send(new global::Android.Gms.Analytics.HitBuilders.ScreenViewBuilder().Build());
         }
     }

@@ -14,7 +14,7 @@ using Java.Util;
 using Android.Gms.Ads;
 using Android.Runtime;
 
-[assembly: ExportRenderer (typeof(InAppPage), typeof(InAppPageRenderer))]
+[assembly: ExportRenderer (typeof(Flashcard.Portable.SubscribedPage), typeof(InAppPageRenderer))]
 namespace Flashcard.Android
 {
 	public class InAppPageRenderer: PageRenderer

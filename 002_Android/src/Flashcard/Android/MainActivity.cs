@@ -23,7 +23,7 @@ using Xamarin.InAppBilling.Utilities;
 namespace Flashcard.Android
 {
     [Activity(Label = "Flashcard", ScreenOrientation = ScreenOrientation.Portrait)]
-    public class MainActivity : global::Xamarin.Forms.Platform.Android.FormsApplicationActivity
+    public class MainActivity : global::Xamarin.Forms.Platform.Android.FormsApplicationActivity, ISQLite
     {
         #region InApp declaration
         InAppBillingServiceConnection _serviceConnection;
@@ -41,7 +41,7 @@ namespace Flashcard.Android
             // Initialiezs the analytics
             var tracker = GoogleAnalytics.GetInstance(Application.ApplicationContext).NewTracker(App.TrackingID);
             tracker.SetScreenName("Login");
-            var screenViewBuilder = new HitBuilders.ScreenViewBuilder();
+            var screenViewBuilder = new global::Android.Gms.Analytics.HitBuilders.ScreenViewBuilder();
             tracker.Send(screenViewBuilder.Build());
 
             Xamarin.Forms.Forms.Init(this, bundle);
@@ -108,7 +108,7 @@ namespace Flashcard.Android
             
             #endregion
 
-            App.DeviceID = Helpers.Settings.DeviceID;
+            App.DeviceID = Portable.Helpers.Settings.DeviceID;
             // CheckUpgrade needs App.LicKey and the copied database, so it runs after both are
             // ready.
             CheckUpgrade();
@@ -184,13 +184,12 @@ namespace Flashcard.Android
 
         }
 
-        public SQLite.Net.SQLiteConnection GetNewConnection()
+        public SQLite.SQLiteConnection GetConnection()
         {
             var dbName = Consts.DB_NAME;
             // This is the same path the bundled database is copied to in OnCreate.
             var documentPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), dbName);
-            var platform = new SQLite.Net.Platform.XamarinAndroid.SQLitePlatformAndroid();
-            return new SQLite.Net.SQLiteConnection(platform, documentPath);
+            return new SQLite.SQLiteConnection(documentPath);
         }
         #endregion
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)

@@ -10,6 +10,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using System;
 
+[assembly: ExportRenderer(typeof(Flashcard.Portable.MatchingPage), typeof(Flashcard.Android.MatchingPageRenderer))]
 namespace Flashcard.Android
 {
     /// <summary>

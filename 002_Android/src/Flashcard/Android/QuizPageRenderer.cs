@@ -10,6 +10,7 @@ using Xamarin.Forms.Platform.Android;
 using System;
 using Flashcard.Portable;
 
+[assembly: ExportRenderer(typeof(Flashcard.Portable.QuizMode), typeof(Flashcard.Android.QuizPageRenderer))]
 namespace Flashcard.Android
 {
     /// <summary>

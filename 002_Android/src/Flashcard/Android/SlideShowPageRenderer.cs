@@ -13,6 +13,7 @@ using Android.OS;
 using System;
 using Flashcard.Portable;
 
+[assembly: ExportRenderer(typeof(Flashcard.Portable.SlideShowPage), typeof(Flashcard.Android.SlideShowPageRenderer))]
 namespace Flashcard.Android
 {
     /// <summary>

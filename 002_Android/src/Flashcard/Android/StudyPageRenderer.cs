@@ -12,6 +12,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Flashcard.Portable.StudyModePageIOS), typeof(Flashcard.Android.StudyPageRenderer))]
 namespace Flashcard.Android
 {
     /// <summary>

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using Xamarin.Forms;
+
+namespace Flashcard.Portable
+{
+	public class ListSystemSettingPage : ContentPage
+	{
+
+	}
+}
