@@ -45,9 +45,11 @@ namespace Flashcard.Portable
       back = String.Empty;
       front_hint = String.Empty;
       back_hint = String.Empty;
-      expired_date = String.Empty;
+      // Null until the card is first studied; sqlite-net leaves a NULL column at this default
+      // when it reads a row, so a never-studied card reads back with null as its readers expect.
+      expired_date = null;
       cardset_id = 0;
-      last_review = String.Empty;
+      last_review = null;
       // Images start as one-byte arrays rather than null.
       front_image = new byte[1];
       back_image = new byte[1];
