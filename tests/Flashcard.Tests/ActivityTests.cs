@@ -1,0 +1,102 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Flashcard.Portable;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Flashcard.Tests
+{
+	public class ActivityTests
+	{
+		/// <summary>
+		/// A cardset with four never studied cards (box 0, no review or expiry date, as CardsetPage
+		/// counts them), taken as the current cardset as CardsetPage does.
+		/// </summary>
+		static int MakeCardset(string name)
+		{
+			var cardset = new sf_cardset { cardset_name = name, folder_id = 1 };
+			new CardsetItemDatabase().InsertItem(cardset);
+			foreach (var word in new[] { "eins", "zwei", "drei", "vier" })
+				new CardItemDatabase().InsertItem(new sf_card { cardset_id = cardset.cardset_id, front = word, back = word + "!", box_number = 0, last_review = null, expired_date = null });
+			App.currentCardsetID = cardset.cardset_id;
+			return cardset.cardset_id;
+		}
+
+		/// <summary>Opens the study page as CardsetPage's Study button does and answers the cards in turn.</summary>
+		static void Study(AppHost host, params string[] answers)
+		{
+			App.Navigation.PushAsync(new StudyModePageIOS(new CardItemDatabase().GetCardByCardsetId(App.currentCardsetID), false, false));
+			foreach (var answer in answers)
+				AppHost.WaitFor(() => host.Top.Descendants().OfType<Button>().FirstOrDefault(b => b.Text == answer)).SendClicked();
+		}
+
+		static HomeMasterPage Home()
+		{
+			return (HomeMasterPage)((RootPage)((NavigationPage)Application.Current.MainPage).CurrentPage).Detail;
+		}
+
+		/// <summary>Switches the home tab as a tap does and returns what the host printed meanwhile.</summary>
+		static string ShowTab(Page tab)
+		{
+			var console = Console.Out;
+			var printed = new StringWriter();
+			Console.SetOut(printed);
+			try { Home().CurrentPage = tab; }
+			finally { Console.SetOut(console); }
+			return printed.ToString();
+		}
+
+		[Fact]
+		public void ActivitiesListsEachSessionAndOpensItsCardset()
+		{
+			var host = AppHost.Start();
+			int id = MakeCardset("German");
+			Study(host, "Got it", "Got it", "Got it", "Got it");
+			host.Answer("Study done", true);
+			App.Navigation.PushAsync(new QuizMode(new CardItemDatabase().GetCardByCardsetId(id)));
+			App.Navigation.PopAsync();
+
+			Assert.Contains("Analytics: screen view \"ActivitiesXaml\"", ShowTab(Home().ActivitiesXaml));
+
+			var list = host.Find<ListView>();
+			var rows = list.TemplatedItems.Cast<ListRecentCardset>().ToList();
+			Assert.Equal(new[] { "quiz.png", "study.png" }, rows.Select(r => ((FileImageSource)r.View.Descendants().OfType<Image>().First().Source).File));
+			var texts = rows[1].View.Descendants().OfType<Label>().Select(l => l.Text).ToList();
+			Assert.Matches(@"^\ds$", texts[0]);
+			Assert.Equal("German", texts[1]);
+			Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d$", texts[2]);
+
+			((IMenuItemController)rows[0].ContextActions.First(m => m.Text == "Remove")).Activate();
+			Assert.Single(list.TemplatedItems);
+
+			list.NotifyRowTapped(0, null);
+			host.Showing<CardsetPage>();
+			Assert.Equal(id, App.currentCardsetID);
+		}
+
+		[Fact]
+		public void ProgressCountsTheBoxesAgainWhenItAppears()
+		{
+			var host = AppHost.Start();
+			MakeCardset("German");
+
+			Assert.Contains("Analytics: screen view \"ProgressPage\"", ShowTab(Home().Progress));
+			Func<string, string> figure = name => ((StackLayout)host.Find<Label>(l => l.Text == name).Parent).Children.OfType<Label>().Last().Text;
+			Assert.Equal("4 Cards", figure("Box 0"));
+			Assert.Equal("0 Cards", figure("Reviewed"));
+
+			Study(host, "Got it", "Got it", "Forgot", "Got it");
+			// The forgotten card goes to box 0, whose period is none: it is expired a second later.
+			Thread.Sleep(1100);
+			host.Answer("Have 1 cards forgot", false);
+
+			host.Showing<ProgressPage>();
+			Assert.Equal("1 Cards", figure("Box 0"));
+			Assert.Equal("3 Cards", figure("Box 1"));
+			Assert.Equal("1 Cards", figure("Expired"));
+			Assert.Equal("4 Cards", figure("Reviewed"));
+		}
+	}
+}
