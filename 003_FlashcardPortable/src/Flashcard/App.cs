@@ -36,7 +36,8 @@ namespace Flashcard
 
 		public static string DeviceID;
 
-		public static int currentFolderID;
+		// The default folder until the user opens another.
+		public static int currentFolderID = 1;
 		public static string currentFolderName;
 		public static int currentCardsetID;
 		public static string currentCardsetName;
