@@ -61,7 +61,9 @@ namespace Flashcard.Android
                 // This value is passed to SetSpeechRate, not to a pitch setter, so it slows speech
                 // slightly.
                 float pitch = 0.9f;
-                Java.Util.Locale locale = new Java.Util.Locale(App.language);
+                // App.language holds language and country, as in "en_US"; Locale takes them apart.
+                string[] languageParts = App.language.Split('_');
+                Java.Util.Locale locale = new Java.Util.Locale(languageParts[0], languageParts.Length > 1 ? languageParts[1] : string.Empty);
                 // When TTSSupport was true on a previous call, the language check is skipped and
                 // the text is spoken directly.
                 if (App.TTSSupport)
