@@ -44,6 +44,7 @@ namespace Flashcard.Portable
 
 		public CardsetPage(int cardsetId, bool isFromHome) : this(isFromHome)
 		{
+			currentCardsetID = cardsetId;
 		}
 
 		public CardsetPage(bool isFromHome)

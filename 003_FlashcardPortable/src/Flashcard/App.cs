@@ -116,9 +116,13 @@ namespace Flashcard
 			return new NavigationPage(new Flashcard.Portable.HomeMasterPage());
 		}
 
+		/// <summary>
+		/// Spaces ads out: true only when the last one, which the caller stamps in
+		/// LastTimeAdsShowed, was shown more than five minutes ago.
+		/// </summary>
 		public static bool WillShowAds()
 		{
-			return true;
+			return DateTime.Now - LastTimeAdsShowed > TimeSpan.FromMinutes(5);
 		}
 
 		public static void LoadInitData()
