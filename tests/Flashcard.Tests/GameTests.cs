@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Flashcard.Portable;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Flashcard.Tests
+{
+	/// <summary>Collects what the app and the stand-ins print while it lives; gives the console back on Dispose.</summary>
+	sealed class ConsoleCapture : IDisposable
+	{
+		readonly TextWriter original = Console.Out;
+		readonly StringWriter output = new StringWriter();
+
+		public ConsoleCapture()
+		{
+			Console.SetOut(output);
+		}
+
+		public string Text
+		{
+			get { lock (Console.Out) return output.ToString(); }
+		}
+
+		public void Dispose()
+		{
+			Console.SetOut(original);
+		}
+	}
+
+	public class GameTests
+	{
+		/// <summary>
+		/// Stores a folder with one cardset of count cards in box 1 (f1/b1, f2/b2, ...) and opens the
+		/// cardset as CardsetListPage does, waiting until the page has counted its cards.
+		/// </summary>
+		internal static CardsetPage OpenCardset(AppHost host, int count)
+		{
+			int folderId = new FolderItemDatabase().InsertItem(new folder { folder_name = "Games" });
+			var cardset = new sf_cardset { folder_id = folderId, cardset_name = "Words" };
+			new CardsetItemDatabase().InsertItem(cardset);
+			string today = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), due = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss");
+			for (int n = 1; n <= count; n++)
+				new CardItemDatabase().InsertItem(new sf_card { cardset_id = cardset.cardset_id, box_number = 1, last_review = today, expired_date = due, front = "f" + n, back = "b" + n });
+			App.currentFolderID = folderId;
+			App.currentFolderName = "Games";
+			App.currentCardsetID = cardset.cardset_id;
+			App.currentCardsetName = cardset.cardset_name;
+			App.cardsetFlag = true;
+			App.Navigation.PushAsync(new CardsetPage(false));
+			var page = host.Showing<CardsetPage>();
+			AppHost.WaitFor(() => page.Descendants().OfType<Label>().All(l => l.Text != "Loading..."));
+			return page;
+		}
+
+		internal static void Tap(View view)
+		{
+			((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view);
+		}
+
+		static string Text(Grid grid)
+		{
+			return grid.Children.OfType<Label>().First().Text;
+		}
+
+		static int[] SessionTypes()
+		{
+			return new StudySessionItemDatabase().GetStudySessionByCardsetId(App.currentCardsetID).Select(s => s.study_type).ToArray();
+		}
+
+		/// <summary>The four answer tiles of the question on screen, once it is no longer the one given.</summary>
+		static List<Grid> Answers(QuizMode quiz, List<Grid> previous)
+		{
+			return AppHost.WaitFor(() =>
+			{
+				var grids = quiz.Descendants().OfType<Grid>().Where(g => g.GestureRecognizers.Count > 0).ToList();
+				return grids.Count == 4 && (previous == null || !grids.Contains(previous[0])) ? grids : null;
+			});
+		}
+
+		static string RightBack(QuizMode quiz)
+		{
+			var front = quiz.Descendants().OfType<Grid>().First(g => g.GestureRecognizers.Count == 0);
+			return "b" + Text(front).Substring(1);
+		}
+
+		[Fact]
+		public void QuizMarksRightAndWrongAnswersAndEndsWithQuizDone()
+		{
+			var host = AppHost.Start();
+			OpenCardset(host, 4);
+
+			host.Button("Quiz").SendClicked();
+			var quiz = host.Showing<QuizMode>();
+			var answers = Answers(quiz, null);
+			var right = answers.Single(g => Text(g) == RightBack(quiz));
+			Tap(right);
+			Assert.Equal(Color.Green, right.BackgroundColor);
+
+			answers = Answers(quiz, answers);
+			var expected = RightBack(quiz);
+			var wrong = answers.First(g => Text(g) != expected);
+			Tap(wrong);
+			Assert.Equal(Color.Red, wrong.BackgroundColor);
+			Assert.Equal(Color.Green, answers.Single(g => Text(g) == expected).BackgroundColor);
+
+			// Four cards make three questions.
+			Tap(Answers(quiz, answers)[0]);
+			host.Answer("Quiz done", true);
+			AppHost.WaitFor(() => host.Top is CardsetPage);
+			Assert.Equal(new[] { 3 }, SessionTypes());
+		}
+
+		[Fact]
+		public void MatchingLocksRightPairsResetsWrongOnesAndEndsWithMatchingDone()
+		{
+			var host = AppHost.Start();
+			OpenCardset(host, 3);
+
+			host.Button("Matching").SendClicked();
+			var tiles = host.Showing<MatchingPage>().Descendants().OfType<Grid>().Where(g => g.GestureRecognizers.Count > 0).ToList();
+			Grid Tile(string text) => tiles.Single(g => Text(g) == text);
+			Tap(Tile("f1"));
+			Tap(Tile("b2"));
+			Assert.Equal(Color.Red, Tile("f1").BackgroundColor);
+			Assert.Equal(Color.Red, Tile("b2").BackgroundColor);
+			AppHost.WaitFor(() => Tile("f1").BackgroundColor == Color.White && Tile("b2").BackgroundColor == Color.White);
+
+			for (int n = 1; n <= 3; n++)
+			{
+				Tap(Tile("f" + n));
+				Tap(Tile("b" + n));
+				Assert.Equal(Color.Silver, Tile("b" + n).BackgroundColor);
+			}
+			host.Answer("Matching done", true);
+			AppHost.WaitFor(() => host.Top is CardsetPage);
+			Assert.Equal(new[] { 4 }, SessionTypes());
+		}
+
+		[Fact]
+		public void QuizAndMatchingWarnWhenTheCardsetHasTooFewCards()
+		{
+			var host = AppHost.Start();
+			OpenCardset(host, 2);
+
+			host.Button("Quiz").SendClicked();
+			host.Answer("Warning", true);
+			host.Button("Matching").SendClicked();
+			host.Answer("Warning", true);
+
+			Assert.Equal(new[] { "Not enough card for quiz\nPlease add more card", "Not enough card for matching\nPlease add more card" }, host.Alerts.Select(a => a.Message));
+			Assert.IsType<CardsetPage>(host.Top);
+		}
+
+		[Fact]
+		public void ListeningShowsAndSpeaksEachCardThenStopsSpeechWhenLeft()
+		{
+			var host = AppHost.Start();
+			using var console = new ConsoleCapture();
+			OpenCardset(host, 2);
+
+			host.Button("Listening").SendClicked();
+			var page = host.Showing<SlideShowPage>();
+			AppHost.WaitFor(() => console.Text.Contains("Speaking (en_US): b2"));
+			var spoken = console.Text.Split('\n').Where(l => l.StartsWith("Speaking")).Select(l => l.Trim());
+			Assert.Equal(new[] { "f1", "b1", "f2", "b2" }.Select(t => "Speaking (en_US): " + t), spoken);
+			Assert.Equal(new[] { "f2", "b2" }, page.Descendants().OfType<Label>().Select(l => l.Text));
+
+			App.Navigation.PopAsync();
+			Assert.EndsWith("Speech stopped", console.Text.Trim());
+			Assert.Equal(new[] { 2 }, SessionTypes());
+		}
+
+		[Fact]
+		public void GamesCountEachPlayAndShowAnInterstitialPastTheLimit()
+		{
+			var host = AppHost.Start();
+			using var console = new ConsoleCapture();
+			OpenCardset(host, 4);
+			App.GameCount = App.AdsLimit - 1;
+
+			foreach (var game in new[] { "Quiz", "Matching", "Listening" })
+			{
+				host.Button(game).SendClicked();
+				App.Navigation.PopAsync();
+			}
+
+			Assert.Equal(App.AdsLimit + 2, App.GameCount);
+			Assert.Equal(2, console.Text.Split('\n').Count(l => l.StartsWith("Ads: interstitial") && l.Trim().EndsWith(" shown")));
+		}
+	}
+}
