@@ -118,12 +118,11 @@ namespace Flashcard
 		}
 
 		/// <summary>
-		/// Spaces ads out: true only when the last one, which the caller stamps in
-		/// LastTimeAdsShowed, was shown more than five minutes ago.
+		/// Ads show once more games than AdsLimit have been played, as in the game renderers.
 		/// </summary>
 		public static bool WillShowAds()
 		{
-			return DateTime.Now - LastTimeAdsShowed > TimeSpan.FromMinutes(5);
+			return GameCount > AdsLimit;
 		}
 
 		public static void LoadInitData()
