@@ -203,9 +203,9 @@ namespace Flashcard.Portable
 				} else {
 					user.check_rate = "no";
 				}
+				layout.Children.Remove (alert);
 			}
 			userdatabase.SaveUserInfo (user);
-			layout.Children.Remove (alert);
 		}
 
 		void accept_Clicked (object sender, EventArgs e)
