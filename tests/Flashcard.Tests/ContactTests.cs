@@ -41,7 +41,7 @@ namespace Flashcard.Tests
 			var cardset = new sf_cardset { cardset_name = "Animals", folder_id = folder.folder_id };
 			new CardsetItemDatabase().InsertItem(cardset);
 			for (int i = 0; i < cards; i++)
-				new CardItemDatabase().InsertItem(new sf_card { cardset_id = cardset.cardset_id, front = "cat" + i, back = "chat" + i });
+				new CardItemDatabase().InsertItem(new sf_card { cardset_id = cardset.cardset_id, box_number = 0, front = "cat" + i, back = "chat" + i, expired_date = "2000-01-01 00:00:00" });
 			App.currentFolderID = folder.folder_id;
 			App.currentFolderName = folder.folder_name;
 			var page = new CardsetListPage();

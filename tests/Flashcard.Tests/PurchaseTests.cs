@@ -1,0 +1,111 @@
+using System.Linq;
+using Flashcard.Android;
+using Flashcard.Portable;
+using Xamarin.Forms;
+using Xamarin.InAppBilling;
+using Xunit;
+
+namespace Flashcard.Tests
+{
+	public class PurchaseTests
+	{
+		const string AdsRemoval = "com.example.flashcard" + Consts.ADS_REMOVED;
+
+		/// <summary>Taps the first cardset of the list.</summary>
+		static void TapCardset(CardsetListPage page)
+		{
+			page.Descendants().OfType<ListView>().First().NotifyRowTapped(0, null);
+		}
+
+		[Fact]
+		public void AdsRemovalIsNotPaidSoAdsStay()
+		{
+			var host = AppHost.Start();
+
+			var printed = ContactTests.Printed(() => ContactTests.Menu("Ads Removal"));
+
+			Assert.IsType<SubscribedPage>(Application.Current.NavigationProxy.ModalStack.Last());
+			Assert.Contains("Activity started: InAppActivity", printed);
+			Assert.Contains("InAppBilling: buy \"" + AdsRemoval + "\" (inapp), not purchased: billing unavailable", printed);
+			Assert.Contains("Toast: Purchase did not go through, ads are not removed", printed);
+			Assert.False(new UserInfoItemDatabase().GetUserInfo().ads_removed);
+			Assert.False(App.IsAdsRemoval);
+		}
+
+		[Fact]
+		public void StartFindsAPurchaseTheTestGave()
+		{
+			InAppBillingServiceConnection.GiveTestPurchase(AdsRemoval);
+			try
+			{
+				AppHost.Start();
+
+				Assert.True(new UserInfoItemDatabase().GetUserInfo().ads_removed);
+				Assert.True(App.IsAdsRemoval);
+			}
+			finally
+			{
+				InAppBillingServiceConnection.ClearTestPurchases();
+			}
+		}
+
+		[Fact]
+		public void PastTheAdsLimitATapAsksForTheUpgrade()
+		{
+			var host = AppHost.Start();
+			var list = ContactTests.OpenCardsetList(1);
+			App.GameCount = App.AdsLimit + 1;
+
+			TapCardset(list);
+			host.Answer("Upgrade", true);
+
+			Assert.IsType<SubscribedPage>(Application.Current.NavigationProxy.ModalStack.Last());
+			Assert.Same(list, ((NavigationPage)Application.Current.MainPage).CurrentPage);
+		}
+
+		[Fact]
+		public void PastNoMoreStudyStopsUntilUpgrade()
+		{
+			var host = AppHost.Start();
+			var list = ContactTests.OpenCardsetList(1);
+			App.GameCount = App.NoMore;
+
+			TapCardset(list);
+			Assert.Null(host.Alerts.Last().Accept);
+			host.Answer("Upgrade", false);
+
+			Assert.IsType<SubscribedPage>(Application.Current.NavigationProxy.ModalStack.Last());
+			Assert.Same(list, ((NavigationPage)Application.Current.MainPage).CurrentPage);
+		}
+
+		[Fact]
+		public void StudyPastTheGamesLimitShowsAnInterstitial()
+		{
+			var host = AppHost.Start();
+			var list = ContactTests.OpenCardsetList(1);
+			App.GameCount = App.AdsLimit;
+			TapCardset(list);
+			host.Showing<CardsetPage>();
+			AppHost.WaitFor(() => host.Top.Descendants().OfType<Label>().Any(l => l.Text == "1 Cards"));
+
+			var printed = ContactTests.Printed(() => host.Button("Study").SendClicked());
+
+			host.Showing<StudyModePageIOS>();
+			Assert.Contains("Ads: interstitial " + Contants.AdmobAndoirId + " shown", printed);
+			Assert.Contains("Analytics: screen view \"StudyPage\"", printed);
+		}
+
+		[Fact]
+		public void StartAndPagesRecordTheirScreenViews()
+		{
+			var printed = ContactTests.Printed(() =>
+			{
+				AppHost.Start();
+				ContactTests.OpenCardsetList(1);
+			});
+
+			Assert.Contains("Analytics: screen view \"Login\"", printed);
+			Assert.Contains("Analytics: screen view \"CardsetListPage\"", printed);
+		}
+	}
+}
