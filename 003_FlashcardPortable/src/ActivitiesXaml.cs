@@ -115,6 +115,7 @@ namespace Flashcard.Portable
 				infoFlashcard infoFlashcard = (infoFlashcard)e.Item;
 				App.currentCardsetID = infoFlashcard.cardset_id;
 				App.currentCardsetName = infoFlashcard.cardset_name;
+				App.cardsetFlag = true;
 				var page = new CardsetPage(true);
 
 				if (Device.OS == TargetPlatform.WinPhone)
