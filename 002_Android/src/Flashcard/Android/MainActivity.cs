@@ -189,7 +189,7 @@ namespace Flashcard.Android
             var dbName = Consts.DB_NAME;
             // This is the same path the bundled database is copied to in OnCreate.
             var documentPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), dbName);
-            return new SQLite.SQLiteConnection(documentPath);
+            return new NullReadingConnection(documentPath);
         }
         #endregion
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
