@@ -23,6 +23,15 @@ namespace Flashcard.Portable
 			layout.Children.Add(nameLabel);
 			layout.Children.Add(meanLabel);
 			View = layout;
+
+			// The row's actions send the row's card; the page showing the list opens the hint
+			// page for "AddHint" and deletes the card for "delete".
+			var hintAction = new MenuItem { Text = "Hint" };
+			hintAction.Clicked += (sender, e) => MessagingCenter.Send ((sf_card)BindingContext, "AddHint");
+			var deleteAction = new MenuItem { Text = "Delete", IsDestructive = true };
+			deleteAction.Clicked += (sender, e) => MessagingCenter.Send ((sf_card)BindingContext, "delete");
+			ContextActions.Add (hintAction);
+			ContextActions.Add (deleteAction);
 		}
 
 		protected override void OnAppearing()

@@ -172,12 +172,15 @@ namespace Flashcard.Portable
         }
 
         /// <summary>
-        /// Returning true suppresses the default back handling, so the hardware back always
-        /// performs a modal pop.
+        /// Returning true suppresses the default back handling, so the hardware back closes the
+        /// page the way it was opened: modally on Windows Phone, pushed elsewhere.
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
-            Navigation.PopModalAsync();
+            if (Device.OS == TargetPlatform.WinPhone)
+                Navigation.PopModalAsync();
+            else
+                Navigation.PopAsync();
             return true;
         }
 
@@ -246,9 +249,9 @@ namespace Flashcard.Portable
                 else
                 {
                     backText.VerticalOptions = LayoutOptions.CenterAndExpand;
-                    backGrid.BackgroundColor = nameToColor[currentSetting.front_background];
-                    backText.BackgroundColor = nameToColor[currentSetting.front_background];
-                    backText.TextColor = nameToColor[currentSetting.front_text_color];
+                    backGrid.BackgroundColor = nameToColor[currentSetting.back_background];
+                    backText.BackgroundColor = nameToColor[currentSetting.back_background];
+                    backText.TextColor = nameToColor[currentSetting.back_text_color];
                 }
             base.OnAppearing ();  
         }

@@ -72,7 +72,7 @@ namespace Flashcard.Portable
             Content = new StackLayout
             {
                 Padding = new Thickness(5, 5, 5, 5),
-                Children = { listView }
+                Children = { addNew, listView }
             };
 
             //Add event handler
