@@ -45,11 +45,9 @@ namespace Flashcard.Portable
       back = String.Empty;
       front_hint = String.Empty;
       back_hint = String.Empty;
-      // Null until the card is first studied; sqlite-net leaves a NULL column at this default
-      // when it reads a row, so a never-studied card reads back with null as its readers expect.
-      expired_date = null;
+      expired_date = String.Empty;
       cardset_id = 0;
-      last_review = null;
+      last_review = String.Empty;
       // Images start as one-byte arrays rather than null.
       front_image = new byte[1];
       back_image = new byte[1];
