@@ -356,12 +356,12 @@ namespace Flashcard.Portable
 
 				if (boxNumber == -1)
 				{
-					tempCards = ListCards.Where(x => x.box_number == 0 && string.IsNullOrEmpty(x.last_review));
+					tempCards = ListCards.Where(x => x.box_number == 0 && x.last_review == null);
 				}
 				else if (boxNumber == 0)
 				{
 					
-					tempCards = ListCards.Where(x => x.box_number == 0 && !string.IsNullOrEmpty(x.last_review));
+					tempCards = ListCards.Where(x => x.box_number == 0 && x.last_review != null);
 				}
 				else
 				{
@@ -406,15 +406,15 @@ namespace Flashcard.Portable
 
 		/// <summary>
 		/// Rebuilds the box counts and the cached card list, then fills the box labels. Box 0 is
-		/// split by last_review: null or empty means never studied and a date means forgotten, so
-		/// each box 0 card is counted once. Returns how many cards have an expired_date earlier than now.
+		/// split by last_review: null means never studied and non-null means forgotten, so each box
+		/// 0 card is counted once. Returns how many cards have an expired_date earlier than now.
 		/// </summary>
 		async Task<int> CountBoxNumber()
 		{
 			var allCards = cardItem.GetCardByCardsetId(currentCardsetID);
 
-			box0Count = allCards.Where(x => x.box_number == 0 && !string.IsNullOrEmpty(x.last_review)).Count();
-			neverStudy = allCards.Where(x => x.box_number == 0 && string.IsNullOrEmpty(x.last_review)).Count();
+			box0Count = allCards.Where(x => x.box_number == 0 && x.last_review != null).Count();
+			neverStudy = allCards.Where(x => x.box_number == 0 && x.last_review == null).Count();
 			box1Count = allCards.Where(x => x.box_number == 1).Count();
 			box2Count = allCards.Where(x => x.box_number == 2).Count();
 			box3Count = allCards.Where(x => x.box_number == 3).Count();
@@ -426,9 +426,8 @@ namespace Flashcard.Portable
 			// The current time is formatted to text and parsed back so it goes through the same
 			// Convert.ToDateTime parsing as each card's expired_date.
 			var now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-			// A card never studied has no expired_date (null, or empty as read back) and never
-			// counts as expired here.
-			var expiredCardsByCardsetId = allCards.Where(x => !string.IsNullOrEmpty(x.expired_date) && (Convert.ToDateTime(x.expired_date) < Convert.ToDateTime(now))).Count();
+			// A card never studied has no expired_date and never counts as expired here.
+			var expiredCardsByCardsetId = allCards.Where(x => x.expired_date != null && (Convert.ToDateTime(x.expired_date) < Convert.ToDateTime(now))).Count();
 			neverStudiedlbl.Text = neverStudy + " Cards";
 			box0lbl.Text = box0Count + " Cards";
 			box1lbl.Text = box1Count + " Cards";
