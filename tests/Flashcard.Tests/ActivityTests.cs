@@ -24,28 +24,30 @@ namespace Flashcard.Tests
 			return cardset.cardset_id;
 		}
 
-		/// <summary>Opens the study page as CardsetPage's Study button does and answers the cards in turn.</summary>
+		/// <summary>Opens the cardset from the start as the user does, studies it and answers the cards in turn.</summary>
 		static void Study(AppHost host, params string[] answers)
 		{
-			App.Navigation.PushAsync(new StudyModePageIOS(new CardItemDatabase().GetCardByCardsetId(App.currentCardsetID), false, false));
+			if (!(host.Top is CardsetPage))
+			{
+				Home().CurrentPage = Home().HomeXaml;
+				host.OpenFolder();
+				host.OpenCardset("German");
+			}
+			host.Button("Study").SendClicked();
 			foreach (var answer in answers)
 				AppHost.WaitFor(() => host.Top.Descendants().OfType<Button>().FirstOrDefault(b => b.Text == answer)).SendClicked();
 		}
 
 		static HomeMasterPage Home()
 		{
-			return (HomeMasterPage)((RootPage)((NavigationPage)Application.Current.MainPage).CurrentPage).Detail;
+			return (HomeMasterPage)((RootPage)((NavigationPage)Application.Current.MainPage).RootPage).Detail;
 		}
 
-		/// <summary>Switches the home tab as a tap does and returns what the host printed meanwhile.</summary>
-		static string ShowTab(Page tab)
+		/// <summary>Goes back home and switches the tab as a tap does; returns what was printed meanwhile.</summary>
+		static string ShowTab(AppHost host, Page tab)
 		{
-			var console = Console.Out;
-			var printed = new StringWriter();
-			Console.SetOut(printed);
-			try { Home().CurrentPage = tab; }
-			finally { Console.SetOut(console); }
-			return printed.ToString();
+			App.Navigation.PopToRootAsync();
+			return host.PrintedDuring(() => Home().CurrentPage = tab);
 		}
 
 		[Fact]
@@ -55,10 +57,10 @@ namespace Flashcard.Tests
 			int id = MakeCardset("German");
 			Study(host, "Got it", "Got it", "Got it", "Got it");
 			host.Answer("Study done", true);
-			App.Navigation.PushAsync(new QuizMode(new CardItemDatabase().GetCardByCardsetId(id)));
+			host.Button("Quiz").SendClicked();
 			App.Navigation.PopAsync();
 
-			Assert.Contains("Analytics: screen view \"ActivitiesXaml\"", ShowTab(Home().ActivitiesXaml));
+			Assert.Contains("Analytics: screen view \"ActivitiesXaml\"", ShowTab(host, Home().ActivitiesXaml));
 
 			var list = host.Find<ListView>();
 			var rows = list.TemplatedItems.Cast<ListRecentCardset>().ToList();
@@ -82,7 +84,7 @@ namespace Flashcard.Tests
 			var host = AppHost.Start();
 			MakeCardset("German");
 
-			Assert.Contains("Analytics: screen view \"ProgressPage\"", ShowTab(Home().Progress));
+			Assert.Contains("Analytics: screen view \"ProgressPage\"", ShowTab(host, Home().Progress));
 			Func<string, string> figure = name => ((StackLayout)host.Find<Label>(l => l.Text == name).Parent).Children.OfType<Label>().Last().Text;
 			Assert.Equal("4 Cards", figure("Box 0"));
 			Assert.Equal("0 Cards", figure("Reviewed"));
@@ -91,8 +93,8 @@ namespace Flashcard.Tests
 			// The forgotten card goes to box 0, whose period is none: it is expired a second later.
 			Thread.Sleep(1100);
 			host.Answer("Have 1 cards forgot", false);
+			ShowTab(host, Home().Progress);
 
-			host.Showing<ProgressPage>();
 			Assert.Equal("1 Cards", figure("Box 0"));
 			Assert.Equal("3 Cards", figure("Box 1"));
 			Assert.Equal("1 Cards", figure("Expired"));

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using Flashcard;
 using Flashcard.Android;
+using Flashcard.Portable;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
@@ -24,6 +25,8 @@ namespace Flashcard.Tests
 			.Where(f => !f.IsLiteral && !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
 		static AppHost current;
 
+		readonly StringWriter output = new StringWriter();
+		TextWriter console;
 		public readonly List<AlertArguments> Alerts = new List<AlertArguments>();
 		public readonly List<ActionSheetArguments> Sheets = new List<ActionSheetArguments>();
 		public string Home { get; private set; }
@@ -41,6 +44,7 @@ namespace Flashcard.Tests
 				field.Key.SetValue(null, field.Value);
 			var host = current = new AppHost { Home = home ?? Directory.CreateTempSubdirectory("flashcard").FullName };
 			Environment.SetEnvironmentVariable("HOME", host.Home);
+			Console.SetOut(host.console = TextWriter.Synchronized(host.output));
 			MessagingCenter.Subscribe<Page, AlertArguments>(host, Page.AlertSignalName, (p, a) => host.Alerts.Add(a));
 			MessagingCenter.Subscribe<Page, ActionSheetArguments>(host, Page.ActionSheetSignalName, (p, a) => host.Sheets.Add(a));
 			host.Activity = (MainActivity)global::Android.App.Activity.StartLauncherActivity();
@@ -48,6 +52,43 @@ namespace Flashcard.Tests
 		}
 
 		public string DataFolder => Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+
+		/// <summary>What the app and the stand-ins printed since this start: intents, hits, ads, toasts, speech.</summary>
+		public string Printed
+		{
+			get { lock (console) return output.ToString(); }
+		}
+
+		/// <summary>Runs the action and returns what was printed meanwhile.</summary>
+		public string PrintedDuring(Action action)
+		{
+			int from = Printed.Length;
+			action();
+			return Printed.Substring(from);
+		}
+
+		/// <summary>Opens the default folder as the user does: a tap on its row in the Flashcards tab.</summary>
+		public CardsetListPage OpenFolder()
+		{
+			var folders = Showing<HomeXamlPage>().Descendants().OfType<ListView>().First();
+			folders.NotifyRowTapped(folders.ItemsSource.Cast<folder>().ToList().FindIndex(f => f.folder_id == 1), null);
+			return Showing<CardsetListPage>();
+		}
+
+		/// <summary>Taps the row of a cardset in the open folder's list; a cardset page that opens has counted its boxes.</summary>
+		public void OpenCardset(string name)
+		{
+			WaitFor(() => !App.cardsetListFlag);
+			var cardsets = Find<ListView>();
+			cardsets.NotifyRowTapped(cardsets.ItemsSource.Cast<infoFlashcard>().ToList().FindIndex(c => c.cardset_name == name), null);
+			if (Top is CardsetPage)
+				WaitFor(() => !App.cardsetFlag);
+		}
+
+		public static void Tap(View view)
+		{
+			((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view);
+		}
 
 		/// <summary>The page in front: the top modal page, else the main page, followed down its containers.</summary>
 		public Page Top

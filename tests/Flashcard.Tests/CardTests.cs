@@ -12,25 +12,11 @@ namespace Flashcard.Tests
 {
 	public class CardTests
 	{
-		/// <summary>
-		/// Opens a cardset as the Home tab does: the folder's cardset list, then a tap on the
-		/// cardset's row.
-		/// </summary>
+		/// <summary>Opens the cardset from the start as the user does: its folder in the Flashcards tab, then its row.</summary>
 		static void OpenCardset(AppHost host, sf_cardset cardset)
 		{
-			App.currentFolderID = cardset.folder_id;
-			App.currentFolderName = "My folder";
-			App.Navigation.PushAsync(new CardsetListPage());
-			TapCardset(host);
-		}
-
-		/// <summary>Taps the first row of the cardset list once it is filled; CardsetPage, if it opens, counts its boxes.</summary>
-		static void TapCardset(AppHost host)
-		{
-			AppHost.WaitFor(() => !App.cardsetListFlag);
-			host.Find<ListView>().NotifyRowTapped(0, null);
-			if (host.Top is CardsetPage)
-				AppHost.WaitFor(() => !App.cardsetFlag);
+			host.OpenFolder();
+			host.OpenCardset(cardset.cardset_name);
 		}
 
 		static sf_cardset NewCardset(params sf_card[] cards)
@@ -56,7 +42,7 @@ namespace Flashcard.Tests
 		{
 			OpenCardset(host, cardset);
 			var layout = host.Find<StackLayout>(s => s.GestureRecognizers.Count > 0 && s.Descendants().OfType<Label>().Any(l => l.Text == banner));
-			((TapGestureRecognizer)layout.GestureRecognizers[0]).SendTapped(layout);
+			AppHost.Tap(layout);
 			return host.Showing<ListCardBox>();
 		}
 
@@ -119,7 +105,7 @@ namespace Flashcard.Tests
 			Assert.Equal(new[] { "hola/hello", "adios/goodbye" }, cards.Select(c => c.front + "/" + c.back));
 			Assert.All(page.Descendants().OfType<Editor>(), e => Assert.Equal("", e.Text));
 			Application.Current.MainPage.SendBackButtonPressed();
-			TapCardset(host);
+			host.OpenCardset(cardset.cardset_name);
 			Assert.Contains("2 Cards", Texts(host.Showing<CardsetPage>()));
 		}
 
@@ -197,9 +183,9 @@ namespace Flashcard.Tests
 			try
 			{
 				var addImage = host.Find<Label>(l => l.Text == "Add Image");
-				((TapGestureRecognizer)addImage.GestureRecognizers[0]).SendTapped(addImage);
+				AppHost.Tap(addImage);
 				Assert.Equal("View Image", addImage.Text);
-				((TapGestureRecognizer)addImage.GestureRecognizers[0]).SendTapped(addImage);
+				AppHost.Tap(addImage);
 			}
 			finally
 			{
@@ -225,7 +211,7 @@ namespace Flashcard.Tests
 			var page = EditCard(host, cardset);
 
 			var addImage = host.Find<Label>(l => l.Text == "Add Image");
-			((TapGestureRecognizer)addImage.GestureRecognizers[0]).SendTapped(addImage);
+			AppHost.Tap(addImage);
 
 			Assert.Equal("Add Image", addImage.Text);
 			Save(page);

@@ -9,23 +9,6 @@ namespace Flashcard.Tests
 {
 	public class ContactTests
 	{
-		/// <summary>Runs the action and returns what the stand-ins printed meanwhile (intents, hits, ads, toasts).</summary>
-		internal static string Printed(Action action)
-		{
-			var console = Console.Out;
-			var printed = new StringWriter();
-			Console.SetOut(TextWriter.Synchronized(printed));
-			try
-			{
-				action();
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
-			return printed.ToString();
-		}
-
 		/// <summary>Picks a menu entry as the user does.</summary>
 		internal static void Menu(string title)
 		{
@@ -33,20 +16,15 @@ namespace Flashcard.Tests
 			menu.SelectedItem = menu.ItemsSource.Cast<OptionItem>().First(o => o.Title == title);
 		}
 
-		/// <summary>Opens, as the Home tab does, the list of a new folder holding one cardset with the given cards.</summary>
-		internal static CardsetListPage OpenCardsetList(int cards)
+		/// <summary>Stores a cardset with the given number of cards in the default folder and opens the folder from the Flashcards tab.</summary>
+		internal static CardsetListPage OpenCardsetList(AppHost host, int cards)
 		{
-			var folder = new folder { folder_name = "Words" };
-			new FolderItemDatabase().InsertItem(folder);
-			var cardset = new sf_cardset { cardset_name = "Animals", folder_id = folder.folder_id };
+			var cardset = new sf_cardset { cardset_name = "Animals", folder_id = 1 };
 			new CardsetItemDatabase().InsertItem(cardset);
 			for (int i = 0; i < cards; i++)
 				new CardItemDatabase().InsertItem(new sf_card { cardset_id = cardset.cardset_id, box_number = 0, front = "cat" + i, back = "chat" + i, expired_date = "2000-01-01 00:00:00" });
-			App.currentFolderID = folder.folder_id;
-			App.currentFolderName = folder.folder_name;
-			var page = new CardsetListPage();
-			App.Navigation.PushAsync(page);
-			AppHost.WaitFor(() => page.Descendants().OfType<ListView>().First().ItemsSource?.Cast<object>().Any());
+			var page = host.OpenFolder();
+			AppHost.WaitFor(() => !App.cardsetListFlag);
 			return page;
 		}
 
@@ -64,7 +42,7 @@ namespace Flashcard.Tests
 			host.Find<Entry>().Text = "me@example.org";
 			host.Find<Editor>().Text = "More decks please";
 
-			var printed = Printed(() => host.Button("Send").SendClicked());
+			var printed = host.PrintedDuring(() => host.Button("Send").SendClicked());
 
 			Assert.Contains("Intent: action=android.intent.action.SEND type=text/plain android.intent.extra.EMAIL=feedback@example.com android.intent.extra.SUBJECT=Flashcard feedback android.intent.extra.TEXT=More decks please", printed);
 			Assert.Contains("me@example.org", printed);
@@ -87,7 +65,7 @@ namespace Flashcard.Tests
 			host.Showing<RatingPage>();
 			Assert.Equal("yes", CheckRate());
 
-			var printed = Printed(() => host.Button("Rate now").SendClicked());
+			var printed = host.PrintedDuring(() => host.Button("Rate now").SendClicked());
 
 			Assert.Contains("Intent: action=android.intent.action.VIEW data=market://details?id=com.example.flashcard", printed);
 		}
@@ -125,7 +103,7 @@ namespace Flashcard.Tests
 			user.check_rate = "never";
 			users.SaveUserInfo(user);
 			App.GameCount = 3;
-			OpenCardsetList(1);
+			OpenCardsetList(host, 1);
 			AppHost.WaitFor(() => host.Find<Label>(l => l.Text == "Enjoying superflashcard?").IsVisible);
 			host.Button(first).SendClicked();
 			host.Button(second).SendClicked();
@@ -170,7 +148,7 @@ namespace Flashcard.Tests
 		{
 			var host = AppHost.Start();
 
-			var printed = Printed(() =>
+			var printed = host.PrintedDuring(() =>
 			{
 				Menu("Contact Us");
 				Menu("System settings");

@@ -8,56 +8,22 @@ using Xunit;
 
 namespace Flashcard.Tests
 {
-	/// <summary>Collects what the app and the stand-ins print while it lives; gives the console back on Dispose.</summary>
-	sealed class ConsoleCapture : IDisposable
-	{
-		readonly TextWriter original = Console.Out;
-		readonly StringWriter output = new StringWriter();
-
-		public ConsoleCapture()
-		{
-			Console.SetOut(output);
-		}
-
-		public string Text
-		{
-			get { lock (Console.Out) return output.ToString(); }
-		}
-
-		public void Dispose()
-		{
-			Console.SetOut(original);
-		}
-	}
-
 	public class GameTests
 	{
 		/// <summary>
-		/// Stores a folder with one cardset of count cards in box 1 (f1/b1, f2/b2, ...) and opens the
-		/// cardset as CardsetListPage does, waiting until the page has counted its cards.
+		/// Stores a cardset of count cards in box 1 (f1/b1, f2/b2, ...) in the default folder and
+		/// opens it from the start as the user does.
 		/// </summary>
 		internal static CardsetPage OpenCardset(AppHost host, int count)
 		{
-			int folderId = new FolderItemDatabase().InsertItem(new folder { folder_name = "Games" });
-			var cardset = new sf_cardset { folder_id = folderId, cardset_name = "Words" };
+			var cardset = new sf_cardset { folder_id = 1, cardset_name = "Words" };
 			new CardsetItemDatabase().InsertItem(cardset);
 			string today = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), due = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss");
 			for (int n = 1; n <= count; n++)
 				new CardItemDatabase().InsertItem(new sf_card { cardset_id = cardset.cardset_id, box_number = 1, last_review = today, expired_date = due, front = "f" + n, back = "b" + n });
-			App.currentFolderID = folderId;
-			App.currentFolderName = "Games";
-			App.currentCardsetID = cardset.cardset_id;
-			App.currentCardsetName = cardset.cardset_name;
-			App.cardsetFlag = true;
-			App.Navigation.PushAsync(new CardsetPage(false));
-			var page = host.Showing<CardsetPage>();
-			AppHost.WaitFor(() => page.Descendants().OfType<Label>().All(l => l.Text != "Loading..."));
-			return page;
-		}
-
-		internal static void Tap(View view)
-		{
-			((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view);
+			host.OpenFolder();
+			host.OpenCardset("Words");
+			return host.Showing<CardsetPage>();
 		}
 
 		static string Text(Grid grid)
@@ -96,18 +62,18 @@ namespace Flashcard.Tests
 			var quiz = host.Showing<QuizMode>();
 			var answers = Answers(quiz, null);
 			var right = answers.Single(g => Text(g) == RightBack(quiz));
-			Tap(right);
+			AppHost.Tap(right);
 			Assert.Equal(Color.Green, right.BackgroundColor);
 
 			answers = Answers(quiz, answers);
 			var expected = RightBack(quiz);
 			var wrong = answers.First(g => Text(g) != expected);
-			Tap(wrong);
+			AppHost.Tap(wrong);
 			Assert.Equal(Color.Red, wrong.BackgroundColor);
 			Assert.Equal(Color.Green, answers.Single(g => Text(g) == expected).BackgroundColor);
 
 			// Four cards make three questions.
-			Tap(Answers(quiz, answers)[0]);
+			AppHost.Tap(Answers(quiz, answers)[0]);
 			host.Answer("Quiz done", true);
 			AppHost.WaitFor(() => host.Top is CardsetPage);
 			Assert.Equal(new[] { 3 }, SessionTypes());
@@ -122,16 +88,16 @@ namespace Flashcard.Tests
 			host.Button("Matching").SendClicked();
 			var tiles = host.Showing<MatchingPage>().Descendants().OfType<Grid>().Where(g => g.GestureRecognizers.Count > 0).ToList();
 			Grid Tile(string text) => tiles.Single(g => Text(g) == text);
-			Tap(Tile("f1"));
-			Tap(Tile("b2"));
+			AppHost.Tap(Tile("f1"));
+			AppHost.Tap(Tile("b2"));
 			Assert.Equal(Color.Red, Tile("f1").BackgroundColor);
 			Assert.Equal(Color.Red, Tile("b2").BackgroundColor);
 			AppHost.WaitFor(() => Tile("f1").BackgroundColor == Color.White && Tile("b2").BackgroundColor == Color.White);
 
 			for (int n = 1; n <= 3; n++)
 			{
-				Tap(Tile("f" + n));
-				Tap(Tile("b" + n));
+				AppHost.Tap(Tile("f" + n));
+				AppHost.Tap(Tile("b" + n));
 				Assert.Equal(Color.Silver, Tile("b" + n).BackgroundColor);
 			}
 			host.Answer("Matching done", true);
@@ -158,18 +124,17 @@ namespace Flashcard.Tests
 		public void ListeningShowsAndSpeaksEachCardThenStopsSpeechWhenLeft()
 		{
 			var host = AppHost.Start();
-			using var console = new ConsoleCapture();
 			OpenCardset(host, 2);
 
 			host.Button("Listening").SendClicked();
 			var page = host.Showing<SlideShowPage>();
-			AppHost.WaitFor(() => console.Text.Contains("Speaking (en_US): b2"));
-			var spoken = console.Text.Split('\n').Where(l => l.StartsWith("Speaking")).Select(l => l.Trim());
+			AppHost.WaitFor(() => host.Printed.Contains("Speaking (en_US): b2"));
+			var spoken = host.Printed.Split('\n').Where(l => l.StartsWith("Speaking")).Select(l => l.Trim());
 			Assert.Equal(new[] { "f1", "b1", "f2", "b2" }.Select(t => "Speaking (en_US): " + t), spoken);
 			Assert.Equal(new[] { "f2", "b2" }, page.Descendants().OfType<Label>().Select(l => l.Text));
 
 			App.Navigation.PopAsync();
-			Assert.EndsWith("Speech stopped", console.Text.Trim());
+			Assert.EndsWith("Speech stopped", host.Printed.Trim());
 			Assert.Equal(new[] { 2 }, SessionTypes());
 		}
 
@@ -177,7 +142,6 @@ namespace Flashcard.Tests
 		public void GamesCountEachPlayAndShowAnInterstitialPastTheLimit()
 		{
 			var host = AppHost.Start();
-			using var console = new ConsoleCapture();
 			OpenCardset(host, 4);
 			App.GameCount = App.AdsLimit - 1;
 
@@ -188,7 +152,7 @@ namespace Flashcard.Tests
 			}
 
 			Assert.Equal(App.AdsLimit + 2, App.GameCount);
-			Assert.Equal(2, console.Text.Split('\n').Count(l => l.StartsWith("Ads: interstitial") && l.Trim().EndsWith(" shown")));
+			Assert.Equal(2, host.Printed.Split('\n').Count(l => l.StartsWith("Ads: interstitial") && l.Trim().EndsWith(" shown")));
 		}
 	}
 }

@@ -11,18 +11,12 @@ namespace Flashcard.Tests
 	{
 		const string AdsRemoval = "com.example.flashcard" + Consts.ADS_REMOVED;
 
-		/// <summary>Taps the first cardset of the list.</summary>
-		static void TapCardset(CardsetListPage page)
-		{
-			page.Descendants().OfType<ListView>().First().NotifyRowTapped(0, null);
-		}
-
 		[Fact]
 		public void AdsRemovalIsNotPaidSoAdsStay()
 		{
 			var host = AppHost.Start();
 
-			var printed = ContactTests.Printed(() => ContactTests.Menu("Ads Removal"));
+			var printed = host.PrintedDuring(() => ContactTests.Menu("Ads Removal"));
 
 			Assert.IsType<SubscribedPage>(Application.Current.NavigationProxy.ModalStack.Last());
 			Assert.Contains("Activity started: InAppActivity", printed);
@@ -53,10 +47,10 @@ namespace Flashcard.Tests
 		public void PastTheAdsLimitATapAsksForTheUpgrade()
 		{
 			var host = AppHost.Start();
-			var list = ContactTests.OpenCardsetList(1);
+			var list = ContactTests.OpenCardsetList(host, 1);
 			App.GameCount = App.AdsLimit + 1;
 
-			TapCardset(list);
+			host.OpenCardset("Animals");
 			host.Answer("Upgrade", true);
 
 			Assert.IsType<SubscribedPage>(Application.Current.NavigationProxy.ModalStack.Last());
@@ -67,10 +61,10 @@ namespace Flashcard.Tests
 		public void PastNoMoreStudyStopsUntilUpgrade()
 		{
 			var host = AppHost.Start();
-			var list = ContactTests.OpenCardsetList(1);
+			var list = ContactTests.OpenCardsetList(host, 1);
 			App.GameCount = App.NoMore;
 
-			TapCardset(list);
+			host.OpenCardset("Animals");
 			Assert.Null(host.Alerts.Last().Accept);
 			host.Answer("Upgrade", false);
 
@@ -82,13 +76,12 @@ namespace Flashcard.Tests
 		public void StudyPastTheGamesLimitShowsAnInterstitial()
 		{
 			var host = AppHost.Start();
-			var list = ContactTests.OpenCardsetList(1);
+			var list = ContactTests.OpenCardsetList(host, 1);
 			App.GameCount = App.AdsLimit;
-			TapCardset(list);
+			host.OpenCardset("Animals");
 			host.Showing<CardsetPage>();
-			AppHost.WaitFor(() => host.Top.Descendants().OfType<Label>().Any(l => l.Text == "1 Cards"));
 
-			var printed = ContactTests.Printed(() => host.Button("Study").SendClicked());
+			var printed = host.PrintedDuring(() => host.Button("Study").SendClicked());
 
 			host.Showing<StudyModePageIOS>();
 			Assert.Contains("Ads: interstitial " + Contants.AdmobAndoirId + " shown", printed);
@@ -98,14 +91,11 @@ namespace Flashcard.Tests
 		[Fact]
 		public void StartAndPagesRecordTheirScreenViews()
 		{
-			var printed = ContactTests.Printed(() =>
-			{
-				AppHost.Start();
-				ContactTests.OpenCardsetList(1);
-			});
+			var host = AppHost.Start();
+			ContactTests.OpenCardsetList(host, 1);
 
-			Assert.Contains("Analytics: screen view \"Login\"", printed);
-			Assert.Contains("Analytics: screen view \"CardsetListPage\"", printed);
+			Assert.Contains("Analytics: screen view \"Login\"", host.Printed);
+			Assert.Contains("Analytics: screen view \"CardsetListPage\"", host.Printed);
 		}
 	}
 }

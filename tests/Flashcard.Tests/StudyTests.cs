@@ -10,22 +10,10 @@ using Xunit.Sdk;
 
 namespace Flashcard.Tests
 {
-	public class StudyTests : IDisposable
+	public class StudyTests
 	{
 		// Never Studied, Box 0 to Box 4 of the cardset that Verbs() makes.
 		static readonly string[] VerbsCounts = { "2 Cards", "1 Cards", "0 Cards", "1 Cards", "0 Cards", "1 Cards" };
-		readonly StringWriter printed = new StringWriter();
-		readonly TextWriter console = Console.Out;
-
-		public StudyTests()
-		{
-			Console.SetOut(printed);
-		}
-
-		public void Dispose()
-		{
-			Console.SetOut(console);
-		}
 
 		static string Ago(double days)
 		{
@@ -48,14 +36,12 @@ namespace Flashcard.Tests
 			return Cardset("Verbs", ("go", 0, null, 0), ("eat", 0, null, 0), ("see", 0, 2, 1), ("run", 2, 1, -2), ("sit", 4, 20, 6));
 		}
 
-		/// <summary>Opens the details as the Home tab's folder row does (CardsetListPage of the folder), then the cardset's row.</summary>
-		static CardsetPage OpenDetails(AppHost host)
+		/// <summary>Opens the details of a cardset from the start: its folder in the Flashcards tab, then its row.</summary>
+		static CardsetPage OpenDetails(AppHost host, string name)
 		{
-			App.currentFolderID = 1;
-			App.currentFolderName = "My folder";
-			App.Navigation.PushAsync(new CardsetListPage());
-			AppHost.WaitFor(() => host.Top.Descendants().OfType<ListView>().FirstOrDefault(l => l.ItemsSource?.Cast<object>().Any() == true)).NotifyRowTapped(0, null);
-			return Loaded(host);
+			host.OpenFolder();
+			host.OpenCardset(name);
+			return host.Showing<CardsetPage>();
 		}
 
 		static CardsetPage Loaded(AppHost host)
@@ -98,12 +84,12 @@ namespace Flashcard.Tests
 			var host = AppHost.Start();
 			int id = Verbs();
 
-			var page = OpenDetails(host);
+			var page = OpenDetails(host, "Verbs");
 
 			Assert.Equal(VerbsCounts, BoxCounts(page));
 			Assert.NotNull(host.Find<Label>(l => l.Text == "You have 2 expired cards and 2 never studied cards. Study them now before you forget."));
 			Assert.Equal(1, new CardsetItemDatabase().GetItemById(id).total_forgot_cards);
-			Assert.Contains("Analytics: screen view \"CardsetDetailPage\"", printed.ToString());
+			Assert.Contains("Analytics: screen view \"CardsetDetailPage\"", host.Printed);
 		}
 
 		[Fact]
@@ -127,7 +113,7 @@ namespace Flashcard.Tests
 		{
 			var host = AppHost.Start();
 			int id = Cardset("Sky", ("sun", 0, null, 0), ("sea", 4, 20, 6), ("sky", 2, 1, -2));
-			var details = OpenDetails(host);
+			var details = OpenDetails(host, "Sky");
 
 			host.Button("Study").SendClicked();
 			Study(host, 3);
@@ -153,7 +139,7 @@ namespace Flashcard.Tests
 			var session = Assert.Single(new StudySessionItemDatabase().GetStudySessionByCardsetId(id));
 			Assert.Equal(1, session.study_type);
 			Assert.NotEmpty(session.end_time);
-			Assert.Contains("Analytics: screen view \"StudyPage\"", printed.ToString());
+			Assert.Contains("Analytics: screen view \"StudyPage\"", host.Printed);
 			AppHost.WaitFor(() => !App.cardsetFlag);
 			Assert.Equal(new[] { "0 Cards", "1 Cards", "1 Cards", "0 Cards", "0 Cards", "1 Cards" }, BoxCounts(details));
 		}
@@ -163,7 +149,7 @@ namespace Flashcard.Tests
 		{
 			var host = AppHost.Start();
 			int id = Cardset("Night", ("moon", 1, 3, 2));
-			var details = OpenDetails(host);
+			var details = OpenDetails(host, "Night");
 			host.Button("Study").SendClicked();
 			Study(host, 1);
 			host.Button("Forgot").SendClicked();
@@ -186,7 +172,7 @@ namespace Flashcard.Tests
 		{
 			var host = AppHost.Start();
 			Verbs();
-			OpenDetails(host);
+			OpenDetails(host, "Verbs");
 			host.Button("Study").SendClicked();
 			var study = Study(host, 5);
 			var picker = host.Button("All boxes");
@@ -209,7 +195,7 @@ namespace Flashcard.Tests
 			var host = AppHost.Start();
 			Verbs();
 			Cardset("Words", ("old", 3, 30, 9));
-			OpenDetails(host);
+			OpenDetails(host, "Verbs");
 
 			var info = host.Find<Label>(l => l.Text.StartsWith("You have 2 expired cards"));
 			info.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(info);
