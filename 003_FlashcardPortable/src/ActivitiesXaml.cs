@@ -163,12 +163,12 @@ namespace Flashcard.Portable
 			{
 				if (Device.OS == TargetPlatform.WinPhone)
 				{
-					var pageModal = new CardsetNewPage(App.currentFolderID, item.cardset_id);
+					var pageModal = new CardsetNewPage(item.folder_id, item.cardset_id);
 					this.Navigation.PushModalAsync(pageModal);
 				}
 				else
 				{
-					var page = new CardsetNewPage(App.currentFolderID, item.cardset_id);
+					var page = new CardsetNewPage(item.folder_id, item.cardset_id);
 					this.Navigation.PushAsync(page);
 				}
 			}

@@ -144,7 +144,7 @@ namespace Flashcard.Portable
 			MessagingCenter.Subscribe<infoFlashcard>(this, "editCardset", async (campaignController) => {
 				try {
 					if (Device.OS == TargetPlatform.WinPhone) {
-						var page = new CardsetNewPage(App.currentFolderID, campaignController.cardset_id);
+						var page = new CardsetNewPage(campaignController.folder_id, campaignController.cardset_id);
 						Navigation.PushModalAsync (page);
 					} else {
 						var page = new CardsetNewPage (campaignController.folder_id, campaignController.cardset_id);
