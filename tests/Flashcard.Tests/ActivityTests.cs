@@ -34,6 +34,7 @@ namespace Flashcard.Tests
 				host.OpenCardset("German");
 			}
 			host.Button("Study").SendClicked();
+			StudyTests.Study(host, answers.Length);
 			foreach (var answer in answers)
 				AppHost.WaitFor(() => host.Top.Descendants().OfType<Button>().FirstOrDefault(b => b.Text == answer)).SendClicked();
 		}

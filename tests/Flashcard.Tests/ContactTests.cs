@@ -104,7 +104,7 @@ namespace Flashcard.Tests
 			users.SaveUserInfo(user);
 			App.GameCount = 3;
 			OpenCardsetList(host, 1);
-			AppHost.WaitFor(() => host.Find<Label>(l => l.Text == "Enjoying superflashcard?").IsVisible);
+			AppHost.WaitFor(() => host.Top.Descendants().OfType<Label>().Any(l => l.Text == "Enjoying superflashcard?" && l.IsVisible));
 			host.Button(first).SendClicked();
 			host.Button(second).SendClicked();
 			Assert.Empty(host.Top.Descendants().OfType<Label>().Where(l => l.Text == "Enjoying superflashcard?" || l.Text == "Would you mind giving us some feedback?"));

@@ -129,7 +129,8 @@ namespace Flashcard.Tests
 			host.Button("Listening").SendClicked();
 			var page = host.Showing<SlideShowPage>();
 			AppHost.WaitFor(() => host.Printed.Contains("Speaking (en_US): b2"));
-			var spoken = host.Printed.Split('\n').Where(l => l.StartsWith("Speaking")).Select(l => l.Trim());
+			// A StopSpeak before the first Speak starts the engine, which then speaks nothing.
+			var spoken = host.Printed.Split('\n').Where(l => l.StartsWith("Speaking")).Select(l => l.Trim()).Where(l => l != "Speaking (en_US):");
 			Assert.Equal(new[] { "f1", "b1", "f2", "b2" }.Select(t => "Speaking (en_US): " + t), spoken);
 			Assert.Equal(new[] { "f2", "b2" }, page.Descendants().OfType<Label>().Select(l => l.Text));
 

@@ -56,7 +56,7 @@ namespace Flashcard.Tests
 			return page.Descendants().OfType<Label>().Where(l => l.Text != null && (l.Text.EndsWith(" Cards") || l.Text == "Loading...")).Select(l => l.Text).ToArray();
 		}
 
-		static StudyModePageIOS Study(AppHost host, int cards)
+		internal static StudyModePageIOS Study(AppHost host, int cards)
 		{
 			var page = host.Showing<StudyModePageIOS>();
 			// The page shows its cards 200 ms apart in an async void method; a user answers after it has ended.
