@@ -15,6 +15,7 @@ namespace Flashcard.Android
 			DependencyService.RegisterSingleton<ISQLite>((MainActivity)Forms.Context);
 			DependencyService.Register<ITextToSpeech, TextToSpeechRenderer_ANR>();
 			DependencyService.Register<IImagePicker, ImagePicker>();
+			DependencyService.Register<ISyncDataService, SyncDataService>();
 			DependencyService.Register<IRatingService, RatingService>();
 			DependencyService.Register<ISendMailService, SendMailService>();
 		}
