@@ -50,7 +50,7 @@ namespace Flashcard.Portable
 				Navigation.PushAsync(mainpage);
 			}));
 			ToolbarItems.Add(new ToolbarItem("Save", null, () => {
-				setting setting_new=new setting();
+				setting setting_new=new setting(settingitem);
 				setting_new.id=1;
 				// TimeSpan.Parse reads a bare integer as days, so "7" is stored as "7.00:00:00".
 				// Empty or non-numeric text throws here, before UpdateItem runs, so no box is
@@ -60,8 +60,8 @@ namespace Flashcard.Portable
 				setting_new.box2_period=TimeSpan.Parse(box2Etr.Text).ToString();
 				setting_new.box3_period=TimeSpan.Parse(box3Etr.Text).ToString();
 				setting_new.box4_period=TimeSpan.Parse(box4Etr.Text).ToString();
-				// The new row is built with id 1 and all five periods, so it replaces the stored
-				// row as a whole.
+				// The new row is a copy of the stored one with the five periods changed, so the
+				// colours, fonts and languages are kept.
 				db.UpdateItem(setting_new);
 				RootPage mainpage= new RootPage(false);
 				Navigation.PushAsync (mainpage);
