@@ -32,20 +32,30 @@ namespace Flashcard.Tests
 			((IMenuItemController)host.Top.ToolbarItems.Single(t => t.Text == "Save")).Activate();
 		}
 
-		/// <summary>A card without pictures in a new cardset of the default folder.</summary>
-		static sf_card NewCard()
+		/// <summary>
+		/// Stores a never studied card without pictures in a new cardset of the default folder and
+		/// opens it as the user does: Home in the menu, the folder, the cardset, its Never Studied box.
+		/// </summary>
+		static CardPage OpenCard(AppHost host)
 		{
 			var cardset = new sf_cardset { cardset_name = "Settings", folder_id = 1 };
 			new CardsetItemDatabase().InsertItem(cardset);
-			var card = new sf_card { front = "Front text", back = "Back text", box_number = 0, cardset_id = cardset.cardset_id, front_image = null, back_image = null };
-			new CardItemDatabase().InsertItem(card);
-			return card;
+			new CardItemDatabase().InsertItem(new sf_card { front = "Front text", back = "Back text", box_number = 0, cardset_id = cardset.cardset_id, last_review = null, expired_date = null, front_image = null, back_image = null });
+			ContactTests.Menu("Home");
+			host.OpenFolder();
+			host.OpenCardset("Settings");
+			AppHost.Tap(host.Find<StackLayout>(l => l.GestureRecognizers.Count > 0 && l.Descendants().OfType<Label>().Any(t => t.Text == "Never Studied")));
+			host.Find<ListView>().NotifyRowTapped(0, null);
+			return host.Showing<CardPage>();
 		}
 
-		static Page Show(AppHost host, Page page)
+		/// <summary>Goes back from the card to its cardset and studies it.</summary>
+		static void Study(AppHost host)
 		{
-			App.Navigation.PushAsync(page);
-			return host.Top;
+			App.Navigation.PopAsync();
+			App.Navigation.PopAsync();
+			host.Button("Study").SendClicked();
+			StudyTests.Study(host, 1);
 		}
 
 		static Label FrontLabel(AppHost host)
@@ -84,13 +94,12 @@ namespace Flashcard.Tests
 			var saved = new SettingItemDatabase().GetItemById(1);
 			Assert.Equal(new[] { "None", "English", "Courier", "Navy", "Yellow" }, new[] { saved.front_language, saved.back_language, saved.front_font_type, saved.front_background, saved.front_text_color });
 			Assert.False(saved.leitner_system);
-			var card = NewCard();
-			var cardPage = Show(host, new CardPage(card.front, card.back, card.card_id));
+			var cardPage = OpenCard(host);
 			Assert.Equal(Color.Yellow, FrontLabel(host).TextColor);
 			Assert.Equal(Color.Navy, FrontLabel(host).BackgroundColor);
 			var speakers = cardPage.Descendants().OfType<Image>().Where(i => (i.Source as FileImageSource)?.File == "sound.png").Select(i => i.IsVisible);
 			Assert.Equal(new[] { false, true }, speakers);
-			Show(host, new StudyModePageIOS(new CardItemDatabase().GetCardByCardsetId(card.cardset_id), false, false));
+			Study(host);
 			Assert.Equal(Color.Yellow, FrontLabel(host).TextColor);
 		}
 
@@ -107,13 +116,12 @@ namespace Flashcard.Tests
 			var saved = new SettingItemDatabase().GetItemById(1);
 			Assert.Equal("2.00:00:00", saved.box1_period);
 			Assert.Equal(new[] { "English", "White", "Black" }, new[] { saved.front_language, saved.front_background, saved.front_text_color });
-			var card = NewCard();
-			Show(host, new CardPage(card.front, card.back, card.card_id));
-			Show(host, new StudyModePageIOS(new CardItemDatabase().GetCardByCardsetId(card.cardset_id), false, false));
+			OpenCard(host);
+			Study(host);
 			Assert.Equal(Color.Black, FrontLabel(host).TextColor);
 			host.Button("Got it").SendClicked();
 			host.Answer("Study done", true);
-			var studied = new CardItemDatabase().GetItemById(card.card_id);
+			var studied = new CardItemDatabase().GetCardByCardsetId(App.currentCardsetID).Single();
 			Assert.Equal(1, studied.box_number);
 			Assert.Equal(TimeSpan.FromDays(2), DateTime.Parse(studied.expired_date) - DateTime.Parse(studied.last_review));
 		}
