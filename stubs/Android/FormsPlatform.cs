@@ -96,6 +96,8 @@ namespace Xamarin.Forms.Platform.Android
 	/// <summary>The activity that hosts the Xamarin.Forms application and shows its pages.</summary>
 	public class FormsApplicationActivity : global::Android.App.Activity
 	{
+		// The activity on screen; one started later takes over printing the alerts.
+		static FormsApplicationActivity current;
 		readonly List<Page> visible = new List<Page>();
 		readonly HashSet<Element> watched = new HashSet<Element>();
 		readonly ConditionalWeakTable<Page, IVisualElementRenderer> renderers = new ConditionalWeakTable<Page, IVisualElementRenderer>();
@@ -110,6 +112,12 @@ namespace Xamarin.Forms.Platform.Android
 		{
 			this.application = application;
 			Xamarin.Forms.Application.SetCurrentApplication(application);
+			if (current != null)
+			{
+				MessagingCenter.Unsubscribe<Page, AlertArguments>(current, Page.AlertSignalName);
+				MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(current, Page.ActionSheetSignalName);
+			}
+			current = this;
 			MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, a) =>
 				Console.WriteLine("Alert: " + a.Title + " | " + a.Message + " [" + a.Accept + "] [" + a.Cancel + "]"));
 			MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, a) =>
