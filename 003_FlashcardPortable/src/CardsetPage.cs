@@ -486,8 +486,7 @@ namespace Flashcard.Portable
 
 
 
-				// A new recognizer is added each time this block runs, so after several refreshes
-				// one tap can fire several handlers and push several pages.
+				// The recognizers added by an earlier refresh are replaced, so one tap runs one handler.
 				var infocardset_tap = new TapGestureRecognizer();
 				infocardset_tap.Tapped += (s, e) =>
 				{
@@ -497,15 +496,15 @@ namespace Flashcard.Portable
 					if (expiredCardsByCardsetId != 0)
 					{
 						var now1 = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-						var dataExpired = ListCards.Where(x => Convert.ToDateTime(x.expired_date) < Convert.ToDateTime(now1));
+						var dataExpired = ListCards.Where(x => x.expired_date != null && Convert.ToDateTime(x.expired_date) < Convert.ToDateTime(now1)).ToList();
 	
 
-						// The full cached card list is passed on here, not only the expired cards.
-						StudyModePageIOS studyPageIOS = new StudyModePageIOS(ListCards, false, false);
+						StudyModePageIOS studyPageIOS = new StudyModePageIOS(dataExpired, false, false);
 						Navigation.PushAsync(studyPageIOS);
 					}
 					
 				};
+				infoCardset.GestureRecognizers.Clear();
 				infoCardset.GestureRecognizers.Add(infocardset_tap);
 
 				var layout_tap = new TapGestureRecognizer();
@@ -513,6 +512,7 @@ namespace Flashcard.Portable
 				{
 					Navigation.PopAsync();
 				};
+				cardsetNameLbl.GestureRecognizers.Clear();
 				cardsetNameLbl.GestureRecognizers.Add(layout_tap);
 
 				//Update Total forgot cards
