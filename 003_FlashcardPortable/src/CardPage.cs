@@ -21,10 +21,6 @@ namespace Flashcard.Portable
         Label title = new Label { Text = "Card Detail", VerticalOptions = LayoutOptions.Center,HorizontalOptions = LayoutOptions.Center};
         int card_id;
         Label description = new Label{ Text="Card study history", FontFamily = "HelveticaNeue-Medium", FontAttributes=FontAttributes.Bold, FontSize=Device.GetNamedSize(NamedSize.Medium, typeof(Label))};
-        Grid gridRight = new Grid{BackgroundColor = Color.Green, HeightRequest=100, WidthRequest=50};
-        Grid gridWrong = new Grid{BackgroundColor = Color.Red, HeightRequest=100, WidthRequest=50};
-        Label rightLbl = new Label{Text="Got it"};
-        Label wrongLbl = new Label{Text="Forgot"};
         Label frontLbl = new Label{Text="Front",FontSize=Device.GetNamedSize(NamedSize.Micro, typeof(Label))};
         Label backLbl = new Label{Text="Back",FontSize=Device.GetNamedSize(NamedSize.Micro, typeof(Label))};
         Label frontText = new Label{VerticalOptions = LayoutOptions.FillAndExpand,FontSize=Device.GetNamedSize(NamedSize.Large, typeof(Label)),XAlign = TextAlignment.Center,YAlign=TextAlignment.Center };
@@ -93,11 +89,11 @@ namespace Flashcard.Portable
             {
                     if (studyProgress.right_answer)
                     {
-                        horizontalGridRight.Children.Add(gridRight);
-                        horizontalGridWrong.Children.Add(rightLbl);
+                        horizontalGridRight.Children.Add(new Grid{BackgroundColor = Color.Green, HeightRequest=100, WidthRequest=50});
+                        horizontalGridWrong.Children.Add(new Label{Text="Got it"});
                     }else{
-                        horizontalGridRight.Children.Add(gridWrong);
-                        horizontalGridWrong.Children.Add(wrongLbl);
+                        horizontalGridRight.Children.Add(new Grid{BackgroundColor = Color.Red, HeightRequest=100, WidthRequest=50});
+                        horizontalGridWrong.Children.Add(new Label{Text="Forgot"});
                     }
                 
             }

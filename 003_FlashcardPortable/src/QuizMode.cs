@@ -314,9 +314,8 @@ namespace Flashcard.Portable
         await System.Threading.Tasks.Task.Delay(1000);
         ++this.i;
         this.displayCards.Clear();
-        // The quiz ends when i reaches the last index, so with 10 cards only i = 0 to 8 are asked
-        // and the last shuffled card is never shown as a question.
-        if (this.i == this.listCards.Count - 1)
+        // The quiz ends when i passes the last index, so each shuffled card is asked once.
+        if (this.i == this.listCards.Count)
         {
           this.DisplayAlertWhenDone();
         }

@@ -140,10 +140,12 @@ namespace Flashcard.Tests
 			var cardset = NewCardset(card);
 			new StudyProgressItemDatabase().InsertItem(new study_progress { card_id = card.card_id, right_answer = false, study_date = "2020-01-01 09:00:00" });
 			new StudyProgressItemDatabase().InsertItem(new study_progress { card_id = card.card_id, right_answer = true, study_date = "2020-01-01 10:00:00" });
+			new StudyProgressItemDatabase().InsertItem(new study_progress { card_id = card.card_id, right_answer = true, study_date = "2020-01-01 11:00:00" });
 
 			var page = ShowCard(host, cardset, "Box 1(1 Got it)");
 
-			Assert.Equal(new[] { "Forgot", "Got it" }, Texts(page).Where(t => t == "Got it" || t == "Forgot"));
+			Assert.Equal(new[] { "Forgot", "Got it", "Got it" }, Texts(page).Where(t => t == "Got it" || t == "Forgot"));
+			Assert.Equal(new[] { Color.Red, Color.Green, Color.Green }, page.Descendants().OfType<Grid>().Where(g => g.HeightRequest == 100).Select(g => g.BackgroundColor));
 			var front = host.Find<Label>(l => l.Text == "uno");
 			var back = host.Find<Label>(l => l.Text == "one");
 			Assert.Equal((Color.Navy, Color.Yellow), (front.TextColor, front.BackgroundColor));

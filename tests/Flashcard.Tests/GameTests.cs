@@ -61,19 +61,27 @@ namespace Flashcard.Tests
 			host.Button("Quiz").SendClicked();
 			var quiz = host.Showing<QuizMode>();
 			var answers = Answers(quiz, null);
-			var right = answers.Single(g => Text(g) == RightBack(quiz));
+			var asked = new List<string> { RightBack(quiz) };
+			var right = answers.Single(g => Text(g) == asked[0]);
 			AppHost.Tap(right);
 			Assert.Equal(Color.Green, right.BackgroundColor);
 
 			answers = Answers(quiz, answers);
 			var expected = RightBack(quiz);
+			asked.Add(expected);
 			var wrong = answers.First(g => Text(g) != expected);
 			AppHost.Tap(wrong);
 			Assert.Equal(Color.Red, wrong.BackgroundColor);
 			Assert.Equal(Color.Green, answers.Single(g => Text(g) == expected).BackgroundColor);
 
-			// Four cards make three questions.
-			AppHost.Tap(Answers(quiz, answers)[0]);
+			// Four cards make four questions, one for each card.
+			for (int n = 3; n <= 4; n++)
+			{
+				answers = Answers(quiz, answers);
+				asked.Add(RightBack(quiz));
+				AppHost.Tap(answers[0]);
+			}
+			Assert.Equal(new[] { "b1", "b2", "b3", "b4" }, asked.OrderBy(b => b));
 			host.Answer("Quiz done", true);
 			AppHost.WaitFor(() => host.Top is CardsetPage);
 			Assert.Equal(new[] { 3 }, SessionTypes());
