@@ -86,6 +86,7 @@ namespace Flashcard.Portable
 			{
 				addBtn = new ToolbarItem ("Save", String.Empty, async () => {
 					App.homepageFlag = true;
+					App.cardsetListFlag = true;
 					if (currentCardsetId == 0) {
 						// The returned id is not kept, so the save path never changes
 						// currentCardsetId; the page is popped right after.
@@ -103,6 +104,7 @@ namespace Flashcard.Portable
 			else {
 				addBtn = new ToolbarItem ("Create", "Assets\\create.png", async () => {
 					App.homepageFlag = true;
+					App.cardsetListFlag = true;
 					if (currentCardsetId == 0) {
 						InsertCardset(folderId);
 					}
@@ -226,6 +228,9 @@ namespace Flashcard.Portable
 		protected override void OnAppearing ()
 		{
 			base.OnAppearing ();
+			// Read again on each appearance, so cards added on the cards page are listed on return.
+			cards = new ObservableCollection<sf_card> (cardItemDatabase.GetCardByCardsetId (currentCardsetId));
+			cardListView.ItemsSource = cards;
 		}
 
 		protected override void OnDisappearing ()

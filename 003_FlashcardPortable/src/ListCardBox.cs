@@ -113,6 +113,8 @@ namespace Flashcard.Portable
             MessagingCenter.Subscribe<sf_card>(this, "delete", (sf_card campaignController) => {
                 this.cards.Remove(campaignController);
                 this.cardItem.DeleteItem(campaignController.card_id);
+                App.cardsetFlag = true;
+                App.cardsetListFlag = true;
             });
         }
 

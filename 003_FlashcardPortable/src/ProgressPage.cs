@@ -10,6 +10,8 @@ namespace Flashcard.Portable
 	public class ProgressPage : ContentPage
 	{
 		CardItemDatabase cardItemDatabase = new CardItemDatabase();
+		FolderItemDatabase folderItemDatabase = new FolderItemDatabase();
+		CardsetItemDatabase cardsetItemDatabase = new CardsetItemDatabase();
 		StackLayout layout = new StackLayout { Padding = new Thickness(10, 10, 10, 0) };
 		List<Label> boxlbls = new List<Label>();
 		Label neverStudiedlbl;
@@ -33,9 +35,17 @@ namespace Flashcard.Portable
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
-			neverStudiedlbl.Text = cardItemDatabase.CountCardsByBoxNum(-1) + " Cards";
+			// Never studied means no last_review, counted cardset by cardset; those cards are in
+			// box 0 too, so Box 0 shows only the studied and forgotten ones, as CardsetPage does.
+			int neverStudied = 0;
+			foreach (var folder in folderItemDatabase.GetFolders()) {
+				foreach (var cardset in cardsetItemDatabase.GetCardsetByFolderId(folder.folder_id)) {
+					neverStudied += cardItemDatabase.CountCardsByCardsetIdAndBoxNum(cardset.cardset_id, -1);
+				}
+			}
+			neverStudiedlbl.Text = neverStudied + " Cards";
 			for (int i = 0; i <= 4; i++) {
-				boxlbls[i].Text = cardItemDatabase.CountCardsByBoxNum(i) + " Cards";
+				boxlbls[i].Text = (cardItemDatabase.CountCardsByBoxNum(i) - (i == 0 ? neverStudied : 0)) + " Cards";
 			}
 			expiredlbl.Text = cardItemDatabase.CountAllExpiredCards() + " Cards";
 			reviewedlbl.Text = cardItemDatabase.CountAllCardsHasLastReviewed() + " Cards";

@@ -87,7 +87,8 @@ namespace Flashcard.Tests
 
 			Assert.Contains("Analytics: screen view \"ProgressPage\"", ShowTab(host, Home().Progress));
 			Func<string, string> figure = name => ((StackLayout)host.Find<Label>(l => l.Text == name).Parent).Children.OfType<Label>().Last().Text;
-			Assert.Equal("4 Cards", figure("Box 0"));
+			Assert.Equal("4 Cards", figure("Never studied"));
+			Assert.Equal("0 Cards", figure("Box 0"));
 			Assert.Equal("0 Cards", figure("Reviewed"));
 
 			Study(host, "Got it", "Got it", "Forgot", "Got it");
@@ -96,6 +97,7 @@ namespace Flashcard.Tests
 			host.Answer("Have 1 cards forgot", false);
 			ShowTab(host, Home().Progress);
 
+			Assert.Equal("0 Cards", figure("Never studied"));
 			Assert.Equal("1 Cards", figure("Box 0"));
 			Assert.Equal("3 Cards", figure("Box 1"));
 			Assert.Equal("1 Cards", figure("Expired"));

@@ -249,6 +249,13 @@ namespace Flashcard.Tests
 			Assert.Equal(new[] { "dos" }, host.Find<ListView>().ItemsSource.Cast<sf_card>().Select(c => c.front));
 			Assert.Equal(new[] { "dos" }, new CardItemDatabase().GetCardByCardsetId(cardset.cardset_id).Select(c => c.front));
 			Assert.Equal(1, new CardsetItemDatabase().GetItemById(cardset.cardset_id).total_cards);
+			// Back on the cardset page and then the folder's list, both count again.
+			Application.Current.MainPage.SendBackButtonPressed();
+			AppHost.WaitFor(() => host.Top is CardsetPage && !App.cardsetFlag);
+			Assert.Contains("1 Cards", Texts(host.Top));
+			Application.Current.MainPage.SendBackButtonPressed();
+			AppHost.WaitFor(() => host.Top is CardsetListPage && !App.cardsetListFlag);
+			Assert.Equal(1, host.Find<ListView>().ItemsSource.Cast<infoFlashcard>().Single().countCard);
 		}
 	}
 }

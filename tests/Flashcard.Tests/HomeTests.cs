@@ -171,6 +171,7 @@ namespace Flashcard.Tests
 			RowAction(host, 0, "Edit");
 			AppHost.WaitFor(() => host.Top is CardsetNewPage);
 			Assert.Equal("Animals", host.Find<Entry>().Text);
+			Assert.Equal(new[] { "f0" }, Rows(host).Cast<sf_card>().Select(c => c.front));
 			SetEntry(host, 0, "Pets");
 			SetEntry(host, 1, "Cats and dogs");
 			Toolbar(host, "Save");
@@ -178,12 +179,19 @@ namespace Flashcard.Tests
 			Assert.Equal("Pets / Cats and dogs", cardset.cardset_name + " / " + cardset.cardset_description);
 
 			host.Showing<CardsetListPage>();
+			AppHost.WaitFor(() => !App.cardsetListFlag);
+			Assert.Equal("Pets", Rows(host).Cast<infoFlashcard>().Single().cardset_name);
 			host.Find<ListView>().NotifyRowTapped(0, null);
 			host.Showing<CardsetPage>();
 			var name = host.Find<Label>(l => l.GestureRecognizers.Count > 0 && l.Text != "Home");
 			name.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(name);
 			host.Showing<CardsetNewPage>();
 			Assert.Equal("Pets", host.Find<Entry>().Text);
+			host.Button("Add new card").SendClicked();
+			host.Top.Descendants().OfType<Editor>().First().Text = "cat";
+			Toolbar(host, "Save");
+			Application.Current.MainPage.SendBackButtonPressed();
+			Assert.Equal(new[] { "cat", "f0" }, Rows(host).Cast<sf_card>().Select(c => c.front));
 			SetEntry(host, 0, "Animals");
 			Toolbar(host, "Save");
 			Assert.Equal("Animals", new CardsetItemDatabase().GetItemById(id).cardset_name);
