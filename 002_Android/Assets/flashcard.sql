@@ -118,13 +118,13 @@ INSERT INTO "folder" ("folder_id", "folder_name", "folder_parent", "total_cardse
 VALUES (1, 'My folder', 0, 0);
 
 -- The single user row: the values of the sf_users() constructor (uid 1, empty strings, zeros,
--- false).
+-- false), except check_rate 'never': not asked to rate yet, so the rating banner can ask.
 INSERT INTO "sf_users" ("uid", "user_id", "email", "provider", "first_open_date",
 	"register_date", "last_login_date", "last_sync", "check_rate", "user_quizlet",
 	"mail_quizlet", "plan_id", "cards_studied", "login_click", "upgraded", "is_dirty",
 	"sound_upgraded", "backup_upgraded", "app_run_count", "card_reviewed_count",
 	"check_first_sound", "check_first_backup", "sound_clicked_count", "azure_id", "ads_removed")
-VALUES (1, '', '', '', '', '', '', '', '', '', '', 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, '', 0);
+VALUES (1, '', '', '', '', '', '', '', 'never', '', '', 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, '', 0);
 
 -- The study settings row, id 1.
 -- Box periods are read with TimeSpan.Parse and written back by ProgressSettingPage with

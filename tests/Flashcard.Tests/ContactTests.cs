@@ -94,27 +94,39 @@ namespace Flashcard.Tests
 			Assert.Equal("no", CheckRate());
 		}
 
-		/// <summary>Starts the app with check_rate "never" after three games, opens a cardset list and answers its rating banner.</summary>
-		static AppHost RateInBanner(string first, string second)
+		/// <summary>Answers the rating banner of the cardset list in front.</summary>
+		static void AnswerBanner(AppHost host, string first, string second)
 		{
-			var host = AppHost.Start();
-			var users = new UserInfoItemDatabase();
-			var user = users.GetUserInfo();
-			user.check_rate = "never";
-			users.SaveUserInfo(user);
-			App.GameCount = 3;
-			OpenCardsetList(host, 1);
 			AppHost.WaitFor(() => host.Top.Descendants().OfType<Label>().Any(l => l.Text == "Enjoying superflashcard?" && l.IsVisible));
 			host.Button(first).SendClicked();
 			host.Button(second).SendClicked();
 			Assert.Empty(host.Top.Descendants().OfType<Label>().Where(l => l.Text == "Enjoying superflashcard?" || l.Text == "Would you mind giving us some feedback?"));
+		}
+
+		/// <summary>Starts the app after three games, opens a cardset list and answers its rating banner.</summary>
+		static AppHost RateInBanner(string first, string second)
+		{
+			var host = AppHost.Start();
+			App.GameCount = 3;
+			OpenCardsetList(host, 1);
+			AnswerBanner(host, first, second);
 			return host;
 		}
 
 		[Fact]
-		public void BannerYesAndSureOpensTheRatingPage()
+		public void ANewUserIsAskedInTheBannerAfterTwoGamesAndYesAndSureOpenTheRatingPage()
 		{
-			var host = RateInBanner("Yes!", "Ok, Sure");
+			var host = AppHost.Start();
+			OpenCardsetList(host, 4);
+			host.OpenCardset("Animals");
+			foreach (var game in new[] { "Quiz", "Matching" })
+			{
+				host.Button(game).SendClicked();
+				App.Navigation.PopAsync();
+			}
+			App.Navigation.PopAsync();
+
+			AnswerBanner(host, "Yes!", "Ok, Sure");
 			host.Showing<RatingPage>();
 			Assert.Equal("yes", CheckRate());
 		}
