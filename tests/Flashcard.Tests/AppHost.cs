@@ -85,9 +85,11 @@ namespace Flashcard.Tests
 				WaitFor(() => !App.cardsetFlag);
 		}
 
+		/// <summary>Taps the view as a user does: every tap recognizer it holds fires.</summary>
 		public static void Tap(View view)
 		{
-			((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view);
+			foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+				tap.SendTapped(view);
 		}
 
 		/// <summary>The page in front: the top modal page, else the main page, followed down its containers.</summary>

@@ -196,21 +196,19 @@ namespace Flashcard.Tests
 			Verbs();
 			Cardset("Words", ("old", 3, 30, 9));
 			OpenDetails(host, "Verbs");
-			// A user's tap reaches every recognizer of the label.
-			void TapOnce(View view) { foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) tap.SendTapped(view); }
 
 			var info = host.Find<Label>(l => l.Text.StartsWith("You have 2 expired cards"));
-			TapOnce(info);
+			AppHost.Tap(info);
 			var expiredOnly = Study(host, 2);
 			Assert.Equal(new[] { "see", "sit" }, new[] { "go", "eat", "see", "run", "sit" }.Where(front => expiredOnly.Descendants().OfType<Label>().Any(l => l.Text == front)));
 			App.Navigation.PopAsync();
 			Loaded(host);
-			TapOnce(info);
+			AppHost.Tap(info);
 			Study(host, 2);
 			Assert.Single(App.Navigation.NavigationStack.OfType<StudyModePageIOS>());
 			App.Navigation.PopAsync();
 			Loaded(host);
-			TapOnce(host.Find<Label>(l => l.Text == "My folder"));
+			AppHost.Tap(host.Find<Label>(l => l.Text == "My folder"));
 			host.Showing<CardsetListPage>();
 			var root = (RootPage)((NavigationPage)Application.Current.MainPage).RootPage;
 			var expired = new CardItemDatabase().GetCardsByCardsetIdAndBoxNum(0, -1, false, true);
