@@ -23,8 +23,8 @@ namespace Flashcard.Android
 
 		// Sender ID is the project number assigned by the Google Cloud Console
 		public const string SenderID = "YOUR_SENDER_ID";
-		// Azure notification key
-		public const string ConnectionString = "Endpoint=sb://notification-hub.example/;SharedAccessKeyName=DefaultFullSharedAccessSignature;SharedAccessKey=YOUR_SHARED_ACCESS_KEY";
+		// Azure notification key: the listen-only one, as the client only receives notifications
+		public const string ConnectionString = "Endpoint=sb://notification-hub.example/;SharedAccessKeyName=DefaultListenSharedAccessSignature;SharedAccessKey=YOUR_SHARED_ACCESS_KEY";
 		/// <summary>
 		/// Only the hub name goes here; the endpoint is in ConnectionString.
 		/// </summary>
