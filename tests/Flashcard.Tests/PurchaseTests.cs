@@ -19,7 +19,7 @@ namespace Flashcard.Tests
 			var printed = host.PrintedDuring(() => ContactTests.Menu("Ads Removal"));
 
 			Assert.IsType<SubscribedPage>(Application.Current.NavigationProxy.ModalStack.Last());
-			Assert.Contains("Activity started: InAppActivity", printed);
+			Assert.Single(printed.Split('\n'), l => l.Trim() == "Activity started: InAppActivity");
 			Assert.Contains("InAppBilling: buy \"" + AdsRemoval + "\" (inapp), not purchased: billing unavailable", printed);
 			Assert.Contains("Toast: Purchase did not go through, ads are not removed", printed);
 			Assert.False(new UserInfoItemDatabase().GetUserInfo().ads_removed);

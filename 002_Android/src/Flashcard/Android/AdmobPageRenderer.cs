@@ -24,8 +24,12 @@ namespace Flashcard.Android
 
 		protected override void OnElementChanged (ElementChangedEventArgs<Page> e)
 		{
-			// A new full-screen ad is built each time the element changes, so every appearance of
-			// the page requests and may show another ad.
+			base.OnElementChanged (e);
+			// A new full-screen ad is built each time the page is attached, so every appearance of
+			// the page requests and may show another ad; leaving the page (no new element) shows none.
+			if (e.NewElement == null) {
+				return;
+			}
 			var myAd = AdWrapper.ConstructFullPageAdd (Context, "ca-app-pub-0000000000000000/0000000000");
 
 			var listener = new AdEventRelay ();

@@ -22,7 +22,11 @@ namespace Flashcard.Android
 		protected override void OnElementChanged (ElementChangedEventArgs<View> e)
 		{
 			// Builds a full-screen ad rather than a banner, so this view triggers an interstitial
-			// each time its element changes.
+			// each time it is attached; its disposal (no new element) shows none.
+			if (e.NewElement == null) {
+				base.OnElementChanged (e);
+				return;
+			}
 			var myAd = AdWrapper.ConstructFullPageAdd (Context, "ca-app-pub-0000000000000000/0000000000");
 
 			var listener = new AdEventRelay ();

@@ -26,14 +26,16 @@ namespace Flashcard.Android
 		protected override void OnElementChanged (ElementChangedEventArgs<Page> e)
 		{
 			base.OnElementChanged (e);
+			// The purchase starts once, when the page is attached; its teardown (no new element)
+			// starts nothing.
+			if (e.NewElement == null) {
+				return;
+			}
 			// Context is expected to be an Activity; with any other context the cast gives null
 			// and StartActivity throws.
 			var activity = Context as global::Android.App.Activity;
 			var intent = new Intent (activity, typeof(InAppActivity));
 			activity.StartActivity(intent);
-			// Launches InAppActivity a second time through a freshly constructed activity instance
-			// with request code 0, on top of the intent started above.
-			activity.StartActivityFromChild (new InAppActivity (), new Intent (activity, typeof(InAppActivity)), 0);
 		}
 	}
 }
