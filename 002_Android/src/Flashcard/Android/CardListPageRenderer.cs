@@ -16,7 +16,10 @@ namespace Flashcard.Android
     {
         protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
         {          
-            // A screen view is sent on every element change, with a new tracker each time.
+            base.OnElementChanged(e);
+            if (e.NewElement == null)
+                return;
+            // A screen view is sent on every attach, with a new tracker each time.
             Tracker tracker = GoogleAnalytics.GetInstance(Context).NewTracker(App.TrackingID);
             tracker.SetScreenName("CardListPage");
             tracker.Send(new ScreenViewBuilder().Build());

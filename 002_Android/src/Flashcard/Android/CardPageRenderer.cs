@@ -16,6 +16,9 @@ namespace Flashcard.Android
     {
         protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
         {
+            base.OnElementChanged(e);
+            if (e.NewElement == null)
+                return;
             // A separate tracker is created for each call, using App.TrackingID.
             Tracker tracker = GoogleAnalytics.GetInstance(Context).NewTracker(App.TrackingID);
             tracker.SetScreenName("CardPage");

@@ -20,6 +20,9 @@ namespace Flashcard.Android
     {
         protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
         {
+            base.OnElementChanged(e);
+            if (e.NewElement == null)
+                return;
             // A fresh tracker is built for each call, using the shared App.TrackingID.
             Tracker tracker = GoogleAnalytics.GetInstance(Context).NewTracker(App.TrackingID);
             tracker.SetScreenName("CardsetDetailPage");

@@ -16,7 +16,10 @@ namespace Flashcard.Android
     {
         protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
         {
-            // A screen view is sent on every element change, with no check on e.NewElement.
+            base.OnElementChanged(e);
+            if (e.NewElement == null)
+                return;
+            // A screen view is sent on every attach; a detach (no new element) sends none.
             Tracker tracker = GoogleAnalytics.GetInstance(Context).NewTracker(App.TrackingID);
             tracker.SetScreenName("CardsetEditPage");
             tracker.Send(new ScreenViewBuilder().Build());

@@ -25,8 +25,9 @@ namespace Flashcard.Android
     {
         protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
         {
-            // Runs on every element change, including detach, so one page may report more than one
-            // view.
+            base.OnElementChanged(e);
+            if (e.NewElement == null)
+                return;
             Tracker tracker = GoogleAnalytics.GetInstance(Context).NewTracker(App.TrackingID);
             tracker.SetScreenName("CardsetListPage");
             tracker.Send(new ScreenViewBuilder().Build());

@@ -24,7 +24,7 @@ namespace Flashcard.Android
 {
     /// <summary>
     /// Each renderer here exists only to send one screen-view hit when its page's element is set;
-    /// it does not call the base OnElementChanged.
+    /// a detach (no new element) sends none.
     /// </summary>
     public class AboutPageRenderer: PageRenderer
     {
@@ -34,7 +34,10 @@ namespace Flashcard.Android
 
         protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
         {
-            // A new tracker is created on every element change, so each appearance of the page
+            base.OnElementChanged(e);
+            if (e.NewElement == null)
+                return;
+            // A new tracker is created on every attach, so each appearance of the page
             // records a separate screen view under App.TrackingID.
             var t = GoogleAnalytics.GetInstance(base.Context).NewTracker(App.TrackingID);
             // nameof gives the page type name, so renaming the page class changes the screen name
@@ -52,6 +55,9 @@ namespace Flashcard.Android
 
         protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
         {
+            base.OnElementChanged(e);
+            if (e.NewElement == null)
+                return;
             var t = GoogleAnalytics.GetInstance(base.Context).NewTracker(App.TrackingID);
             t.SetScreenName(nameof(ActivitiesXaml));
             t.Send(new global::Android.Gms.Analytics.HitBuilders.ScreenViewBuilder().Build());
@@ -66,6 +72,9 @@ namespace Flashcard.Android
 
         protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
         {
+            base.OnElementChanged(e);
+            if (e.NewElement == null)
+                return;
             var t = GoogleAnalytics.GetInstance(base.Context).NewTracker(App.TrackingID);
             // Reports the Progress tab by its page class name.
             t.SetScreenName(nameof(ProgressPage));
@@ -81,6 +90,9 @@ namespace Flashcard.Android
 
         protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
         {
+            base.OnElementChanged(e);
+            if (e.NewElement == null)
+                return;
             var t = GoogleAnalytics.GetInstance(base.Context).NewTracker(App.TrackingID);
             t.SetScreenName(nameof(ListSystemSettingPage));
             t.Send(new global::Android.Gms.Analytics.HitBuilders.ScreenViewBuilder().Build());

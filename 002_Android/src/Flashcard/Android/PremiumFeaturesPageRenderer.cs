@@ -11,13 +11,16 @@ namespace Flashcard.Android
 {
     /// <summary>
     /// Renderer for the premium features page; its only job is reporting one screen view per
-    /// element change.
+    /// attach.
     /// </summary>
     public class PremiumFeaturesPageRenderer : PageRenderer
     {
         protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
         {
-            // A new tracker is created on every element change, so each attach sends its own hit.
+            base.OnElementChanged(e);
+            if (e.NewElement == null)
+                return;
+            // A new tracker is created on every attach, so each attach sends its own hit.
             Tracker tracker = GoogleAnalytics.GetInstance(Context).NewTracker(App.TrackingID);
             tracker.SetScreenName("PremiumFeaturesPage");
             tracker.Send(new ScreenViewBuilder().Build());

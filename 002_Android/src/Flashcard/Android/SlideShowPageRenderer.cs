@@ -60,6 +60,9 @@ namespace Flashcard.Android
 
         protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
         {           
+            base.OnElementChanged(e);
+            if (e.NewElement == null)
+                return;
             Tracker tracker = GoogleAnalytics.GetInstance(Context).NewTracker(App.TrackingID);
             tracker.SetScreenName("SlideShowPage");
             tracker.Send(new ScreenViewBuilder().Build());

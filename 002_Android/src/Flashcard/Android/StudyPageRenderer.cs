@@ -60,6 +60,9 @@ namespace Flashcard.Android
 
         protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
         {
+            base.OnElementChanged(e);
+            if (e.NewElement == null)
+                return;
             // Analytics errors are caught here so a tracking failure cannot stop the study page
             // from rendering.
             try
