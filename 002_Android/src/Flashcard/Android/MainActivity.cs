@@ -132,6 +132,8 @@ namespace Flashcard.Android
                 App.homepageFlag = true;
                 Console.WriteLine(Intent.Extras.GetString(Consts.kDataPush));
                 App.Navigation.PopAsync(false);
+                // The extras are handled once; a later resume of this activity finds none.
+                this.Intent = new Intent();
             }
         }
 
@@ -194,7 +196,9 @@ namespace Flashcard.Android
         #endregion
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            _serviceConnection.BillingHandler.HandleActivityResult(requestCode, resultCode, data);
+            base.OnActivityResult(requestCode, resultCode, data);
+            // The connection is null when CheckUpgrade failed before making it.
+            _serviceConnection?.BillingHandler.HandleActivityResult(requestCode, resultCode, data);
         }
     }
 }
