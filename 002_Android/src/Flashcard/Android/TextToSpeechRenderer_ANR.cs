@@ -64,9 +64,9 @@ namespace Flashcard.Android
                 // App.language holds language and country, as in "en_US"; Locale takes them apart.
                 string[] languageParts = App.language.Split('_');
                 Java.Util.Locale locale = new Java.Util.Locale(languageParts[0], languageParts.Length > 1 ? languageParts[1] : string.Empty);
-                // When TTSSupport was true on a previous call, the language check is skipped and
-                // the text is spoken directly.
-                if (App.TTSSupport)
+                // When TTSSupport was true on a previous call and the device still has this
+                // language, the text is spoken directly; otherwise the check below runs again.
+                if (App.TTSSupport && _textToSpeech.IsLanguageAvailable(locale) >= LanguageAvailableResult.Available)
                 {
                 if (_textToSpeech == null)
                 {
@@ -121,24 +121,24 @@ namespace Flashcard.Android
         }
 
         /// <summary>
-        /// Speaks the text queued by the first Speak call, but only when the engine reports
-        /// success.
+        /// Speaks the text queued by the first Speak call, if any, but only when the engine
+        /// reports success.
         /// </summary>
         public void OnInit(OperationResult status)
         {            
             if (status.Equals(OperationResult.Success))
             {
-                var map = new Dictionary<string, string>();
-                _textToSpeech.Speak(_words, QueueMode.Flush, map);
-                // The progress listener is attached after the first Speak, so that utterance may
-                // not update SlideShowSpeaking.
+                // The progress listener is attached before the first utterance, which Speak then
+                // sends in the chosen language and rate with its utterance id.
                 _textToSpeech.SetOnUtteranceProgressListener(new utteranceProgressListener());                
+                if (_words != null)
+                    Speak(_words);
             }
         }
 
         /// <summary>
-        /// When no engine exists yet, this starts one instead of stopping; OnInit will then speak
-        /// whatever text is stored in _words.
+        /// When no engine exists yet, this starts one instead of stopping; OnInit then speaks
+        /// only text that an earlier Speak stored in _words.
         /// </summary>
         public void StopSpeak()
         {
