@@ -216,7 +216,13 @@ internal sealed class Inflater
                 if (storedRemaining > 0)
                 {
                     int length = Math.Min(count, storedRemaining);
-                    reader.ReadBytes(buffer, offset, length);
+                    // Only the bytes the stream gave count; input that ends inside the block is an
+                    // error, not a shorter result.
+                    length = reader.ReadBytes(buffer, offset, length);
+                    if (length == 0)
+                    {
+                        throw new EndOfStreamException("The input ends inside a stored block.");
+                    }
                     // Stored bytes also go into the window so later matches can refer back to
                     // them.
                     window.Write(buffer, offset, length);
@@ -559,13 +565,15 @@ internal sealed class Inflater
 
         /// <summary>
         /// Reads straight from the stream and bypasses the bit buffer, so it must only follow
-        /// AlignToByte. It may return fewer bytes than asked; position adds 8 bits per byte
+        /// AlignToByte. It may read fewer bytes than asked; position adds 8 bits per byte
         /// actually read.
         /// </summary>
-        internal void ReadBytes(byte[] buffer, int offset, int count)
+        /// <returns>The number of bytes read.</returns>
+        internal int ReadBytes(byte[] buffer, int offset, int count)
         {
             int read = stream.Read(buffer, offset, count);
             position += read << 3;
+            return read;
         }
     }
 
