@@ -165,6 +165,7 @@ namespace Flashcard.Portable
             catch(Exception ex)
             {
                 card.is_dirty = true;
+                db.UpdateItem(card);
             }
 
             return card;

@@ -90,9 +90,9 @@ namespace Flashcard.Portable
 			}
 			catch (System.Exception)
 			{
-				// Only the returned object is marked; the local row is not rewritten with the
-				// dirty flag.
+				// The local row is rewritten with the dirty flag too.
 				cardset.is_dirty = true;
+				db.UpdateItem(cardset);
 			}
 
 

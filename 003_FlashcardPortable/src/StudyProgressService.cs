@@ -98,9 +98,9 @@ namespace Flashcard.Portable
             }
             catch(Exception ex)
             {
-                // Only the in-memory object is marked dirty here; the stored row keeps whatever it
-                // held after the insert.
+                // The row is stored dirty too, so the next sync pushes it.
                 item.is_dirty = true;
+                db.UpdateItem(item);
             }
 
             return item;

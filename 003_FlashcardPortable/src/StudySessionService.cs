@@ -66,6 +66,7 @@ namespace Flashcard.Portable {
 				this.db.UpdateItem(item);
 			}catch(Exception){
 				item.is_dirty = true;
+				db.UpdateItem(item);
 			}
 			return item;
 		}

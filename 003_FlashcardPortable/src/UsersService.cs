@@ -45,18 +45,19 @@ namespace Flashcard.Portable
 		}
 		public async Task<sf_users> UpdateUsers(sf_users userInfo)
 		{
-			// Saves locally before uid is set to 1, so the saved row may carry the old uid.
+			// uid is set to 1 before the local save, so the single user row is the one written.
 			await Task.Factory.StartNew (() => {
-				db.SaveUserInfo(userInfo);
 				userInfo.uid=1;
+				db.SaveUserInfo(userInfo);
 			});
 			try{
 				// Cleared before the call and set again on failure, so a failed update stays dirty
-				// for a later sync; that flag is not saved locally.
+				// for a later sync; the flag is saved locally too.
 				userInfo.is_dirty=false;
 				await azureService.UpdateUserInfoAsync (userInfo);
 			}	catch(Exception) {
 				userInfo.is_dirty=true;
+				db.SaveUserInfo(userInfo);
 			}
 			return userInfo;	
 		}
