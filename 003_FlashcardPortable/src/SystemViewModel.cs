@@ -164,20 +164,21 @@ namespace Flashcard.Portable
            this.IsBusy = true;
 
            // Entity types sync in a fixed order: folders, card sets, cards, study progress, study
-           // sessions. The first failure skips every later step, because all five share one try
-           // block.
+           // sessions. A step that throws skips every later step, because all five share one try
+           // block; a step that throws or returns false leaves the run not synced.
+           bool synced = false;
            try
            {
-               await folderService.SyncFolders();
-               await cardsetService.SyncCardsets();
-               await cardService.SyncCards();
-               await studyProgressService.SyncStudyProgresses();
-               await studySessionService.SyncStudySession();
+               synced = await folderService.SyncFolders();
+               synced &= await cardsetService.SyncCardsets();
+               synced &= await cardService.SyncCards();
+               synced &= await studyProgressService.SyncStudyProgresses();
+               synced &= await studySessionService.SyncStudySession();
            }
            catch (Exception ex)
            {
-               // The exception text is built and then dropped, so a failed sync ends silently and
-               // the command still reports completion.
+               // The exception text is built and then dropped; the failure shows as IsSynced
+               // staying false.
                var s = ex.Message + ex.StackTrace;
            }
 
@@ -191,9 +192,9 @@ namespace Flashcard.Portable
            await UpdateStudySession();
 
            this.IsBusy = false;
-           // IsSynced becomes true even when a sync step threw; it marks the end of a run, not
-           // success. Neither flag raises a change notification from this class.
-           IsSynced = true;
+           // IsSynced becomes true only when every sync step succeeded. Neither flag raises a
+           // change notification from this class.
+           IsSynced = synced;
        }
        #endregion
 
@@ -217,9 +218,10 @@ namespace Flashcard.Portable
            IsSynced = false;
            this.IsBusy = true;
 
+           bool synced = false;
            try
            {
-               await cardsetService.SyncCardsets();
+               synced = await cardsetService.SyncCardsets();
 
            }
            catch (Exception ex)
@@ -230,7 +232,7 @@ namespace Flashcard.Portable
            await UpdateCardsets();
            
            this.IsBusy = false;
-           IsSynced = true;
+           IsSynced = synced;
        }
        #endregion
 
