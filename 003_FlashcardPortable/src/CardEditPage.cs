@@ -29,7 +29,9 @@ namespace Flashcard.Portable
 			//Get existing card values based on card id
 			var cardItems = cardItemDatabase.GetItemById(cardId);
 			App.currentFrontImage = cardItems.front_image;
+			App.currentFrontHintImage = cardItems.front_hint_image;
 			App.currentBackImage = cardItems.back_image;
+			App.currentBackHintImage = cardItems.back_hint_image;
 			NavigationPage.SetHasNavigationBar (this, true);
 			RemoveBrTagConverter converter = new RemoveBrTagConverter ();
 			//Edit card form UI component initialization and controlling steps
@@ -307,9 +309,7 @@ namespace Flashcard.Portable
 			cardItem.front = frontEtr.Text;
 			cardItem.back = backEtr.Text;
 			// All four image fields are written from the App globals, so a null global clears that
-			// image in the store. The constructor nulls the hint images and never loads them from
-			// this card, so saving also writes null for both hint images unless something else set
-			// them first.
+			// image in the store. The constructor loads all four from this card.
 			cardItem.front_image = (byte[])App.currentFrontImage;
 			cardItem.front_hint_image = (byte[])App.currentFrontHintImage;
 			cardItem.back_image = (byte[])App.currentBackImage;

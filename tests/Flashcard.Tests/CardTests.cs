@@ -170,6 +170,25 @@ namespace Flashcard.Tests
 		}
 
 		[Fact]
+		public void EditKeepsTheHintPictures()
+		{
+			var host = AppHost.Start();
+			var card = Card("uno", "one");
+			card.front_hint_image = new byte[] { 1, 2, 3 };
+			card.back_hint_image = new byte[] { 4, 5, 6 };
+			var cardset = NewCardset(card);
+			var page = EditCard(host, cardset);
+
+			Type(page, "tres", "three");
+			Save(page);
+
+			var saved = new CardItemDatabase().GetItemById(card.card_id);
+			Assert.Equal(("tres", "three"), (saved.front, saved.back));
+			Assert.Equal(new byte[] { 1, 2, 3 }, saved.front_hint_image);
+			Assert.Equal(new byte[] { 4, 5, 6 }, saved.back_hint_image);
+		}
+
+		[Fact]
 		public void AddImagePicksResizesShowsAndSavesThePicture()
 		{
 			var host = AppHost.Start();
