@@ -79,9 +79,17 @@ namespace Flashcard.Portable
             backPage.Clicked += backPage_Clicked;
             listView.ItemTapped += listView_ItemTapped;
             addNew.Clicked += addNew_Clicked;
+        }
+
+        protected override void OnAppearing()
+        {
+            // The collection is bound on each appearance, so the list shows the current contents
+            // of cards.
+            listView.ItemsSource = cards;
 
             // Other views send "AddHint" with the card as sender. The hint page gets both the card
-            // id and the card as binding context.
+            // id and the card as binding context. The page handles "AddHint" and "delete" only
+            // while it is shown: OnDisappearing unsubscribes both.
             MessagingCenter.Subscribe<sf_card>(this, "AddHint",  (sf_card campaignController) =>
             {
                 try
@@ -116,18 +124,13 @@ namespace Flashcard.Portable
                 App.cardsetFlag = true;
                 App.cardsetListFlag = true;
             });
-        }
-
-        protected override void OnAppearing()
-        {
-            // The collection is bound on each appearance, so the list shows the current contents
-            // of cards.
-            listView.ItemsSource = cards;
             base.OnAppearing();
         }
 
         protected override void OnDisappearing()
         {
+            MessagingCenter.Unsubscribe<sf_card>(this, "AddHint");
+            MessagingCenter.Unsubscribe<sf_card>(this, "delete");
             base.OnDisappearing();
         }
 

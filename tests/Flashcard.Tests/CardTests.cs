@@ -257,6 +257,27 @@ namespace Flashcard.Tests
 		}
 
 		[Fact]
+		public void RowActionsAreHandledOnlyByTheListOnScreen()
+		{
+			var host = AppHost.Start();
+			var cardset = NewCardset(Card("uno", "one"));
+			var left = ShowBox(host, cardset, "Never Studied");
+			Application.Current.MainPage.SendBackButtonPressed();
+			AppHost.WaitFor(() => host.Top is CardsetPage && !App.cardsetFlag);
+			AppHost.Tap(host.Find<StackLayout>(l => l.GestureRecognizers.Count > 0 && l.Descendants().OfType<Label>().Any(t => t.Text == "Never Studied")));
+			var list = host.Showing<ListCardBox>();
+
+			Activate(RowAction(host, 0, "Hint"));
+			Save(host.Showing<HintNewPage>());
+			Assert.Same(list, host.Showing<ListCardBox>());
+			// Back on the list, its row actions work again; the list left behind opened no hint page.
+			Activate(RowAction(host, 0, "Hint"));
+			Save(host.Showing<HintNewPage>());
+			Assert.Same(list, host.Showing<ListCardBox>());
+			Assert.Empty(left.Navigation.NavigationStack);
+		}
+
+		[Fact]
 		public void DeleteActionRemovesTheCardAndLowersTheCardCount()
 		{
 			var host = AppHost.Start();
