@@ -52,7 +52,12 @@ namespace Flashcard.Portable
 
 					// The overlay is already showing and IsSyncing is set, so the Home items
 					// ignore taps until EnableAllControls runs.
-					bool res = await DependencyService.Get<ISyncDataService>().RestoreData(id);
+					bool res = false;
+					// A service that throws counts as a failed restore, so the controls come back.
+					try {
+						res = await DependencyService.Get<ISyncDataService>().RestoreData(id);
+					} catch (Exception) {
+					}
 
 					if (res == true) {
 						await DisplayAlert ("Success!", "Restore database successfully!", "OK");
@@ -72,7 +77,12 @@ namespace Flashcard.Portable
 			{
 				DisableAllControls();
 
-				bool res = await DependencyService.Get<ISyncDataService>().BackUpData();
+				bool res = false;
+				// A service that throws counts as a failed backup, so the controls come back.
+				try {
+					res = await DependencyService.Get<ISyncDataService>().BackUpData();
+				} catch (Exception) {
+				}
 
 				if (res == true) {
 					await DisplayAlert ("Success!", "Backup database successfully!", "OK");
