@@ -185,7 +185,7 @@ namespace Flashcard.Portable
 					// Every name must have a second '_'-separated part matching yyyy-MM-dd-HH-mm,
 					// e.g. "x_2015-03-01-09-30"; otherwise this throws.
 					DateTime backupDate = DateTime.ParseExact(backup.Split('_')[1], "yyyy-MM-dd-HH-mm",System.Globalization.CultureInfo.InvariantCulture); 
-					backupPicker.Items.Add(backupDate.ToString("MMM dd, yyyy HH:mm tt"));
+					backupPicker.Items.Add(backupDate.ToString("MMM dd, yyyy hh:mm tt"));
 				}
 
 				backupPicker.IsEnabled = true;
@@ -212,7 +212,7 @@ namespace Flashcard.Portable
 				foreach(string backup in listbackup)  		
 				{
 					DateTime backupDate = DateTime.ParseExact(backup.Split('_')[1], "yyyy-MM-dd-HH-mm",System.Globalization.CultureInfo.InvariantCulture); 
-					backupPicker.Items.Add(backupDate.ToString("MMM dd, yyyy HH:mm tt"));
+					backupPicker.Items.Add(backupDate.ToString("MMM dd, yyyy hh:mm tt"));
 				}
 
 				backupPicker.IsEnabled = true;
@@ -221,9 +221,11 @@ namespace Flashcard.Portable
 
 		protected override bool OnBackButtonPressed(){
 			if (Device.OS == TargetPlatform.WinPhone) {
-				// On Windows Phone, back is always handled here and returns true, so IsSyncing is
-				// not checked on this path.
-				this.Navigation.PopAsync();
+				// On Windows Phone, back is always handled here and returns true; like the Home
+				// items, it leaves the page only while no backup or restore is running.
+				if (App.IsSyncing == false) {
+					this.Navigation.PopAsync();
+				}
 				return true;
 			}
 			else {
