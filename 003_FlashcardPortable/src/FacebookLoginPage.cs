@@ -26,14 +26,13 @@ namespace Flashcard.Portable
 		{
 			base.OnAppearing ();
 
-			// iOS and Windows Phone add their Home item on every appearance, so returning to this
-			// page adds another copy each time.
-			if (Device.OS == TargetPlatform.iOS) {	
+			// iOS and Windows Phone add their Home item on the first appearance only.
+			if (Device.OS == TargetPlatform.iOS && homeTbi == null) {	
 				homeTbi = new ToolbarItem ("Home", "home", () =>  this.Navigation.PopToRootAsync() , ToolbarItemOrder.Default, 0);
 				this.ToolbarItems.Add (homeTbi);
 			}
 
-			if (Device.OS == TargetPlatform.WinPhone) {
+			if (Device.OS == TargetPlatform.WinPhone && homeTbi == null) {
 				homeTbi = new ToolbarItem ("Home", "Assets\\home.png", () => { this.Navigation.PopToRootAsync();}, ToolbarItemOrder.Default, 0);
 				this.ToolbarItems.Add (homeTbi);
 			}

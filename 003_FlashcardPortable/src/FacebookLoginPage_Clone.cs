@@ -20,13 +20,13 @@ namespace Flashcard.Portable
 
 			var syncPage = new SyncPage ();
 
-			if (Device.OS == TargetPlatform.WinPhone) {
+			if (Device.OS == TargetPlatform.WinPhone && homeTbi == null) {
 				// Only Windows Phone gets a Home button; on other platforms homeTbi stays null and
 				// the null check below adds nothing.
 				homeTbi = new ToolbarItem ("Home", "Assets\\home.png", () => { this.Navigation.PushAsync(App.Root);}, ToolbarItemOrder.Default, 0);
 			}
 
-			if (homeTbi != null) {
+			if (homeTbi != null && !this.ToolbarItems.Contains (homeTbi)) {
 				this.ToolbarItems.Add (homeTbi);
 			}
 		}
