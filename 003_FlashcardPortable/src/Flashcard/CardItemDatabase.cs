@@ -191,7 +191,7 @@ namespace Flashcard
 		{
 			lock (locker)
 			{
-				string query = "SELECT COUNT(*) FROM sf_card WHERE last_review is not null;";
+				string query = "SELECT COUNT(*) FROM sf_card WHERE last_review is not null AND last_review != ?;";
 				return database.ExecuteScalar<int>(query, "");
 			}
 		}
