@@ -170,6 +170,25 @@ namespace Flashcard.Tests
 		}
 
 		[Fact]
+		public void EditKeepsTheHintPictures()
+		{
+			var host = AppHost.Start();
+			var card = Card("uno", "one");
+			card.front_hint_image = new byte[] { 1, 2, 3 };
+			card.back_hint_image = new byte[] { 4, 5, 6 };
+			var cardset = NewCardset(card);
+			var page = EditCard(host, cardset);
+
+			Type(page, "tres", "three");
+			Save(page);
+
+			var saved = new CardItemDatabase().GetItemById(card.card_id);
+			Assert.Equal(("tres", "three"), (saved.front, saved.back));
+			Assert.Equal(new byte[] { 1, 2, 3 }, saved.front_hint_image);
+			Assert.Equal(new byte[] { 4, 5, 6 }, saved.back_hint_image);
+		}
+
+		[Fact]
 		public void AddImagePicksResizesShowsAndSavesThePicture()
 		{
 			var host = AppHost.Start();
@@ -235,6 +254,27 @@ namespace Flashcard.Tests
 			var card = new CardItemDatabase().GetCardByCardsetId(cardset.cardset_id).Single();
 			Assert.Equal(("u...", "o..."), (card.front_hint, card.back_hint));
 			host.Showing<ListCardBox>();
+		}
+
+		[Fact]
+		public void RowActionsAreHandledOnlyByTheListOnScreen()
+		{
+			var host = AppHost.Start();
+			var cardset = NewCardset(Card("uno", "one"));
+			var left = ShowBox(host, cardset, "Never Studied");
+			Application.Current.MainPage.SendBackButtonPressed();
+			AppHost.WaitFor(() => host.Top is CardsetPage && !App.cardsetFlag);
+			AppHost.Tap(host.Find<StackLayout>(l => l.GestureRecognizers.Count > 0 && l.Descendants().OfType<Label>().Any(t => t.Text == "Never Studied")));
+			var list = host.Showing<ListCardBox>();
+
+			Activate(RowAction(host, 0, "Hint"));
+			Save(host.Showing<HintNewPage>());
+			Assert.Same(list, host.Showing<ListCardBox>());
+			// Back on the list, its row actions work again; the list left behind opened no hint page.
+			Activate(RowAction(host, 0, "Hint"));
+			Save(host.Showing<HintNewPage>());
+			Assert.Same(list, host.Showing<ListCardBox>());
+			Assert.Empty(left.Navigation.NavigationStack);
 		}
 
 		[Fact]
