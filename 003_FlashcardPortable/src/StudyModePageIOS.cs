@@ -136,6 +136,7 @@ namespace Flashcard.Portable
             try
             {
                 var action = await DisplayActionSheet("Pick a box", null, null, actionSheetListBox);
+                var isEmptyBox = false;
                 switch (action)
                 {
                     case "Cancel":
@@ -173,6 +174,11 @@ namespace Flashcard.Portable
                 }
                 void bindingBoxValue(string actionText)
                 {
+                    // A box with no cards changes neither the button nor the lists, which still
+                    // hold the cards on screen.
+                    isEmptyBox = !itemCards.Any(x => boxNum == -1 || x.box_number == boxNum);
+                    if (isEmptyBox)
+                        return;
                     boxPickerBtn.Text = actionText;
                     if (boxNum == -1)
                     {
@@ -187,16 +193,17 @@ namespace Flashcard.Portable
                         remainCard = itemCards.Where(x => x.box_number == boxNum).ToList();
                     }
                 }
-                // When the chosen box has no cards, the current layout and lists are not rebuilt
-                // on screen. The lists were still replaced by the empty filter, though.
-                if (remainCard.Count == 0)
+                // When the chosen box has no cards, the current layout and lists are kept.
+                if (isEmptyBox)
                 {
                     await DisplayAlert("This box contains no card!", "Please select another box.", "OK");
                 }
                 else
                 {
                     // Old card views are cleared before the filtered set is shown again, so cards
-                    // from the last filter do not stay on screen.
+                    // from the last filter do not stay on screen. The new set starts a round of its
+                    // own, so answers given before it are not counted.
+                    cardsCount = 0;
                     layout.Children.Clear();
                     ShowLayout();
                 }
@@ -210,12 +217,15 @@ namespace Flashcard.Portable
         /// <summary>
         /// Cards are added one by one with a 200 ms pause between them. Because this method is
         /// async void, it returns to the caller at the first await, and any exception after that is
-        /// not seen by the caller.
+        /// not seen by the caller. A box picked meanwhile replaces displayCard, and this loop stops.
         /// </summary>
         public async void ShowLayout()
         {
-                foreach (var card in displayCard)
+                var cards = displayCard;
+                foreach (var card in cards)
                 {
+                if (cards != displayCard)
+                    return;
                 CreateLayout(card);
 
                 await Task.Delay(200);

@@ -190,6 +190,63 @@ namespace Flashcard.Tests
 		}
 
 		[Fact]
+		public void AnEmptyBoxKeepsTheCardsOnScreenAndTheirRoundEnds()
+		{
+			var host = AppHost.Start();
+			Verbs();
+			OpenDetails(host, "Verbs");
+			host.Button("Study").SendClicked();
+			var study = Study(host, 5);
+			var picker = host.Button("All boxes");
+
+			picker.SendClicked();
+			host.Choose("Box 3");
+			host.Answer("This box contains no card!", false);
+			foreach (var gotIt in Buttons(study, "Got it"))
+				gotIt.SendClicked();
+
+			host.Answer("Study done", false);
+			Assert.Equal("All boxes", picker.Text);
+		}
+
+		[Fact]
+		public void AnswersGivenBeforeAnotherBoxDoNotCountInItsRound()
+		{
+			var host = AppHost.Start();
+			Verbs();
+			OpenDetails(host, "Verbs");
+			host.Button("Study").SendClicked();
+			var study = Study(host, 5);
+			// "go" moves up to Box 1, so Box 0 holds "eat" and "see".
+			host.Button("Got it").SendClicked();
+
+			host.Button("All boxes").SendClicked();
+			host.Choose("Box 0");
+			Study(host, 2);
+			host.Button("Got it").SendClicked();
+			Assert.Empty(host.Alerts.Where(a => a.Title.StartsWith("Have ")));
+			host.Button("Got it").SendClicked();
+
+			host.Answer("Study done", false);
+		}
+
+		[Fact]
+		public void ABoxPickedWhileTheCardsAreStillComingShowsOnlyItsCards()
+		{
+			var host = AppHost.Start();
+			Verbs();
+			OpenDetails(host, "Verbs");
+			host.Button("Study").SendClicked();
+
+			// The page has shown its first card and adds the others 200 ms apart.
+			host.Button("All boxes").SendClicked();
+			host.Choose("Box 2");
+
+			Study(host, 1);
+			Assert.True(Shown(host, "run"));
+		}
+
+		[Fact]
 		public void ExpiredCardsOpenStudyFromTheInfoTapAndFromReviewAsking()
 		{
 			var host = AppHost.Start();
