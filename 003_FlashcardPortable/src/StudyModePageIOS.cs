@@ -627,10 +627,9 @@ namespace Flashcard.Portable
                 if (state == 0)
                 {
                     ChangeLayoutLabel(frontLbl, frontImg);
-                    // The hint image's Source is never set here, so the image is shown with
-                    // whatever source it already has.
                     if (card.front_hint_image != null)
                     {
+                        frontHintImg.Source = ImageSource.FromStream(() => new MemoryStream(card.front_hint_image));
                         CheckImageSourceAndChangeLayout(frontHintImg, frontHintLbl, contentCardsGrid, grid);
                     }
                     else
@@ -644,6 +643,7 @@ namespace Flashcard.Portable
                     ChangeLayoutLabel(backLbl, backImg);
                     if (card.back_hint_image != null)
                     {
+                        backHintImg.Source = ImageSource.FromStream(() => new MemoryStream(card.back_hint_image));
                         CheckImageSourceAndChangeLayout(backHintImg, backHintLbl, contentCardsGrid, grid);
                     }
                     else

@@ -247,6 +247,38 @@ namespace Flashcard.Tests
 		}
 
 		[Fact]
+		public void HintIconShowsTheHintPictureOfEachSide()
+		{
+			var host = AppHost.Start();
+			var cardset = new sf_cardset { cardset_name = "Pictures", folder_id = 1 };
+			new CardsetItemDatabase().InsertItem(cardset);
+			new CardItemDatabase().InsertItem(new sf_card { cardset_id = cardset.cardset_id, front = "sun", back = "sol", front_hint = "sun (hint)", back_hint = "sol (hint)",
+				front_image = null, back_image = null, front_hint_image = new byte[] { 1, 2, 3 }, back_hint_image = new byte[] { 4, 5, 6 }, box_number = 0, last_review = null, expired_date = null });
+			OpenDetails(host, "Pictures");
+			host.Button("Study").SendClicked();
+			var study = Study(host, 1);
+			var hint = host.Find<CachedImage>(i => (i.Source as FileImageSource)?.File == "hint.png");
+
+			AppHost.Tap(hint);
+			Assert.Equal(new byte[] { 1, 2, 3 }, HintPicture(study));
+			AppHost.Tap(hint);
+			host.Button("Flip").SendClicked();
+			AppHost.Tap(hint);
+			Assert.Equal(new byte[] { 4, 5, 6 }, HintPicture(study));
+		}
+
+		/// <summary>The bytes of the one picture from a card's data that the study page shows.</summary>
+		static byte[] HintPicture(Page page)
+		{
+			var picture = (StreamImageSource)page.Descendants().OfType<CachedImage>().Single(i => i.IsVisible && i.Source is StreamImageSource).Source;
+			using (var stream = new MemoryStream())
+			{
+				picture.Stream(CancellationToken.None).Result.CopyTo(stream);
+				return stream.ToArray();
+			}
+		}
+
+		[Fact]
 		public void ExpiredCardsOpenStudyFromTheInfoTapAndFromReviewAsking()
 		{
 			var host = AppHost.Start();
