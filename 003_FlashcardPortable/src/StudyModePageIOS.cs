@@ -1029,10 +1029,9 @@ namespace Flashcard.Portable
         public void CheckImageSourceAndChangeLayout(CachedImage image, Label label, Grid contentCardsGrid, Grid grid)
         {
             image.IsVisible = true;
-            // Removing a label that is already gone does nothing, but adding it to the outer grid
-            // again each time is not guarded.
-            contentCardsGrid.Children.Remove(label);
-            grid.Children.Add(label);
+            // The label moves only the first time; a label already in the outer grid stays there.
+            if (contentCardsGrid.Children.Remove(label))
+                grid.Children.Add(label);
             grid.WidthRequest = App.ScreenWidth;
             grid.HeightRequest = App.ScreenWidth;
             label.VerticalOptions = LayoutOptions.EndAndExpand;
