@@ -52,14 +52,19 @@ namespace Flashcard.Portable
 			ToolbarItems.Add(new ToolbarItem("Save", null, () => {
 				setting setting_new=new setting(settingitem);
 				setting_new.id=1;
-				// TimeSpan.Parse reads a bare integer as days, so "7" is stored as "7.00:00:00".
-				// Empty or non-numeric text throws here, before UpdateItem runs, so no box is
-				// saved.
-				setting_new.box0_period=TimeSpan.Parse(box0Etr.Text).ToString();
-				setting_new.box1_period=TimeSpan.Parse(box1Etr.Text).ToString();
-				setting_new.box2_period=TimeSpan.Parse(box2Etr.Text).ToString();
-				setting_new.box3_period=TimeSpan.Parse(box3Etr.Text).ToString();
-				setting_new.box4_period=TimeSpan.Parse(box4Etr.Text).ToString();
+				// TimeSpan.TryParse reads a bare integer as days, so "7" is stored as "7.00:00:00".
+				// Empty or non-numeric text in any box saves no box: the page asks for the days.
+				TimeSpan box0, box1, box2, box3, box4;
+				if (!TimeSpan.TryParse(box0Etr.Text, out box0) || !TimeSpan.TryParse(box1Etr.Text, out box1) || !TimeSpan.TryParse(box2Etr.Text, out box2)
+					|| !TimeSpan.TryParse(box3Etr.Text, out box3) || !TimeSpan.TryParse(box4Etr.Text, out box4)) {
+					DisplayAlert ("Days must be a number", "Please input the days of each box", "OK");
+					return;
+				}
+				setting_new.box0_period=box0.ToString();
+				setting_new.box1_period=box1.ToString();
+				setting_new.box2_period=box2.ToString();
+				setting_new.box3_period=box3.ToString();
+				setting_new.box4_period=box4.ToString();
 				// The new row is a copy of the stored one with the five periods changed, so the
 				// colours, fonts and languages are kept.
 				db.UpdateItem(setting_new);

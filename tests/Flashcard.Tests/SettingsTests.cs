@@ -127,6 +127,26 @@ namespace Flashcard.Tests
 		}
 
 		[Fact]
+		public void ReviewIntervalsWithAnEmptyOrAWordForDaysAskAgainAndSaveNothing()
+		{
+			var host = OpenSetting(1);
+			var entries = host.Top.Descendants().OfType<Entry>().ToList();
+			entries[1].Text = "";
+			entries[2].Text = "five";
+			Save(host);
+
+			Assert.Equal("Please input the days of each box", host.Alerts.Last().Message);
+			host.Answer("Days must be a number", true);
+			host.Showing<ProgressSettingPage>();
+			var saved = new SettingItemDatabase().GetItemById(1);
+			Assert.Equal(("1.00:00:00", "3.00:00:00"), (saved.box1_period, saved.box2_period));
+			entries[1].Text = "2";
+			entries[2].Text = "5";
+			Save(host);
+			Assert.Equal("5.00:00:00", new SettingItemDatabase().GetItemById(1).box2_period);
+		}
+
+		[Fact]
 		public void BackUpThenRestorePutsTheBackedUpDatabaseBack()
 		{
 			var host = OpenSetting(2);
