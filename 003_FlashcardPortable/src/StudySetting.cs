@@ -239,6 +239,10 @@ namespace Flashcard.Portable
 			panel.Children.Add (new StackLayout () { Orientation = StackOrientation.Horizontal,
 				Children = { showFrontThenBackLabel, showFrontThenBackSw }		});
 			panel.Children.Add (new StackLayout () { Orientation = StackOrientation.Horizontal,
+				Children = { frontLanguageLabel, frontLanguagePicker }			});
+			panel.Children.Add (new StackLayout () { Orientation = StackOrientation.Horizontal,
+				Children = { backLanguageLabel, backLanguagePicker }			});
+			panel.Children.Add (new StackLayout () { Orientation = StackOrientation.Horizontal,
 				Children = { frontFontTypeLabel, frontFontTypePicker }			});
 			panel.Children.Add (new StackLayout () { Orientation = StackOrientation.Horizontal,
 				Children = { backFontTypeLabel, backFontTypePicker }			});
