@@ -346,8 +346,9 @@ namespace Flashcard.Portable
 				image.IsVisible = true;
 				// With an image, the label moves onto the image grid and becomes a caption: white
 				// text on 50% black, at the bottom, over a square grid as wide as the screen.
-				contentCardsGrid.Children.Remove (label);
-				grid.Children.Add (label);
+				// A label already moved onto the image grid, on an earlier display, stays there.
+				if (contentCardsGrid.Children.Remove (label))
+					grid.Children.Add (label);
 				grid.WidthRequest = App.ScreenWidth;
 				grid.HeightRequest = App.ScreenWidth;
 				label.VerticalOptions = LayoutOptions.EndAndExpand;
@@ -396,13 +397,11 @@ namespace Flashcard.Portable
 				state=0;
 			} else if (state == 2) {
 				ChangeLayoutLabel (frontHintLbl, frontHintImg);
-				// Leaving a hint view uses a white background instead of the side's configured
-				// background colour.
-				CheckImageSourceAndChangeLayout (backImg,backLbl,backTextColor,Color.White);
+				CheckImageSourceAndChangeLayout (backImg,backLbl,backTextColor,backBackgroundColor);
 				state=1;
 			} else {
 				ChangeLayoutLabel (backHintLbl, backHintImg);
-				CheckImageSourceAndChangeLayout (frontImg,frontLbl,frontTextColor,Color.White);
+				CheckImageSourceAndChangeLayout (frontImg,frontLbl,frontTextColor,frontBackgroundColor);
 				state=0;
 			}
 
