@@ -190,6 +190,95 @@ namespace Flashcard.Tests
 		}
 
 		[Fact]
+		public void AnEmptyBoxKeepsTheCardsOnScreenAndTheirRoundEnds()
+		{
+			var host = AppHost.Start();
+			Verbs();
+			OpenDetails(host, "Verbs");
+			host.Button("Study").SendClicked();
+			var study = Study(host, 5);
+			var picker = host.Button("All boxes");
+
+			picker.SendClicked();
+			host.Choose("Box 3");
+			host.Answer("This box contains no card!", false);
+			foreach (var gotIt in Buttons(study, "Got it"))
+				gotIt.SendClicked();
+
+			host.Answer("Study done", false);
+			Assert.Equal("All boxes", picker.Text);
+		}
+
+		[Fact]
+		public void AnswersGivenBeforeAnotherBoxDoNotCountInItsRound()
+		{
+			var host = AppHost.Start();
+			Verbs();
+			OpenDetails(host, "Verbs");
+			host.Button("Study").SendClicked();
+			var study = Study(host, 5);
+			// "go" moves up to Box 1, so Box 0 holds "eat" and "see".
+			host.Button("Got it").SendClicked();
+
+			host.Button("All boxes").SendClicked();
+			host.Choose("Box 0");
+			Study(host, 2);
+			host.Button("Got it").SendClicked();
+			Assert.Empty(host.Alerts.Where(a => a.Title.StartsWith("Have ")));
+			host.Button("Got it").SendClicked();
+
+			host.Answer("Study done", false);
+		}
+
+		[Fact]
+		public void ABoxPickedWhileTheCardsAreStillComingShowsOnlyItsCards()
+		{
+			var host = AppHost.Start();
+			Verbs();
+			OpenDetails(host, "Verbs");
+			host.Button("Study").SendClicked();
+
+			// The page has shown its first card and adds the others 200 ms apart.
+			host.Button("All boxes").SendClicked();
+			host.Choose("Box 2");
+
+			Study(host, 1);
+			Assert.True(Shown(host, "run"));
+		}
+
+		[Fact]
+		public void HintIconShowsTheHintPictureOfEachSide()
+		{
+			var host = AppHost.Start();
+			var cardset = new sf_cardset { cardset_name = "Pictures", folder_id = 1 };
+			new CardsetItemDatabase().InsertItem(cardset);
+			new CardItemDatabase().InsertItem(new sf_card { cardset_id = cardset.cardset_id, front = "sun", back = "sol", front_hint = "sun (hint)", back_hint = "sol (hint)",
+				front_image = null, back_image = null, front_hint_image = new byte[] { 1, 2, 3 }, back_hint_image = new byte[] { 4, 5, 6 }, box_number = 0, last_review = null, expired_date = null });
+			OpenDetails(host, "Pictures");
+			host.Button("Study").SendClicked();
+			var study = Study(host, 1);
+			var hint = host.Find<CachedImage>(i => (i.Source as FileImageSource)?.File == "hint.png");
+
+			AppHost.Tap(hint);
+			Assert.Equal(new byte[] { 1, 2, 3 }, HintPicture(study));
+			AppHost.Tap(hint);
+			host.Button("Flip").SendClicked();
+			AppHost.Tap(hint);
+			Assert.Equal(new byte[] { 4, 5, 6 }, HintPicture(study));
+		}
+
+		/// <summary>The bytes of the one picture from a card's data that the study page shows.</summary>
+		static byte[] HintPicture(Page page)
+		{
+			var picture = (StreamImageSource)page.Descendants().OfType<CachedImage>().Single(i => i.IsVisible && i.Source is StreamImageSource).Source;
+			using (var stream = new MemoryStream())
+			{
+				picture.Stream(CancellationToken.None).Result.CopyTo(stream);
+				return stream.ToArray();
+			}
+		}
+
+		[Fact]
 		public void ExpiredCardsOpenStudyFromTheInfoTapAndFromReviewAsking()
 		{
 			var host = AppHost.Start();
