@@ -60,8 +60,11 @@ namespace Flashcard.Portable
 					if (currentCardsetId == 0) {
 						// Cards need a stored cardset id, so a new set is inserted before its
 						// cards page opens. If the insert is refused (blank or duplicate name) the
-						// id stays 0 and the cards page still opens with 0.
+						// id stays 0 and the cards page does not open.
 						currentCardsetId = InsertCardset (folderId);
+						if (currentCardsetId == 0) {
+							return;
+						}
 					}
 					AddNewCardsPage addNewCardsPage = new AddNewCardsPage (currentCardsetId);
 					Navigation.PushAsync(addNewCardsPage); 
@@ -87,17 +90,20 @@ namespace Flashcard.Portable
 				addBtn = new ToolbarItem ("Save", String.Empty, async () => {
 					App.homepageFlag = true;
 					App.cardsetListFlag = true;
+					int savedId;
 					if (currentCardsetId == 0) {
 						// The returned id is not kept, so the save path never changes
-						// currentCardsetId; the page is popped right after.
-						InsertCardset(folderId);
+						// currentCardsetId; the page is popped right after a save.
+						savedId = InsertCardset(folderId);
 					}
 					else {
-						UpdateCardset(folderId);
+						savedId = UpdateCardset(folderId);
 					}
-					// The page is popped even when the insert or update was refused, so the alert
-					// shows while the page closes.
-					await Navigation.PopAsync();
+					// A refused insert or update returns 0; the page then stays open with the
+					// user's input beside the alert.
+					if (savedId != 0) {
+						await Navigation.PopAsync();
+					}
 				}, ToolbarItemOrder.Default, 0);
 
 			}
@@ -105,13 +111,16 @@ namespace Flashcard.Portable
 				addBtn = new ToolbarItem ("Create", "Assets\\create.png", async () => {
 					App.homepageFlag = true;
 					App.cardsetListFlag = true;
+					int savedId;
 					if (currentCardsetId == 0) {
-						InsertCardset(folderId);
+						savedId = InsertCardset(folderId);
 					}
 					else {
-						UpdateCardset(folderId);
+						savedId = UpdateCardset(folderId);
 					}
-					await Navigation.PopAsync();
+					if (savedId != 0) {
+						await Navigation.PopAsync();
+					}
 				}, ToolbarItemOrder.Default, 0);
 			}
 			ToolbarItems.Add (addBtn);

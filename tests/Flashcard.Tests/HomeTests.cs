@@ -152,13 +152,33 @@ namespace Flashcard.Tests
 			Toolbar(host, "Save");
 			Assert.Contains(host.Alerts, a => a.Title == "Name field can not be null");
 
-			Add(host, "New cardset");
+			host.Showing<CardsetNewPage>();
 			SetEntry(host, 0, "Animals");
 			Toolbar(host, "Save");
 			Assert.Contains(host.Alerts, a => a.Title == "This cardset name is already exists");
+			host.Showing<CardsetNewPage>();
+			Assert.Equal("Animals", host.Find<Entry>().Text);
 
 			Assert.Single(new CardsetItemDatabase().GetCardsetByFolderId(1));
 			Assert.Equal(1, new FolderItemDatabase().GetItemById(1).total_cardsets);
+		}
+
+		[Fact]
+		public void AddNewCardRefusesABlankOrExistingName()
+		{
+			var host = StartWith(() => NewCardset(1, "Animals"));
+			Add(host, "New cardset");
+
+			foreach (var name in new[] { "  ", "Animals" })
+			{
+				SetEntry(host, 0, name);
+				host.Button("Add new card").SendClicked();
+				host.Showing<CardsetNewPage>();
+			}
+
+			Assert.Contains(host.Alerts, a => a.Title == "Name field can not be null");
+			Assert.Contains(host.Alerts, a => a.Title == "This cardset name is already exists");
+			Assert.Single(new CardsetItemDatabase().GetCardsetByFolderId(1));
 		}
 
 		[Fact]
