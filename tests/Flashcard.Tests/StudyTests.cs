@@ -208,6 +208,8 @@ namespace Flashcard.Tests
 			Assert.Single(App.Navigation.NavigationStack.OfType<StudyModePageIOS>());
 			App.Navigation.PopAsync();
 			Loaded(host);
+			// A pop here ends at once, so a second handler's pop would find the page gone: count the handlers instead.
+			Assert.Single(host.Find<Label>(l => l.Text == "My folder").GestureRecognizers);
 			AppHost.Tap(host.Find<Label>(l => l.Text == "My folder"));
 			host.Showing<CardsetListPage>();
 			var root = (RootPage)((NavigationPage)Application.Current.MainPage).RootPage;
