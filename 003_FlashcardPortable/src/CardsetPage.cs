@@ -466,6 +466,9 @@ namespace Flashcard.Portable
 					percentage = Convert.ToInt32((correspondingBoxCards * 100d) / countAllCards);
 				}
 
+				// The warning icon and silver band show only while cards are expired.
+				warning.IsVisible = false;
+				warningLayoutPad.BackgroundColor = Color.Default;
 				// An empty deck also lands here, because 0 == 0.
 				if (neverStudy == countAllCards)
 				{
@@ -477,8 +480,6 @@ namespace Flashcard.Portable
 				}
 				else
 				{
-					// The warning icon and silver band are only ever switched on, never off, for
-					// the life of this page.
 					warning.IsVisible = true;
 					infoCardset.Text = "You have " + expiredCardsByCardsetId + " expired cards and " + neverStudy + " never studied cards. Study them now before you forget.";
 					warningLayoutPad.BackgroundColor = Color.Silver;
