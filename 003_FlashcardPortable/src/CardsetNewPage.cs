@@ -180,8 +180,8 @@ namespace Flashcard.Portable
 				return 0;
 			}
 
-			// The lookup trims trailing spaces but the name is stored untrimmed, so "Spanish " is
-			// refused if "Spanish" exists, yet "Spanish " itself is saved as typed.
+			// Trailing spaces are trimmed for the lookup and for the stored name, so "Spanish " is
+			// refused if "Spanish" exists, and is otherwise saved as "Spanish".
 			if (cardsetDatabase.CheckCardsetNameExist (nameEtr.Text.TrimEnd())) {
 				this.DisplayAlert("This cardset name is already exists", "Please input another name", "OK");
 				nameEtr.Focus();
@@ -190,7 +190,7 @@ namespace Flashcard.Portable
 
 			sf_cardset currentCardset = new sf_cardset ();
 			currentCardset.folder_id = folderId;
-			currentCardset.cardset_name = nameEtr.Text;
+			currentCardset.cardset_name = nameEtr.Text.TrimEnd();
 			currentCardset.cardset_description = descriptionEtr.Text;
 			currentCardset.last_review = DateTime.Now.ToString ("yyyy-MM-dd HH:mm:ss");
 			cardsetDatabase.InsertItem (currentCardset);
@@ -216,7 +216,13 @@ namespace Flashcard.Portable
 			}
 
 			var currentCardset = cardsetDatabase.GetItemById (currentCardsetId);
-			currentCardset.cardset_name = nameEtr.Text;
+			// A new name is refused when another cardset has it, as on insert.
+			if (nameEtr.Text.TrimEnd() != currentCardset.cardset_name?.TrimEnd() && cardsetDatabase.CheckCardsetNameExist (nameEtr.Text.TrimEnd())) {
+				this.DisplayAlert("This cardset name is already exists", "Please input another name", "OK");
+				nameEtr.Focus();
+				return 0;
+			}
+			currentCardset.cardset_name = nameEtr.Text.TrimEnd();
 			currentCardset.cardset_description = descriptionEtr.Text;
 			// last_review is refreshed on every save, with a local time formatted like "2024-03-05
 			// 14:07:09".
