@@ -13,6 +13,7 @@ namespace Flashcard.Portable
 	public class RootPage : MasterDetailPage
 	{
 		OptionItem previousItem;
+		bool isResettingMenu;
 		bool isOpenNew;
 		sf_users user;
 		UserInfoItemDatabase userInfoItemDatabase;
@@ -29,6 +30,12 @@ namespace Flashcard.Portable
 			// While App.IsSyncing is set, selections are rejected and the highlight goes back to
 			// the previously shown item.
 			optionsPage.Menu.ItemSelected += (sender, e) => {
+				// Putting the highlight back after a modal page is not a new selection.
+				if(isResettingMenu)
+				{
+					isResettingMenu = false;
+					return;
+				}
 				if(!App.IsSyncing)
 				{
 					// Menu items are matched by Title text, which OptionItem derives from the
@@ -40,9 +47,11 @@ namespace Flashcard.Portable
 					else if((e.SelectedItem as OptionItem).Title == "Ads Removal")
 					{
 						App.Navigation.PushModalAsync (new SubscribedPage());
-						// Modal pages leave the detail page as it was, so the selection is reset
-						// to the first item, Home.
-						optionsPage.Menu.SelectedItem=optionsPage.Menu.ItemsSource.Cast<OptionItem> ().First ();
+						// Modal pages leave the detail page as it was, so the highlight goes back to
+						// the item shown and the menu closes.
+						isResettingMenu = true;
+						optionsPage.Menu.SelectedItem=previousItem;
+						IsPresented = false;
 					}
 					else if((e.SelectedItem as OptionItem).Title == "Text to Speech")
 					{
