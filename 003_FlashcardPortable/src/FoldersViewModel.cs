@@ -84,7 +84,8 @@ namespace Flashcard.Portable
             }
             catch (Exception)
             {
-
+                // The failure goes on to the caller.
+                throw;
             }
             finally
             {
