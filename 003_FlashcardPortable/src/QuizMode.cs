@@ -305,7 +305,7 @@ namespace Flashcard.Portable
     public async System.Threading.Tasks.Task NextQuestion()
     {
       // During the one second delay further taps reach here, but only the first call (tabCount 1)
-      // advances; both counters are reset at the end of each call.
+      // advances; that call resets both counters once it has moved on.
       ++this.tabCount;
       if (this.tabCount <= 1)
       {
@@ -325,9 +325,9 @@ namespace Flashcard.Portable
           this.GetDataForDisplayCards();
           this.CreateLayout();
         }
+        this.tabHandle = 0;
+        this.tabCount = 0;
       }
-      this.tabHandle = 0;
-      this.tabCount = 0;
     }
 
     public async void DisplayAlertWhenDone()

@@ -88,6 +88,31 @@ namespace Flashcard.Tests
 		}
 
 		[Fact]
+		public void QuizMovesOnOnceWhenAnAnswerIsTappedAgainDuringThePause()
+		{
+			var host = AppHost.Start();
+			OpenCardset(host, 4);
+
+			host.Button("Quiz").SendClicked();
+			var quiz = host.Showing<QuizMode>();
+			var answers = Answers(quiz, null);
+			var asked = new List<string> { RightBack(quiz) };
+			// Three quick taps on one answer, all within the second the marking stays on screen.
+			for (int tap = 0; tap < 3; tap++)
+				AppHost.Tap(answers[0]);
+
+			for (int n = 2; n <= 4; n++)
+			{
+				answers = Answers(quiz, answers);
+				asked.Add(RightBack(quiz));
+				AppHost.Tap(answers[0]);
+			}
+			Assert.Equal(new[] { "b1", "b2", "b3", "b4" }, asked.OrderBy(b => b));
+			host.Answer("Quiz done", true);
+			AppHost.WaitFor(() => host.Top is CardsetPage);
+		}
+
+		[Fact]
 		public void MatchingLocksRightPairsResetsWrongOnesAndEndsWithMatchingDone()
 		{
 			var host = AppHost.Start();
