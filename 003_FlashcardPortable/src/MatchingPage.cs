@@ -773,15 +773,15 @@ namespace Flashcard.Portable
                     }
 
                 // Every judged pair, right or wrong, holds the screen for one second before tiles
-                // unlock. Matched tiles also get their handle reset here.
+                // unlock. Matched tiles (in lastList) stay locked.
                 await Task.Delay(1000);
                 listCheck.Clear();
-                tabHandle1 = 0;
-                tabHandle2 = 0;
-                tabHandle3 = 0;
-                tabHandle4 = 0;
-                tabHandle5 = 0;
-                tabHandle6 = 0;
+                tabHandle1 = lastList.Exists(element => element == List[0]) ? 1 : 0;
+                tabHandle2 = lastList.Exists(element => element == List[1]) ? 1 : 0;
+                tabHandle3 = lastList.Exists(element => element == List[2]) ? 1 : 0;
+                tabHandle4 = lastList.Exists(element => element == List[3]) ? 1 : 0;
+                tabHandle5 = lastList.Exists(element => element == List[4]) ? 1 : 0;
+                tabHandle6 = lastList.Exists(element => element == List[5]) ? 1 : 0;
                     // Only tiles not in lastList go back to white with their cross hidden, so
                     // matched tiles keep their silver state.
                     if (!lastList.Exists(element => element == List[0]))
