@@ -776,6 +776,7 @@ namespace Flashcard.Portable
                 // unlock. Matched tiles (in lastList) stay locked.
                 await Task.Delay(1000);
                 listCheck.Clear();
+                flag1 = flag2 = flag3 = flag4 = flag5 = flag6 = 0;
                 tabHandle1 = lastList.Exists(element => element == List[0]) ? 1 : 0;
                 tabHandle2 = lastList.Exists(element => element == List[1]) ? 1 : 0;
                 tabHandle3 = lastList.Exists(element => element == List[2]) ? 1 : 0;
@@ -854,13 +855,14 @@ namespace Flashcard.Portable
             gridback3.Children.Remove(incorrect6);
 
             // imageShow may sit in any tile from the last round. Removing it from all six grids
-            // clears it before it is added again for this round's long texts.
+            // and dropping its taps clears it before it is added again for this round's long texts.
             gridfront1.Children.Remove(imageShow);
             gridfront2.Children.Remove(imageShow);
             gridfront3.Children.Remove(imageShow);
             gridback1.Children.Remove(imageShow);
             gridback2.Children.Remove(imageShow);
             gridback3.Children.Remove(imageShow);
+            imageShow.GestureRecognizers.Clear();
 
             // Fresh lists drop the previous round's pairs, selections and matched texts. Otherwise
             // old strings could match or be treated as done.
@@ -1046,8 +1048,8 @@ namespace Flashcard.Portable
         }
 
         /// <summary>
-        /// Adds a tap to imageShow that shows text in an alert. Recognizers from earlier calls stay
-        /// on the same image, so a tap can raise more than one alert.
+        /// Adds a tap to imageShow that shows text in an alert. Recognizers from earlier calls in
+        /// the same round stay on the same image, so a tap can raise more than one alert.
         /// </summary>
         public void ShowFull(string text)
         {
