@@ -99,13 +99,17 @@ namespace Flashcard.Portable
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            // Cards are fetched on every appearance rather than in the constructor.
+            // Cards are fetched on every appearance rather than in the constructor, and the
+            // layout and tile ids start again each time.
             var cards = cardItemDatabase.GetCardByCardsetId(currentCardsetId);
             displayCards = cards.ToList();
+            layout.Children.Clear();
+            classIdBtn = 0;
 
-            // index starts at 0, so the first card of the deck is shown; an empty deck makes this
-            // lookup out of range.
-            CreateLayout(displayCards[index]);
+            // index starts at 0, so the first card of the deck is shown; an empty deck shows
+            // nothing.
+            if (displayCards.Count > index)
+                CreateLayout(displayCards[index]);
         }
     }
 }

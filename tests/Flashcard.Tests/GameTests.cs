@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Flashcard.Portable;
 using Xamarin.Forms;
 using Xunit;
@@ -179,6 +180,28 @@ namespace Flashcard.Tests
 
 			Assert.Equal(new[] { "Not enough card for quiz\nPlease add more card", "Not enough card for matching\nPlease add more card" }, host.Alerts.Select(a => a.Message));
 			Assert.IsType<CardsetPage>(host.Top);
+		}
+
+		[Fact]
+		public async Task SpellingShowsTheFirstCardOnceEachTimeItAppearsAndNothingForAnEmptyCardset()
+		{
+			// No screen opens SpellingModePage, so the test pushes it as the card set page pushes its games.
+			var host = AppHost.Start();
+			OpenCardset(host, 2);
+			var spelling = new SpellingModePage(App.currentCardsetID);
+			await App.Navigation.PushAsync(spelling);
+			await App.Navigation.PushAsync(new ContentPage());
+			await App.Navigation.PopAsync();
+			Assert.Same(spelling, host.Top);
+			Assert.Single(spelling.Descendants().OfType<Label>());
+			Assert.Equal(2, spelling.Descendants().OfType<Button>().Count());
+
+			var empty = new sf_cardset { folder_id = 1, cardset_name = "Empty" };
+			new CardsetItemDatabase().InsertItem(empty);
+			var blank = new SpellingModePage(empty.cardset_id);
+			await App.Navigation.PushAsync(blank);
+			Assert.Same(blank, host.Top);
+			Assert.Empty(blank.Descendants().OfType<Label>());
 		}
 
 		[Fact]
