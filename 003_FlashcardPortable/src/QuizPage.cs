@@ -524,11 +524,14 @@ namespace Flashcard.Portable
 				await Task.Delay(1000);
 
 				i=i+1;
-				// Checked after the increment. With 10 cards, the prompt appears when i reaches 9.
-				if(i==cards.Count-1){
+				// Checked after the increment. With 10 cards, the prompt appears when i reaches 10,
+				// after the tenth card is answered.
+				if(i==cards.Count){
 					var n=await DisplayAlert("Quiz","Quiz done","Ok","Quiz again");
-					// "Ok" leaves for the card set page. "Quiz again" restarts from card 0.
+					// "Ok" leaves for the card set page, with the quiz set back to card 0 for a
+					// return. "Quiz again" restarts from card 0.
 					if (n) {
+						i = 0;
 						var cardsetPage = new CardsetPage (currentCardsetId, false);
 						await Navigation.PushAsync (cardsetPage);
 					} else {

@@ -142,6 +142,36 @@ namespace Flashcard.Tests
 		}
 
 		[Fact]
+		public async Task QuizPageAsksEveryCardAndStartsAgainWhenComeBackToAfterOk()
+		{
+			// No screen opens QuizPage, so the test pushes it as the card set page pushes QuizMode.
+			var host = AppHost.Start();
+			OpenCardset(host, 4);
+			var quiz = new QuizPage(App.currentCardsetID);
+			await App.Navigation.PushAsync(quiz);
+			var answers = quiz.Descendants().OfType<Grid>().Where(g => g.GestureRecognizers.Count > 0).ToList();
+			var front = quiz.Descendants().OfType<Label>().First();
+			// A question is ready for a tap once its answers are white and unmarked.
+			string Question() => answers.All(g => g.BackgroundColor == Color.White && !g.Children.OfType<Image>().Any()) ? front.Text : null;
+
+			var asked = new List<string>();
+			for (int n = 1; n <= 4; n++)
+			{
+				asked.Add(AppHost.WaitFor(() => asked.Contains(Question()) ? null : Question()));
+				AppHost.Tap(answers[0]);
+			}
+			Assert.Equal(new[] { "f1", "f2", "f3", "f4" }, asked.OrderBy(f => f));
+
+			// Ok opens the card set page; back on the quiz, it starts again from the first card.
+			host.Answer("Quiz", true);
+			AppHost.WaitFor(() => host.Top is CardsetPage && Question() == asked[0]);
+			await App.Navigation.PopAsync();
+			Assert.Same(quiz, host.Top);
+			AppHost.Tap(answers[0]);
+			AppHost.WaitFor(() => Question() == asked[1]);
+		}
+
+		[Fact]
 		public void MatchingLocksRightPairsResetsWrongOnesAndEndsWithMatchingDone()
 		{
 			var host = AppHost.Start();
