@@ -988,13 +988,14 @@ namespace Flashcard.Portable
             incorrect4.IsVisible = false;
             incorrect5.IsVisible = false;
             incorrect6.IsVisible = false;
-            // Unlocks all six tiles for the new round.
+            // Unlocks all six tiles for the new round, none of them selected.
             tabHandle1 = 0;
             tabHandle2 = 0;
             tabHandle3 = 0;
             tabHandle4 = 0;
             tabHandle5 = 0;
             tabHandle6 = 0;
+            flag1 = flag2 = flag3 = flag4 = flag5 = flag6 = 0;
         }
 
         /// <summary>
