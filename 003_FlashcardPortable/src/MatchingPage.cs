@@ -773,15 +773,16 @@ namespace Flashcard.Portable
                     }
 
                 // Every judged pair, right or wrong, holds the screen for one second before tiles
-                // unlock. Matched tiles also get their handle reset here.
+                // unlock. Matched tiles (in lastList) stay locked.
                 await Task.Delay(1000);
                 listCheck.Clear();
-                tabHandle1 = 0;
-                tabHandle2 = 0;
-                tabHandle3 = 0;
-                tabHandle4 = 0;
-                tabHandle5 = 0;
-                tabHandle6 = 0;
+                flag1 = flag2 = flag3 = flag4 = flag5 = flag6 = 0;
+                tabHandle1 = lastList.Exists(element => element == List[0]) ? 1 : 0;
+                tabHandle2 = lastList.Exists(element => element == List[1]) ? 1 : 0;
+                tabHandle3 = lastList.Exists(element => element == List[2]) ? 1 : 0;
+                tabHandle4 = lastList.Exists(element => element == List[3]) ? 1 : 0;
+                tabHandle5 = lastList.Exists(element => element == List[4]) ? 1 : 0;
+                tabHandle6 = lastList.Exists(element => element == List[5]) ? 1 : 0;
                     // Only tiles not in lastList go back to white with their cross hidden, so
                     // matched tiles keep their silver state.
                     if (!lastList.Exists(element => element == List[0]))
@@ -854,13 +855,14 @@ namespace Flashcard.Portable
             gridback3.Children.Remove(incorrect6);
 
             // imageShow may sit in any tile from the last round. Removing it from all six grids
-            // clears it before it is added again for this round's long texts.
+            // and dropping its taps clears it before it is added again for this round's long texts.
             gridfront1.Children.Remove(imageShow);
             gridfront2.Children.Remove(imageShow);
             gridfront3.Children.Remove(imageShow);
             gridback1.Children.Remove(imageShow);
             gridback2.Children.Remove(imageShow);
             gridback3.Children.Remove(imageShow);
+            imageShow.GestureRecognizers.Clear();
 
             // Fresh lists drop the previous round's pairs, selections and matched texts. Otherwise
             // old strings could match or be treated as done.
@@ -986,13 +988,14 @@ namespace Flashcard.Portable
             incorrect4.IsVisible = false;
             incorrect5.IsVisible = false;
             incorrect6.IsVisible = false;
-            // Unlocks all six tiles for the new round.
+            // Unlocks all six tiles for the new round, none of them selected.
             tabHandle1 = 0;
             tabHandle2 = 0;
             tabHandle3 = 0;
             tabHandle4 = 0;
             tabHandle5 = 0;
             tabHandle6 = 0;
+            flag1 = flag2 = flag3 = flag4 = flag5 = flag6 = 0;
         }
 
         /// <summary>
@@ -1046,8 +1049,8 @@ namespace Flashcard.Portable
         }
 
         /// <summary>
-        /// Adds a tap to imageShow that shows text in an alert. Recognizers from earlier calls stay
-        /// on the same image, so a tap can raise more than one alert.
+        /// Adds a tap to imageShow that shows text in an alert. Recognizers from earlier calls in
+        /// the same round stay on the same image, so a tap can raise more than one alert.
         /// </summary>
         public void ShowFull(string text)
         {

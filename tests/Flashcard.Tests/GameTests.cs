@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Flashcard.Portable;
 using Xamarin.Forms;
 using Xunit;
@@ -88,6 +89,89 @@ namespace Flashcard.Tests
 		}
 
 		[Fact]
+		public void QuizMovesOnOnceWhenAnAnswerIsTappedAgainDuringThePause()
+		{
+			var host = AppHost.Start();
+			OpenCardset(host, 4);
+
+			host.Button("Quiz").SendClicked();
+			var quiz = host.Showing<QuizMode>();
+			var answers = Answers(quiz, null);
+			var asked = new List<string> { RightBack(quiz) };
+			// Three quick taps on one answer, all within the second the marking stays on screen.
+			for (int tap = 0; tap < 3; tap++)
+				AppHost.Tap(answers[0]);
+
+			for (int n = 2; n <= 4; n++)
+			{
+				answers = Answers(quiz, answers);
+				asked.Add(RightBack(quiz));
+				AppHost.Tap(answers[0]);
+			}
+			Assert.Equal(new[] { "b1", "b2", "b3", "b4" }, asked.OrderBy(b => b));
+			host.Answer("Quiz done", true);
+			AppHost.WaitFor(() => host.Top is CardsetPage);
+		}
+
+		[Fact]
+		public void MatchingKeepsAMatchedPairLockedAfterAWrongPair()
+		{
+			var host = AppHost.Start();
+			OpenCardset(host, 3);
+
+			host.Button("Matching").SendClicked();
+			var tiles = host.Showing<MatchingPage>().Descendants().OfType<Grid>().Where(g => g.GestureRecognizers.Count > 0).ToList();
+			Grid Tile(string text) => tiles.Single(g => Text(g) == text);
+			AppHost.Tap(Tile("f1"));
+			AppHost.Tap(Tile("b1"));
+			AppHost.Tap(Tile("f2"));
+			AppHost.Tap(Tile("b3"));
+			AppHost.WaitFor(() => Tile("f2").BackgroundColor == Color.White && Tile("b3").BackgroundColor == Color.White);
+
+			// The matched pair stays as it is: a tap on it neither selects it nor matches it again.
+			AppHost.Tap(Tile("f1"));
+			Assert.Equal(Color.Silver, Tile("f1").BackgroundColor);
+			AppHost.Tap(Tile("b1"));
+			AppHost.Tap(Tile("f2"));
+			AppHost.Tap(Tile("b2"));
+			Assert.DoesNotContain(host.Alerts, a => a.Title == "Matching done");
+			AppHost.Tap(Tile("f3"));
+			AppHost.Tap(Tile("b3"));
+			host.Answer("Matching done", true);
+			AppHost.WaitFor(() => host.Top is CardsetPage);
+		}
+
+		[Fact]
+		public async Task QuizPageAsksEveryCardAndStartsAgainWhenComeBackToAfterOk()
+		{
+			// No screen opens QuizPage, so the test pushes it as the card set page pushes QuizMode.
+			var host = AppHost.Start();
+			OpenCardset(host, 4);
+			var quiz = new QuizPage(App.currentCardsetID);
+			await App.Navigation.PushAsync(quiz);
+			var answers = quiz.Descendants().OfType<Grid>().Where(g => g.GestureRecognizers.Count > 0).ToList();
+			var front = quiz.Descendants().OfType<Label>().First();
+			// A question is ready for a tap once its answers are white and unmarked.
+			string Question() => answers.All(g => g.BackgroundColor == Color.White && !g.Children.OfType<Image>().Any()) ? front.Text : null;
+
+			var asked = new List<string>();
+			for (int n = 1; n <= 4; n++)
+			{
+				asked.Add(AppHost.WaitFor(() => asked.Contains(Question()) ? null : Question()));
+				AppHost.Tap(answers[0]);
+			}
+			Assert.Equal(new[] { "f1", "f2", "f3", "f4" }, asked.OrderBy(f => f));
+
+			// Ok opens the card set page; back on the quiz, it starts again from the first card.
+			host.Answer("Quiz", true);
+			AppHost.WaitFor(() => host.Top is CardsetPage && Question() == asked[0]);
+			await App.Navigation.PopAsync();
+			Assert.Same(quiz, host.Top);
+			AppHost.Tap(answers[0]);
+			AppHost.WaitFor(() => Question() == asked[1]);
+		}
+
+		[Fact]
 		public void MatchingLocksRightPairsResetsWrongOnesAndEndsWithMatchingDone()
 		{
 			var host = AppHost.Start();
@@ -126,6 +210,28 @@ namespace Flashcard.Tests
 
 			Assert.Equal(new[] { "Not enough card for quiz\nPlease add more card", "Not enough card for matching\nPlease add more card" }, host.Alerts.Select(a => a.Message));
 			Assert.IsType<CardsetPage>(host.Top);
+		}
+
+		[Fact]
+		public async Task SpellingShowsTheFirstCardOnceEachTimeItAppearsAndNothingForAnEmptyCardset()
+		{
+			// No screen opens SpellingModePage, so the test pushes it as the card set page pushes its games.
+			var host = AppHost.Start();
+			OpenCardset(host, 2);
+			var spelling = new SpellingModePage(App.currentCardsetID);
+			await App.Navigation.PushAsync(spelling);
+			await App.Navigation.PushAsync(new ContentPage());
+			await App.Navigation.PopAsync();
+			Assert.Same(spelling, host.Top);
+			Assert.Single(spelling.Descendants().OfType<Label>());
+			Assert.Equal(2, spelling.Descendants().OfType<Button>().Count());
+
+			var empty = new sf_cardset { folder_id = 1, cardset_name = "Empty" };
+			new CardsetItemDatabase().InsertItem(empty);
+			var blank = new SpellingModePage(empty.cardset_id);
+			await App.Navigation.PushAsync(blank);
+			Assert.Same(blank, host.Top);
+			Assert.Empty(blank.Descendants().OfType<Label>());
 		}
 
 		[Fact]
