@@ -148,27 +148,6 @@ namespace Flashcard.Portable
 			content.Children.Add (addNewCard);
 			content.Children.Add (cardListView);
 			Content = content;
-
-			// The subscriptions are keyed to this page instance, so every constructed page adds
-			// its own handlers.
-			MessagingCenter.Subscribe<sf_card> (this, "AddHint", campaignController => {
-				try{
-					var tmpPage = new HintNewPage(campaignController.card_id);
-					tmpPage.BindingContext = campaignController;
-					if (Device.OS == TargetPlatform.WinPhone) {
-						Navigation.PushModalAsync (tmpPage);
-					} else {
-						Navigation.PushAsync (tmpPage);
-					}
-				}catch(Exception ex){
-				}
-			},null);
-
-			// Removes the card from the shown list first, then deletes its row by card_id.
-			MessagingCenter.Subscribe<sf_card> (this, "delete", campaignController => {
-				cards.Remove (campaignController);
-				cardItemDatabase.DeleteItem(campaignController.card_id);
-			},null);
 		}
 
 		protected int InsertCardset(int folderId) {
@@ -246,10 +225,33 @@ namespace Flashcard.Portable
 			// Read again on each appearance, so cards added on the cards page are listed on return.
 			cards = new ObservableCollection<sf_card> (cardItemDatabase.GetCardByCardsetId (currentCardsetId));
 			cardListView.ItemsSource = cards;
+
+			// The subscriptions are keyed to this page instance and last while it is shown;
+			// OnDisappearing removes them.
+			MessagingCenter.Subscribe<sf_card> (this, "AddHint", campaignController => {
+				try{
+					var tmpPage = new HintNewPage(campaignController.card_id);
+					tmpPage.BindingContext = campaignController;
+					if (Device.OS == TargetPlatform.WinPhone) {
+						Navigation.PushModalAsync (tmpPage);
+					} else {
+						Navigation.PushAsync (tmpPage);
+					}
+				}catch(Exception ex){
+				}
+			},null);
+
+			// Removes the card from the shown list first, then deletes its row by card_id.
+			MessagingCenter.Subscribe<sf_card> (this, "delete", campaignController => {
+				cards.Remove (campaignController);
+				cardItemDatabase.DeleteItem(campaignController.card_id);
+			},null);
 		}
 
 		protected override void OnDisappearing ()
 		{
+			MessagingCenter.Unsubscribe<sf_card> (this, "AddHint");
+			MessagingCenter.Unsubscribe<sf_card> (this, "delete");
 			base.OnDisappearing ();
 		}
 
