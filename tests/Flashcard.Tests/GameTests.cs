@@ -114,34 +114,6 @@ namespace Flashcard.Tests
 		}
 
 		[Fact]
-		public void MatchingKeepsAMatchedPairLockedAfterAWrongPair()
-		{
-			var host = AppHost.Start();
-			OpenCardset(host, 3);
-
-			host.Button("Matching").SendClicked();
-			var tiles = host.Showing<MatchingPage>().Descendants().OfType<Grid>().Where(g => g.GestureRecognizers.Count > 0).ToList();
-			Grid Tile(string text) => tiles.Single(g => Text(g) == text);
-			AppHost.Tap(Tile("f1"));
-			AppHost.Tap(Tile("b1"));
-			AppHost.Tap(Tile("f2"));
-			AppHost.Tap(Tile("b3"));
-			AppHost.WaitFor(() => Tile("f2").BackgroundColor == Color.White && Tile("b3").BackgroundColor == Color.White);
-
-			// The matched pair stays as it is: a tap on it neither selects it nor matches it again.
-			AppHost.Tap(Tile("f1"));
-			Assert.Equal(Color.Silver, Tile("f1").BackgroundColor);
-			AppHost.Tap(Tile("b1"));
-			AppHost.Tap(Tile("f2"));
-			AppHost.Tap(Tile("b2"));
-			Assert.DoesNotContain(host.Alerts, a => a.Title == "Matching done");
-			AppHost.Tap(Tile("f3"));
-			AppHost.Tap(Tile("b3"));
-			host.Answer("Matching done", true);
-			AppHost.WaitFor(() => host.Top is CardsetPage);
-		}
-
-		[Fact]
 		public async Task QuizPageAsksEveryCardAndStartsAgainWhenComeBackToAfterOk()
 		{
 			// No screen opens QuizPage, so the test pushes it as the card set page pushes QuizMode.
@@ -181,13 +153,20 @@ namespace Flashcard.Tests
 			var tiles = host.Showing<MatchingPage>().Descendants().OfType<Grid>().Where(g => g.GestureRecognizers.Count > 0).ToList();
 			Grid Tile(string text) => tiles.Single(g => Text(g) == text);
 			AppHost.Tap(Tile("f1"));
-			AppHost.Tap(Tile("b2"));
-			Assert.Equal(Color.Red, Tile("f1").BackgroundColor);
-			Assert.Equal(Color.Red, Tile("b2").BackgroundColor);
-			AppHost.WaitFor(() => Tile("f1").BackgroundColor == Color.White && Tile("b2").BackgroundColor == Color.White);
+			AppHost.Tap(Tile("b1"));
+			AppHost.Tap(Tile("f2"));
+			AppHost.Tap(Tile("b3"));
+			Assert.Equal(Color.Red, Tile("f2").BackgroundColor);
+			Assert.Equal(Color.Red, Tile("b3").BackgroundColor);
+			AppHost.WaitFor(() => Tile("f2").BackgroundColor == Color.White && Tile("b3").BackgroundColor == Color.White);
 
-			for (int n = 1; n <= 3; n++)
+			// The matched pair stays as it is: a tap on it neither selects it nor matches it again.
+			AppHost.Tap(Tile("f1"));
+			Assert.Equal(Color.Silver, Tile("f1").BackgroundColor);
+			AppHost.Tap(Tile("b1"));
+			for (int n = 2; n <= 3; n++)
 			{
+				Assert.DoesNotContain(host.Alerts, a => a.Title == "Matching done");
 				AppHost.Tap(Tile("f" + n));
 				AppHost.Tap(Tile("b" + n));
 				Assert.Equal(Color.Silver, Tile("b" + n).BackgroundColor);
