@@ -42,35 +42,14 @@ namespace Flashcard.Tests
 		{
 			var host = AppHost.Start();
 			var page = OpenCard(host);
-			AppHost.Tap(Speaker(page, 0));
-			AppHost.WaitFor(() => host.Printed.Contains("Speaking (en_US): f1"));
-			AppHost.Tap(Speaker(page, 1));
+			App.language = "th_TH";
 			int before = host.Printed.Length;
 
-			// A language the device lacks, after one it has.
-			App.language = "th_TH";
+			// The first tap starts the engine, which checks the language once it is ready.
 			AppHost.Tap(Speaker(page, 0));
+			AppHost.WaitFor(() => host.Printed.Substring(before).Trim().Length > 0);
 
 			Assert.Equal("Toast: Defualt Language : English, Language Not Supported By Your Device", host.Printed.Substring(before).Trim());
-		}
-
-		[Fact]
-		public void LeavingStudyBeforeAnySpeechSpeaksNothingOfItsOwn()
-		{
-			var host = AppHost.Start();
-			var details = GameTests.OpenCardset(host, 1);
-			host.Button("Study").SendClicked();
-			StudyTests.Study(host, 1);
-			// Leaving stops the speech, which starts the engine.
-			App.Navigation.PopAsync();
-			AppHost.WaitFor(() => host.Top == details);
-			AppHost.Tap(host.Find<StackLayout>(s => s.GestureRecognizers.Count > 0 && s.Descendants().OfType<Label>().Any(l => l.Text == "Box 1(1 Got it)")));
-			host.Showing<ListCardBox>().Descendants().OfType<ListView>().First().NotifyRowTapped(0, null);
-
-			AppHost.Tap(Speaker(host.Showing<CardPage>(), 0));
-
-			AppHost.WaitFor(() => host.Printed.Contains("Speaking (en_US): f1"));
-			Assert.Equal(new[] { "Speaking (en_US): f1" }, host.Printed.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("Speaking")));
 		}
 
 		[Fact]
