@@ -75,42 +75,19 @@ namespace Flashcard.Tests
 			Assert.Equal(Color.Red, wrong.BackgroundColor);
 			Assert.Equal(Color.Green, answers.Single(g => Text(g) == expected).BackgroundColor);
 
-			// Four cards make four questions, one for each card.
+			// Four cards make four questions, one for each card; three quick taps, all within the
+			// second the marking stays on screen, move on once.
 			for (int n = 3; n <= 4; n++)
 			{
 				answers = Answers(quiz, answers);
 				asked.Add(RightBack(quiz));
-				AppHost.Tap(answers[0]);
+				for (int tap = 0; tap < 3; tap++)
+					AppHost.Tap(answers[0]);
 			}
 			Assert.Equal(new[] { "b1", "b2", "b3", "b4" }, asked.OrderBy(b => b));
 			host.Answer("Quiz done", true);
 			AppHost.WaitFor(() => host.Top is CardsetPage);
 			Assert.Equal(new[] { 3 }, SessionTypes());
-		}
-
-		[Fact]
-		public void QuizMovesOnOnceWhenAnAnswerIsTappedAgainDuringThePause()
-		{
-			var host = AppHost.Start();
-			OpenCardset(host, 4);
-
-			host.Button("Quiz").SendClicked();
-			var quiz = host.Showing<QuizMode>();
-			var answers = Answers(quiz, null);
-			var asked = new List<string> { RightBack(quiz) };
-			// Three quick taps on one answer, all within the second the marking stays on screen.
-			for (int tap = 0; tap < 3; tap++)
-				AppHost.Tap(answers[0]);
-
-			for (int n = 2; n <= 4; n++)
-			{
-				answers = Answers(quiz, answers);
-				asked.Add(RightBack(quiz));
-				AppHost.Tap(answers[0]);
-			}
-			Assert.Equal(new[] { "b1", "b2", "b3", "b4" }, asked.OrderBy(b => b));
-			host.Answer("Quiz done", true);
-			AppHost.WaitFor(() => host.Top is CardsetPage);
 		}
 
 		[Fact]

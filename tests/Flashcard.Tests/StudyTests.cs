@@ -67,6 +67,15 @@ namespace Flashcard.Tests
 			return page;
 		}
 
+		/// <summary>Opens study for the cardset that Verbs() makes, once its five cards are shown.</summary>
+		static StudyModePageIOS StudyVerbs(AppHost host)
+		{
+			Verbs();
+			OpenDetails(host, "Verbs");
+			host.Button("Study").SendClicked();
+			return Study(host, 5);
+		}
+
 		static Button[] Buttons(Page page, string text)
 		{
 			return page.Descendants().OfType<Button>().Where(b => b.Text == text).ToArray();
@@ -171,10 +180,7 @@ namespace Flashcard.Tests
 		public void BoxFilterOffersTheBoxesAndAlertsOnAnEmptyBox()
 		{
 			var host = AppHost.Start();
-			Verbs();
-			OpenDetails(host, "Verbs");
-			host.Button("Study").SendClicked();
-			var study = Study(host, 5);
+			var study = StudyVerbs(host);
 			var picker = host.Button("All boxes");
 
 			picker.SendClicked();
@@ -193,10 +199,7 @@ namespace Flashcard.Tests
 		public void AnEmptyBoxKeepsTheCardsOnScreenAndTheirRoundEnds()
 		{
 			var host = AppHost.Start();
-			Verbs();
-			OpenDetails(host, "Verbs");
-			host.Button("Study").SendClicked();
-			var study = Study(host, 5);
+			var study = StudyVerbs(host);
 			var picker = host.Button("All boxes");
 
 			picker.SendClicked();
@@ -213,10 +216,7 @@ namespace Flashcard.Tests
 		public void AnswersGivenBeforeAnotherBoxDoNotCountInItsRound()
 		{
 			var host = AppHost.Start();
-			Verbs();
-			OpenDetails(host, "Verbs");
-			host.Button("Study").SendClicked();
-			var study = Study(host, 5);
+			var study = StudyVerbs(host);
 			// "go" moves up to Box 1, so Box 0 holds "eat" and "see".
 			host.Button("Got it").SendClicked();
 
