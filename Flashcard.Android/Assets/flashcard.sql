@@ -3,7 +3,7 @@
 --   rm -f flashcard.db && sqlite3 flashcard.db < flashcard.sql
 --   rm -f flashcard.db && python3 -c "import sqlite3; c = sqlite3.connect('flashcard.db'); c.executescript(open('flashcard.sql').read()); c.commit(); c.close()"
 --
--- One table per entity class in 003_FlashcardPortable/src, named after the class (none has a
+-- One table per entity class in Flashcard.Portable, named after the class (none has a
 -- [Table] attribute), with the columns in declaration order and typed as sqlite-net maps them:
 -- int and bool -> integer, string -> varchar, byte[] -> blob, [PrimaryKey] -> primary key not
 -- null, [PrimaryKey] with [AutoIncrement] -> integer primary key autoincrement not null.
