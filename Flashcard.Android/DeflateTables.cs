@@ -101,10 +101,10 @@ internal sealed class DeflateTables
     internal static int ComputeFixedBitCost(int[] literalCounts, int[] distanceCounts)
     {
         int s = 0;
-        for (int index1 = 0; index1 < literalCounts.Length; ++index1)
-            s += literalCounts[index1] * DeflateTables.FixedLiteralCodes[index1].Length;
-        for (int index2 = 0; index2 < distanceCounts.Length; ++index2)
-            s += distanceCounts[index2] * DeflateTables.FixedDistanceCodes[index2].Length;
+        for (int index = 0; index < literalCounts.Length; ++index)
+            s += literalCounts[index] * DeflateTables.FixedLiteralCodes[index].Length;
+        for (int index = 0; index < distanceCounts.Length; ++index)
+            s += distanceCounts[index] * DeflateTables.FixedDistanceCodes[index].Length;
         return s;
     }
 
@@ -131,26 +131,26 @@ internal sealed class DeflateTables
                 maxLength = entries[index].Length;
         }
         int[] lengthCounts = new int[maxLength + 1];
-        for (int index1 = 0; index1 < entries.Length; ++index1)
-            ++lengthCounts[entries[index1].Length];
+        for (int symbol = 0; symbol < entries.Length; ++symbol)
+            ++lengthCounts[entries[symbol].Length];
         int[] nextCodes = new int[maxLength + 1];
         int code = 0;
         // Unused symbols are counted at length 0; clearing that count stops them from shifting the
         // first code of length 1.
         lengthCounts[0] = 0;
-        for (int index2 = 1; index2 <= maxLength; ++index2)
+        for (int length = 1; length <= maxLength; ++length)
         {
             // Addition binds tighter than the shift, so this is (code + count) << 1. For lengths
             // {2,1,3,3}: next[1]=0, next[2]=(0+1)<<1=2, next[3]=(2+1)<<1=6, giving codes 10, 0,
             // 110 and 111.
-            code = code + lengthCounts[index2 - 1] << 1;
-            nextCodes[index2] = code;
+            code = code + lengthCounts[length - 1] << 1;
+            nextCodes[length] = code;
         }
-        for (int index3 = 0; index3 < entries.Length; ++index3)
+        for (int symbol = 0; symbol < entries.Length; ++symbol)
         {
-            int length = entries[index3].Length;
+            int length = entries[symbol].Length;
             if (length != 0)
-                entries[index3].Code = nextCodes[length]++;
+                entries[symbol].Code = nextCodes[length]++;
         }
     }
 
@@ -223,15 +223,15 @@ internal sealed class DeflateTables
     {
         // When no base matches, BinarySearch returns the complement of the first larger base.
         // Subtracting one gives the largest smaller base. For length 12: the first larger base is
-        // 13 at index 9, so num=8, code 265, extra value 1, 1 extra bit. Lengths must lie between
+        // 13 at index 9, so baseIndex=8, code 265, extra value 1, 1 extra bit. Lengths must lie between
         // 3 and 258.
         int index = Array.BinarySearch<int>(DeflateTables.LengthBase, length);
         if (index < 0)
         {
-            int num = ~index - 1;
-            code = num + 257;
-            extraValue = length - DeflateTables.LengthBase[num];
-            extraBits = DeflateTables.LengthExtraBits[num];
+            int baseIndex = ~index - 1;
+            code = baseIndex + 257;
+            extraValue = length - DeflateTables.LengthBase[baseIndex];
+            extraBits = DeflateTables.LengthExtraBits[baseIndex];
         }
         else
         {
@@ -248,10 +248,10 @@ internal sealed class DeflateTables
         int index = Array.BinarySearch<int>(DeflateTables.DistanceBase, distance);
         if (index < 0)
         {
-            int num = ~index - 1;
-            code = num;
-            extraValue = distance - DeflateTables.DistanceBase[num];
-            extraBits = DeflateTables.DistanceExtraBits[num];
+            int baseIndex = ~index - 1;
+            code = baseIndex;
+            extraValue = distance - DeflateTables.DistanceBase[baseIndex];
+            extraBits = DeflateTables.DistanceExtraBits[baseIndex];
         }
         else
         {
@@ -291,55 +291,55 @@ internal sealed class DeflateTables
     internal static int[] RunLengthEncode(int[] lengths, int offset, int count)
     {
         IntList output = new IntList();
-        int index1 = 0;
-        while (index1 < count)
+        int position = 0;
+        while (position < count)
         {
-            int num = lengths[offset + index1];
-            if (num == 0)
+            int length = lengths[offset + position];
+            if (length == 0)
             {
-                int index2 = 0;
+                int zeroRun = 0;
                 do
                 {
-                    ++index2;
+                    ++zeroRun;
                     // A zero run counts the current zero, and it stops at 138, the most a single
                     // 18 can express.
-                    if (index2 >= 138)
+                    if (zeroRun >= 138)
                         break;
                 }
-                while (index1 + index2 < count && lengths[offset + index1 + index2] == 0);
-                if (index2 < 3)
+                while (position + zeroRun < count && lengths[offset + position + zeroRun] == 0);
+                if (zeroRun < 3)
                 {
-                    if (index2 >= 1)
+                    if (zeroRun >= 1)
                         output.Add(0);
-                    if (index2 >= 2)
+                    if (zeroRun >= 2)
                         output.Add(0);
                 }
-                else if (index2 < 11)
+                else if (zeroRun < 11)
                 {
                     output.Add(17);
-                    output.Add(index2 - 3);
+                    output.Add(zeroRun - 3);
                 }
                 else
                 {
                     output.Add(18);
-                    output.Add(index2 - 11);
+                    output.Add(zeroRun - 11);
                 }
-                index1 += index2;
+                position += zeroRun;
             }
             else
             {
-                int value = lengths[offset + index1++];
+                int value = lengths[offset + position++];
                 output.Add(value);
-                int index3 = 0;
+                int repeat = 0;
                 // A repeat of the previous length covers at most 6 values, and only runs of 3 or
                 // more use 16.
-                while (index1 + index3 < count && (index3 < 6 && lengths[offset + index1 + index3] == value))
-                    ++index3;
-                if (index3 >= 3)
+                while (position + repeat < count && (repeat < 6 && lengths[offset + position + repeat] == value))
+                    ++repeat;
+                if (repeat >= 3)
                 {
                     output.Add(16);
-                    output.Add(index3 - 3);
-                    index1 += index3;
+                    output.Add(repeat - 3);
+                    position += repeat;
                 }
             }
         }
@@ -354,16 +354,16 @@ internal sealed class DeflateTables
             for (int index = 0; index < symbols.Length; ++index)
                 symbols[index] = index;
             int[] sorted = new int[frequencies.Length];
-            Array.Copy((Array) frequencies, (Array) sorted, frequencies.Length);
+            Array.Copy(frequencies, sorted, frequencies.Length);
             // Sorting with symbols as the items array keeps each frequency paired with its symbol.
             // Zero counts come first and keep length 0.
             Array.Sort<int, int>(sorted, symbols);
-            int index1;
-            for (index1 = 0; index1 < sorted.Length && sorted[index1] == 0; ++index1)
+            int zeroCount;
+            for (zeroCount = 0; zeroCount < sorted.Length && sorted[zeroCount] == 0; ++zeroCount)
             {
             }
-            int[] nonZero = new int[sorted.Length - index1];
-            Array.Copy((Array) sorted, index1, (Array) nonZero, 0, nonZero.Length);
+            int[] nonZero = new int[sorted.Length - zeroCount];
+            Array.Copy(sorted, zeroCount, nonZero, 0, nonZero.Length);
             int[] codeLengths;
             switch (nonZero.Length)
             {
@@ -379,8 +379,8 @@ internal sealed class DeflateTables
                     break;
             }
             int[] result = new int[frequencies.Length];
-            for (int index2 = 0; index2 < codeLengths.Length; ++index2)
-                result[symbols[index2 + index1]] = codeLengths[index2];
+            for (int index = 0; index < codeLengths.Length; ++index)
+                result[symbols[index + zeroCount]] = codeLengths[index];
             return result;
         }
 
@@ -406,25 +406,25 @@ internal sealed class DeflateTables
                     packages[index] = merged[index * 2] + merged[index * 2 + 1];
             }
             int[] result = new int[length];
-            int index1 = maxBits - 1;
+            int levelIndex = maxBits - 1;
             int active = length - 1;
-            while (index1 >= 0)
+            while (levelIndex >= 0)
             {
-                int[] items = levels[index1];
-                int num = 0;
-                int index2 = 0;
-                for (int index3 = 0; index3 < active * 2; ++index3)
+                int[] items = levels[levelIndex];
+                int packagesUsed = 0;
+                int weightIndex = 0;
+                for (int itemIndex = 0; itemIndex < active * 2; ++itemIndex)
                 {
-                    if (index2 < weights.Length && weights[index2] == items[index3])
+                    if (weightIndex < weights.Length && weights[weightIndex] == items[itemIndex])
                     {
-                        ++result[index2];
-                        ++index2;
+                        ++result[weightIndex];
+                        ++weightIndex;
                     }
                     else
-                        ++num;
+                        ++packagesUsed;
                 }
-                active = num;
-                --index1;
+                active = packagesUsed;
+                --levelIndex;
             }
             return result;
         }
@@ -432,23 +432,23 @@ internal sealed class DeflateTables
         private static int[] Merge(int[] first, int[] second)
         {
             int[] result = new int[first.Length + second.Length];
-            int index1 = 0;
-            int index2 = 0;
-            for (int index3 = 0; index3 < result.Length; ++index3)
+            int firstIndex = 0;
+            int secondIndex = 0;
+            for (int index = 0; index < result.Length; ++index)
             {
-                if (index1 < first.Length && index2 < second.Length)
+                if (firstIndex < first.Length && secondIndex < second.Length)
                 {
                     // Strict less-than puts an original weight ahead of an equal package. The walk
                     // back relies on this because it matches weights by value.
-                    if (first[index1] < second[index2])
-                        result[index3] = first[index1++];
+                    if (first[firstIndex] < second[secondIndex])
+                        result[index] = first[firstIndex++];
                     else
-                        result[index3] = second[index2++];
+                        result[index] = second[secondIndex++];
                 }
-                else if (index1 < first.Length)
-                    result[index3] = first[index1++];
-                else if (index2 < second.Length)
-                    result[index3] = second[index2++];
+                else if (firstIndex < first.Length)
+                    result[index] = first[firstIndex++];
+                else if (secondIndex < second.Length)
+                    result[index] = second[secondIndex++];
             }
             return result;
         }

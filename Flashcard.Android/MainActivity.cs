@@ -38,7 +38,7 @@ namespace Flashcard.Android
             // connection.
             App.LicKey = Security.Unify(new string[] { Consts.Part1, Consts.Part2, Consts.Part3, Consts.Part4 }, new int[] { 0, 1, 2, 3 });
 
-            // Initialiezs the analytics
+            // Initializes the analytics
             var tracker = GoogleAnalytics.GetInstance(Application.ApplicationContext).NewTracker(App.TrackingID);
             tracker.SetScreenName("Login");
             var screenViewBuilder = new global::Android.Gms.Analytics.HitBuilders.ScreenViewBuilder();
@@ -53,18 +53,17 @@ namespace Flashcard.Android
 
             #region Database
             string dbName = Consts.DB_NAME;
-            string newFolder;
-            newFolder = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), dbName);
+            string dbPath;
+            dbPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), dbName);
 
 
             // The bundled database is copied only when no file exists yet, so an existing copy and
             // its saved data are never overwritten by the asset.
-            var exists = System.IO.File.Exists(newFolder);
-            if (!exists)
+            if (!System.IO.File.Exists(dbPath))
             {
                 using (var br = new BinaryReader(Assets.Open(dbName)))
                 {
-                    using (var bw = new BinaryWriter(new FileStream(newFolder, FileMode.Create)))
+                    using (var bw = new BinaryWriter(new FileStream(dbPath, FileMode.Create)))
                     {
                         byte[] buffer = new byte[2048];
                         int length = 0;
@@ -188,9 +187,8 @@ namespace Flashcard.Android
 
         public SQLite.SQLiteConnection GetConnection()
         {
-            var dbName = Consts.DB_NAME;
             // This is the same path the bundled database is copied to in OnCreate.
-            var documentPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), dbName);
+            var documentPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Consts.DB_NAME);
             return new NullReadingConnection(documentPath);
         }
         #endregion

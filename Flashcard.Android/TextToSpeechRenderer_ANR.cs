@@ -58,9 +58,8 @@ namespace Flashcard.Android
                 return;
             }           
                 bool isLanguageSupported = false;
-                // This value is passed to SetSpeechRate, not to a pitch setter, so it slows speech
-                // slightly.
-                float pitch = 0.9f;
+                // Below 1, so speech is slightly slower than normal.
+                float speechRate = 0.9f;
                 // App.language holds language and country, as in "en_US"; Locale takes them apart.
                 string[] languageParts = App.language.Split('_');
                 Java.Util.Locale locale = new Java.Util.Locale(languageParts[0], languageParts.Length > 1 ? languageParts[1] : string.Empty);
@@ -76,7 +75,7 @@ namespace Flashcard.Android
                     _textToSpeech.SetLanguage(locale);
                     var supportedMap = new Dictionary<string, string>();
                     supportedMap.Add(TextToSpeech.Engine.KeyParamUtteranceId, "SpeakingWords");
-                    _textToSpeech.SetSpeechRate(pitch);
+                    _textToSpeech.SetSpeechRate(speechRate);
                     // Flush replaces anything still queued, so a new card interrupts the previous
                     // one.
                     _textToSpeech.Speak(_words, QueueMode.Flush, supportedMap);
@@ -112,7 +111,7 @@ namespace Flashcard.Android
                         _textToSpeech.SetLanguage(locale);
                         var map = new Dictionary<string, string>();
                         map.Add(TextToSpeech.Engine.KeyParamUtteranceId, "SpeakingWords");
-                        _textToSpeech.SetSpeechRate(pitch);
+                        _textToSpeech.SetSpeechRate(speechRate);
                         _textToSpeech.Speak(_words, QueueMode.Flush, map);
                     }                   
                 // The result is saved so later calls take the fast path only when the check
