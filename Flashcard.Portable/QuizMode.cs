@@ -32,18 +32,18 @@ namespace Flashcard.Portable
       this.currentCardsetId = App.currentCardsetID;
       // Shuffling by a fresh Guid per card gives a random question order; the list is fixed for
       // the whole session.
-      this.listCards = itemCards.OrderBy<sf_card, Guid>((Func<sf_card, Guid>) (a => Guid.NewGuid())).ToList<sf_card>();
+      this.listCards = itemCards.OrderBy(a => Guid.NewGuid()).ToList();
       this.GetDataForDisplayCards();
       this.CreateLayout();
-      this.Content = (View) this.layout;
+      this.Content = this.layout;
     }
 
     public async System.Threading.Tasks.Task NavigationGoBack()
     {
       if (Device.OS == TargetPlatform.WinPhone)
-        await ((VisualElement) this).Navigation.PopAsync();
+        await this.Navigation.PopAsync();
       else
-        await ((VisualElement) this).Navigation.PopAsync();
+        await this.Navigation.PopAsync();
     }
 
     protected override void OnAppearing()
@@ -77,15 +77,14 @@ namespace Flashcard.Portable
       correct.Source = ImageSource.FromFile(Device.OnPlatform<string>("save.png", "save.png", "Assets\\done.png"));
       incorrect = this.CreateImageCorrectOrIncorrect(incorrect);
       incorrect.Source = ImageSource.FromFile(Device.OnPlatform<string>("close.png", "close.png", "Assets\\close.png"));
-      int width2 = Device.OnPlatform<int>(30, 30, 50);
-      CachedImage cachedImage2 = new CachedImage()
+      CachedImage soundImage = new CachedImage()
       {
         Source = ImageSource.FromFile(Device.OnPlatform<string>("sound.png", "sound.png", "Assets\\sound.png")),
         HorizontalOptions = LayoutOptions.End,
         VerticalOptions = LayoutOptions.End,
-        WidthRequest = ((double) width2)
+        WidthRequest = Device.OnPlatform<int>(30, 30, 50)
       };
-      Label label1 = new Label()
+      Label frontLabel = new Label()
       {
         TextColor = Color.Black,
         FontAttributes = FontAttributes.Bold,
@@ -96,65 +95,61 @@ namespace Flashcard.Portable
         HorizontalOptions = LayoutOptions.Center,
         BackgroundColor = Color.Transparent
       };
-      Label label2 = this.CreateLabelOfBack();
-      Label label3 = this.CreateLabelOfBack();
-      Label label4 = this.CreateLabelOfBack();
-      Label label5 = this.CreateLabelOfBack();
-      Grid grid1 = new Grid()
+      Label backLabel1 = this.CreateLabelOfBack();
+      Label backLabel2 = this.CreateLabelOfBack();
+      Label backLabel3 = this.CreateLabelOfBack();
+      Label backLabel4 = this.CreateLabelOfBack();
+      Grid frontGrid = new Grid()
       {
         HeightRequest = App.ScreenHeight / 3.0,
         WidthRequest = App.ScreenWidth,
         BackgroundColor = Color.White
       };
-      Grid back = this.CreateGridOfBack();
-      Grid grid2 = this.CreateGridOfBack();
-      Grid grid3 = this.CreateGridOfBack();
-      Grid grid4 = this.CreateGridOfBack();
-      label1.Text = this.RemoveBrTag(this.listCards[this.i].front);
-      string text = label1.Text;
+      Grid backGrid1 = this.CreateGridOfBack();
+      Grid backGrid2 = this.CreateGridOfBack();
+      Grid backGrid3 = this.CreateGridOfBack();
+      Grid backGrid4 = this.CreateGridOfBack();
+      frontLabel.Text = this.RemoveBrTag(this.listCards[this.i].front);
       // The untruncated front text is kept for reading aloud, since the label may be shortened
       // below.
-      this.textFullTTS = text;
-      ((Layout<View>) grid1).Children.Add((View) label1);
-      this.CheckLengthAndTruncateAtWord(label1.Text, 150, grid1, label1);
-      this.RemoveTagAndAddLabel(label2, back, 0);
-      this.RemoveTagAndAddLabel(label3, grid2, 1);
-      this.RemoveTagAndAddLabel(label4, grid3, 2);
-      this.RemoveTagAndAddLabel(label5, grid4, 3);
+      this.textFullTTS = frontLabel.Text;
+      frontGrid.Children.Add(frontLabel);
+      this.CheckLengthAndTruncateAtWord(frontLabel.Text, 150, frontGrid, frontLabel);
+      this.RemoveTagAndAddLabel(backLabel1, backGrid1, 0);
+      this.RemoveTagAndAddLabel(backLabel2, backGrid2, 1);
+      this.RemoveTagAndAddLabel(backLabel3, backGrid3, 2);
+      this.RemoveTagAndAddLabel(backLabel4, backGrid4, 3);
       if (Contants.isQuizSound)
-        ((Layout<View>) grid1).Children.Add((View) cachedImage2);
-      StackLayout stackLayout1 = new StackLayout()
+        frontGrid.Children.Add(soundImage);
+      StackLayout firstRow = new StackLayout()
       {
         Orientation = StackOrientation.Horizontal
       };
-      ((Layout<View>) stackLayout1).Children.Add((View) back);
-      ((Layout<View>) stackLayout1).Children.Add((View) grid2);
-      StackLayout stackLayout2 = stackLayout1;
-      StackLayout stackLayout3 = new StackLayout()
+      firstRow.Children.Add(backGrid1);
+      firstRow.Children.Add(backGrid2);
+      StackLayout secondRow = new StackLayout()
       {
         Orientation = StackOrientation.Horizontal
       };
-      ((Layout<View>) stackLayout3).Children.Add((View) grid3);
-      ((Layout<View>) stackLayout3).Children.Add((View) grid4);
-      StackLayout stackLayout4 = stackLayout3;
-      StackLayout stackLayout5 = new StackLayout()
+      secondRow.Children.Add(backGrid3);
+      secondRow.Children.Add(backGrid4);
+      StackLayout questionLayout = new StackLayout()
       {
         Orientation = StackOrientation.Vertical
       };
-      ((Layout<View>) stackLayout5).Children.Add((View) grid1);
-      ((Layout<View>) stackLayout5).Children.Add((View) stackLayout2);
-      ((Layout<View>) stackLayout5).Children.Add((View) stackLayout4);
-      StackLayout stackLayout6 = stackLayout5;
-      ((Layout<View>) this.layout).Children.Add((View) stackLayout6);
+      questionLayout.Children.Add(frontGrid);
+      questionLayout.Children.Add(firstRow);
+      questionLayout.Children.Add(secondRow);
+      this.layout.Children.Add(questionLayout);
       // Each grid gets its own index plus the other three grids and indexes, so a wrong tap can
       // find and mark the correct one among the others.
-      this.GesTapForGrid(back, grid2, grid3, grid4, 0, 1, 2, 3, correct, incorrect);
-      this.GesTapForGrid(grid2, back, grid3, grid4, 1, 0, 2, 3, correct, incorrect);
-      this.GesTapForGrid(grid3, back, grid2, grid4, 2, 0, 1, 3, correct, incorrect);
-      this.GesTapForGrid(grid4, back, grid2, grid3, 3, 0, 1, 2, correct, incorrect);
+      this.GesTapForGrid(backGrid1, backGrid2, backGrid3, backGrid4, 0, 1, 2, 3, correct, incorrect);
+      this.GesTapForGrid(backGrid2, backGrid1, backGrid3, backGrid4, 1, 0, 2, 3, correct, incorrect);
+      this.GesTapForGrid(backGrid3, backGrid1, backGrid2, backGrid4, 2, 0, 1, 3, correct, incorrect);
+      this.GesTapForGrid(backGrid4, backGrid1, backGrid2, backGrid3, 3, 0, 1, 2, correct, incorrect);
       TapGestureRecognizer gestureRecognizer = new TapGestureRecognizer();
       gestureRecognizer.Tapped += new EventHandler(this.soundTap_Tapped);
-      ((View) cachedImage2).GestureRecognizers.Add((IGestureRecognizer) gestureRecognizer);
+      soundImage.GestureRecognizers.Add(gestureRecognizer);
     }
 
     private void soundTap_Tapped(object sender, EventArgs e)
@@ -167,12 +162,11 @@ namespace Flashcard.Portable
 
     public CachedImage CreateImageCorrectOrIncorrect(CachedImage image)
     {
-      int width = Device.OnPlatform<int>(50, 30, 50);
       return new CachedImage()
       {
         HorizontalOptions = LayoutOptions.End,
         VerticalOptions = LayoutOptions.Start,
-        WidthRequest = ((double) width)
+        WidthRequest = Device.OnPlatform<int>(50, 30, 50)
       };
     }
 
@@ -215,22 +209,21 @@ namespace Flashcard.Portable
       // LastIndexOf searches backwards from index 150, so the cut falls on the last space at or
       // before it; with no space (or one only at index 0) the text is cut at exactly 150
       // characters.
-      int num = input.LastIndexOf(" ", length);
-      string str = string.Format("{0} ...", (object) input.Substring(0, num > 0 ? num : length).Trim());
-      label.Text = str;
-      CachedImage cachedImage = new CachedImage()
+      int lastSpace = input.LastIndexOf(" ", length);
+      label.Text = string.Format("{0} ...", input.Substring(0, lastSpace > 0 ? lastSpace : length).Trim());
+      CachedImage lookImage = new CachedImage()
       {
         Source = ImageSource.FromFile(Device.OnPlatform<string>("look.png", "look.png", "Assets\\look.png")),
         HorizontalOptions = LayoutOptions.Start,
         VerticalOptions = LayoutOptions.End,
         WidthRequest = 50.0
       };
-      grid.Children.Add((View) cachedImage);
+      grid.Children.Add(lookImage);
       TapGestureRecognizer gestureRecognizer = new TapGestureRecognizer();
       // The alert shows the full untruncated text captured by this closure, not the label's
       // shortened text.
       gestureRecognizer.Tapped += (async (sender, e) => await this.DisplayAlert(string.Empty, input, "Ok"));
-      ((View) cachedImage).GestureRecognizers.Add((IGestureRecognizer) gestureRecognizer);
+      lookImage.GestureRecognizers.Add(gestureRecognizer);
     }
 
     public void GetDataForDisplayCards()
@@ -242,19 +235,19 @@ namespace Flashcard.Portable
       do
       {
         int index = this.random.Next(this.listCards.Count);
-        if (!this.displayCards.Exists((Predicate<sf_card>) (element => element == this.listCards[index])))
+        if (!this.displayCards.Exists(element => element == this.listCards[index]))
           this.displayCards.Add(this.listCards[index]);
       }
       while (this.displayCards.Count < 4);
       // Shuffling by random Guid keys puts the correct answer at a random one of the four
       // positions.
-      this.displayCards = this.displayCards.OrderBy<sf_card, Guid>((Func<sf_card, Guid>) (a => Guid.NewGuid())).ToList<sf_card>();
+      this.displayCards = this.displayCards.OrderBy(a => Guid.NewGuid()).ToList();
     }
 
     public void RemoveTagAndAddLabel(Label label, Grid grid, int index)
     {
       label.Text = this.RemoveBrTag(this.displayCards[index].back);
-      grid.Children.Add((View) label);
+      grid.Children.Add(label);
       this.CheckLengthAndTruncateAtWord(label.Text, 150, grid, label);
     }
 
@@ -274,32 +267,32 @@ namespace Flashcard.Portable
           if (this.displayCards[indexTapped] == this.listCards[this.i])
           {
             gridTapped.BackgroundColor = Color.Green;
-            gridTapped.Children.Add((View) correct);
+            gridTapped.Children.Add(correct);
           }
           else
           {
             gridTapped.BackgroundColor = Color.Red;
-            gridTapped.Children.Add((View) incorrect);
+            gridTapped.Children.Add(incorrect);
             if (this.displayCards[firstIndex] == this.listCards[this.i])
             {
               firstCheckGrid.BackgroundColor = Color.Green;
-              firstCheckGrid.Children.Add((View) correct);
+              firstCheckGrid.Children.Add(correct);
             }
             if (this.displayCards[secondIndex] == this.listCards[this.i])
             {
               secondCheckGrid.BackgroundColor = Color.Green;
-              secondCheckGrid.Children.Add((View) correct);
+              secondCheckGrid.Children.Add(correct);
             }
             if (this.displayCards[thirdIndex] == this.listCards[this.i])
             {
               thirdCheckGrid.BackgroundColor = Color.Green;
-              thirdCheckGrid.Children.Add((View) correct);
+              thirdCheckGrid.Children.Add(correct);
             }
           }
         }
         await this.NextQuestion();
       });
-      ((View) gridTapped).GestureRecognizers.Add((IGestureRecognizer) gestureRecognizer);
+      gridTapped.GestureRecognizers.Add(gestureRecognizer);
     }
 
     public async System.Threading.Tasks.Task NextQuestion()
@@ -321,7 +314,7 @@ namespace Flashcard.Portable
         }
         else
         {
-          ((Layout<View>) this.layout).Children.Clear();
+          this.layout.Children.Clear();
           this.GetDataForDisplayCards();
           this.CreateLayout();
         }
