@@ -29,7 +29,7 @@ namespace Flashcard.Portable
         int elementNumber, count;
         TapGestureRecognizer tabLabel1, tabLabel2, tabLabel3, tabLabel4, tabLabel5, tabLabel6;
         int tabHandle1, tabHandle2, tabHandle3, tabHandle4, tabHandle5, tabHandle6;
-        int flag1, flag2, flag3, flag4, flag5, flag6;
+        int selected1, selected2, selected3, selected4, selected5, selected6;
         StackLayout layout, layout1, layout2, layout3;
         CachedImage correct1, correct2, correct3, correct4, correct5, correct6, incorrect1, incorrect2, incorrect3, incorrect4, incorrect5, incorrect6;
         Label front1, front2, front3, back1, back2, back3;
@@ -367,18 +367,18 @@ namespace Flashcard.Portable
             {
                 if (tabHandle1 == 0)
                 {
-                    flag2 = 0;
-                    flag3 = 0;
-                    flag4 = 0;
-                    flag5 = 0;
-                    flag6 = 0;
+                    selected2 = 0;
+                    selected3 = 0;
+                    selected4 = 0;
+                    selected5 = 0;
+                    selected6 = 0;
                     // The first tap selects the tile and adds its text to listCheck. A second tap
                     // on the same tile deselects it and clears the whole pending selection.
-                    if (flag1 == 0)
+                    if (selected1 == 0)
                     {
                         gridfront1.BackgroundColor = Color.Red;
                         listCheck.Add(List[0]);
-                        flag1 = 1;
+                        selected1 = 1;
                         // Check only acts once listCheck holds two entries, so a single selection
                         // just stays highlighted.
                         await Check();
@@ -387,7 +387,7 @@ namespace Flashcard.Portable
                     {
                         gridfront1.BackgroundColor = Color.White;
                         listCheck.Clear();
-                        flag1 = 0;
+                        selected1 = 0;
                     }
                     // Runs after every tap, but only moves on when all three pairs of the round
                     // are matched.
@@ -398,23 +398,23 @@ namespace Flashcard.Portable
             {
                 if (tabHandle2 == 0)
                 {
-                    flag1 = 0;
-                    flag3 = 0;
-                    flag4 = 0;
-                    flag5 = 0;
-                    flag6 = 0;
-                    if (flag2 == 0)
+                    selected1 = 0;
+                    selected3 = 0;
+                    selected4 = 0;
+                    selected5 = 0;
+                    selected6 = 0;
+                    if (selected2 == 0)
                     {
                         gridfront2.BackgroundColor = Color.Red;
                         listCheck.Add(List[1]);
-                        flag2 = 1;
+                        selected2 = 1;
                         await Check();
                     }
                     else
                     {
                         gridfront2.BackgroundColor = Color.White;
                         listCheck.Clear();
-                        flag2 = 0;
+                        selected2 = 0;
                     }
                     await nextMatch();
                 }
@@ -423,23 +423,23 @@ namespace Flashcard.Portable
             {
                 if (tabHandle3 == 0)
                 {
-                    flag2 = 0;
-                    flag1 = 0;
-                    flag4 = 0;
-                    flag5 = 0;
-                    flag6 = 0;
-                    if (flag3 == 0)
+                    selected2 = 0;
+                    selected1 = 0;
+                    selected4 = 0;
+                    selected5 = 0;
+                    selected6 = 0;
+                    if (selected3 == 0)
                     {
                         gridfront3.BackgroundColor = Color.Red;
                         listCheck.Add(List[2]);
-                        flag3 = 1;
+                        selected3 = 1;
                         await Check();
                     }
                     else
                     {
                         gridfront3.BackgroundColor = Color.White;
                         listCheck.Clear();
-                        flag3 = 0;
+                        selected3 = 0;
                     }
                     await nextMatch();
                 }
@@ -448,23 +448,23 @@ namespace Flashcard.Portable
             {
                 if (tabHandle4 == 0)
                 {
-                    flag2 = 0;
-                    flag3 = 0;
-                    flag1 = 0;
-                    flag5 = 0;
-                    flag6 = 0;
-                    if (flag4 == 0)
+                    selected2 = 0;
+                    selected3 = 0;
+                    selected1 = 0;
+                    selected5 = 0;
+                    selected6 = 0;
+                    if (selected4 == 0)
                     {
                         gridback1.BackgroundColor = Color.Red;
                         listCheck.Add(List[3]);
-                        flag4 = 1;
+                        selected4 = 1;
                         await Check();
                     }
                     else
                     {
                         gridback1.BackgroundColor = Color.White;
                         listCheck.Clear();
-                        flag4 = 0;
+                        selected4 = 0;
                     }
                     await nextMatch();
                 }
@@ -473,23 +473,23 @@ namespace Flashcard.Portable
             {
                 if (tabHandle5 == 0)
                 {
-                    flag2 = 0;
-                    flag3 = 0;
-                    flag4 = 0;
-                    flag1 = 0;
-                    flag6 = 0;
-                    if (flag5 == 0)
+                    selected2 = 0;
+                    selected3 = 0;
+                    selected4 = 0;
+                    selected1 = 0;
+                    selected6 = 0;
+                    if (selected5 == 0)
                     {
                         gridback2.BackgroundColor = Color.Red;
                         listCheck.Add(List[4]);
-                        flag5 = 1;
+                        selected5 = 1;
                         await Check();
                     }
                     else
                     {
                         gridback2.BackgroundColor = Color.White;
                         listCheck.Clear();
-                        flag5 = 0;
+                        selected5 = 0;
                     }
                     await nextMatch();
                 }
@@ -498,23 +498,23 @@ namespace Flashcard.Portable
             {
                 if (tabHandle6 == 0)
                 {
-                    flag2 = 0;
-                    flag3 = 0;
-                    flag4 = 0;
-                    flag5 = 0;
-                    flag1 = 0;
-                    if (flag6 == 0)
+                    selected2 = 0;
+                    selected3 = 0;
+                    selected4 = 0;
+                    selected5 = 0;
+                    selected1 = 0;
+                    if (selected6 == 0)
                     {
                         gridback3.BackgroundColor = Color.Red;
                         listCheck.Add(List[5]);
-                        flag6 = 1;
+                        selected6 = 1;
                         await Check();
                     }
                     else
                     {
                         gridback3.BackgroundColor = Color.White;
                         listCheck.Clear();
-                        flag6 = 0;
+                        selected6 = 0;
                     }
                     await nextMatch();
                 }
@@ -776,7 +776,7 @@ namespace Flashcard.Portable
                 // unlock. Matched tiles (in lastList) stay locked.
                 await Task.Delay(1000);
                 listCheck.Clear();
-                flag1 = flag2 = flag3 = flag4 = flag5 = flag6 = 0;
+                selected1 = selected2 = selected3 = selected4 = selected5 = selected6 = 0;
                 tabHandle1 = lastList.Exists(element => element == List[0]) ? 1 : 0;
                 tabHandle2 = lastList.Exists(element => element == List[1]) ? 1 : 0;
                 tabHandle3 = lastList.Exists(element => element == List[2]) ? 1 : 0;
@@ -995,7 +995,7 @@ namespace Flashcard.Portable
             tabHandle4 = 0;
             tabHandle5 = 0;
             tabHandle6 = 0;
-            flag1 = flag2 = flag3 = flag4 = flag5 = flag6 = 0;
+            selected1 = selected2 = selected3 = selected4 = selected5 = selected6 = 0;
         }
 
         /// <summary>
