@@ -527,10 +527,10 @@ namespace Flashcard.Portable
 				// Checked after the increment. With 10 cards, the prompt appears when i reaches 10,
 				// after the tenth card is answered.
 				if(i==cards.Count){
-					var n=await DisplayAlert("Quiz","Quiz done","Ok","Quiz again");
+					var ok=await DisplayAlert("Quiz","Quiz done","Ok","Quiz again");
 					// "Ok" leaves for the card set page, with the quiz set back to card 0 for a
 					// return. "Quiz again" restarts from card 0.
-					if (n) {
+					if (ok) {
 						i = 0;
 						var cardsetPage = new CardsetPage (currentCardsetId, false);
 						await Navigation.PushAsync (cardsetPage);
