@@ -358,8 +358,7 @@ namespace Flashcard.Portable
 			}
 			// Runs on every display. Label.Text is passed on unchecked, so this needs a non-null
 			// bound text.
-			var text= RemoveBrTag (label.Text);
-			label.Text = text;
+			label.Text = RemoveBrTag (label.Text);
 		}
 		public void CheckHintIsNullOrEmpty(Label label)
 		{
