@@ -90,7 +90,7 @@ namespace Flashcard.Portable
             // Other views send "AddHint" with the card as sender. The hint page gets both the card
             // id and the card as binding context. The page handles "AddHint" and "delete" only
             // while it is shown: OnDisappearing unsubscribes both.
-            MessagingCenter.Subscribe<sf_card>(this, "AddHint",  (sf_card campaignController) =>
+            MessagingCenter.Subscribe<sf_card>(this, "AddHint",  (sf_card card) =>
             {
                 try
                 {
@@ -99,15 +99,15 @@ namespace Flashcard.Portable
                     // navigation stack.
                     if (Device.OS == TargetPlatform.WinPhone)
                     {
-                        HintNewPage newCardset = new HintNewPage(campaignController.card_id);
-                        newCardset.BindingContext = campaignController;
-                        Navigation.PushModalAsync(newCardset);
+                        HintNewPage hintPage = new HintNewPage(card.card_id);
+                        hintPage.BindingContext = card;
+                        Navigation.PushModalAsync(hintPage);
                     }
                     else
                     {
-                        HintNewPage newCardset = new HintNewPage(campaignController.card_id);
-                        newCardset.BindingContext = campaignController;
-                        Navigation.PushAsync(newCardset);
+                        HintNewPage hintPage = new HintNewPage(card.card_id);
+                        hintPage.BindingContext = card;
+                        Navigation.PushAsync(hintPage);
                     }
                    
                 }
@@ -118,9 +118,9 @@ namespace Flashcard.Portable
 
             // Remove the card from the bound collection first so its row disappears, then delete
             // it by card_id. Removal matches the sf_card instance that was sent with the message.
-            MessagingCenter.Subscribe<sf_card>(this, "delete", (sf_card campaignController) => {
-                this.cards.Remove(campaignController);
-                this.cardItem.DeleteItem(campaignController.card_id);
+            MessagingCenter.Subscribe<sf_card>(this, "delete", (sf_card card) => {
+                this.cards.Remove(card);
+                this.cardItem.DeleteItem(card.card_id);
                 App.cardsetFlag = true;
                 App.cardsetListFlag = true;
             });
@@ -136,8 +136,8 @@ namespace Flashcard.Portable
 
         private void addNew_Clicked(object sender, EventArgs e)
         {
-            AddNewCardsPage addNewCardsetPage = new AddNewCardsPage(cardset_id);
-            Navigation.PushAsync(addNewCardsetPage);
+            AddNewCardsPage addNewCardsPage = new AddNewCardsPage(cardset_id);
+            Navigation.PushAsync(addNewCardsPage);
         }
 
 
@@ -148,8 +148,8 @@ namespace Flashcard.Portable
                 // don't do anything if we just de-selected the row
                 if (e.Item == null) return;
                 ((ListView)sender).SelectedItem = null; // de-select the row
-                sf_card i = (sf_card)e.Item;
-                CardPage cardPage = new CardPage(i.front, i.back, i.card_id);
+                sf_card card = (sf_card)e.Item;
+                CardPage cardPage = new CardPage(card.front, card.back, card.card_id);
                 // Windows Phone shows the card modally, while other platforms push it with
                 // animation.
                 if (Device.OS == TargetPlatform.WinPhone)
