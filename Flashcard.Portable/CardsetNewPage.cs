@@ -228,23 +228,23 @@ namespace Flashcard.Portable
 
 			// The subscriptions are keyed to this page instance and last while it is shown;
 			// OnDisappearing removes them.
-			MessagingCenter.Subscribe<sf_card> (this, "AddHint", campaignController => {
+			MessagingCenter.Subscribe<sf_card> (this, "AddHint", card => {
 				try{
-					var tmpPage = new HintNewPage(campaignController.card_id);
-					tmpPage.BindingContext = campaignController;
+					var hintPage = new HintNewPage(card.card_id);
+					hintPage.BindingContext = card;
 					if (Device.OS == TargetPlatform.WinPhone) {
-						Navigation.PushModalAsync (tmpPage);
+						Navigation.PushModalAsync (hintPage);
 					} else {
-						Navigation.PushAsync (tmpPage);
+						Navigation.PushAsync (hintPage);
 					}
 				}catch(Exception ex){
 				}
 			},null);
 
 			// Removes the card from the shown list first, then deletes its row by card_id.
-			MessagingCenter.Subscribe<sf_card> (this, "delete", campaignController => {
-				cards.Remove (campaignController);
-				cardItemDatabase.DeleteItem(campaignController.card_id);
+			MessagingCenter.Subscribe<sf_card> (this, "delete", card => {
+				cards.Remove (card);
+				cardItemDatabase.DeleteItem(card.card_id);
 			},null);
 		}
 
