@@ -141,13 +141,13 @@ namespace Flashcard.Portable
 			homeLbl.GestureRecognizers.Add (homeTap);
 
 			// Subscribe to editCardset event.
-			MessagingCenter.Subscribe<infoFlashcard>(this, "editCardset", async (campaignController) => {
+			MessagingCenter.Subscribe<infoFlashcard>(this, "editCardset", async (cardset) => {
 				try {
 					if (Device.OS == TargetPlatform.WinPhone) {
-						var page = new CardsetNewPage(campaignController.folder_id, campaignController.cardset_id);
+						var page = new CardsetNewPage(cardset.folder_id, cardset.cardset_id);
 						Navigation.PushModalAsync (page);
 					} else {
-						var page = new CardsetNewPage (campaignController.folder_id, campaignController.cardset_id);
+						var page = new CardsetNewPage (cardset.folder_id, cardset.cardset_id);
 						// On platforms other than WinPhone the page is built and then the handler
 						// yields before pushing, so the push runs after the current message
 						// handler returns.
@@ -158,18 +158,18 @@ namespace Flashcard.Portable
 			});
 
 			// Subscribe to deleteCardset event.
-			MessagingCenter.Subscribe<infoFlashcard>(this, "deleteCardset", (campaignController) => {
+			MessagingCenter.Subscribe<infoFlashcard>(this, "deleteCardset", (cardset) => {
 				try {
 					// The set row is removed first, then each of its cards, and last the row in
 					// the list. An exception at any step leaves the later steps undone.
-					cardsetItemDatabase.DeleteItem (campaignController.cardset_id);
+					cardsetItemDatabase.DeleteItem (cardset.cardset_id);
 
-					foreach (var item in cardItemDatabase.GetCardByCardsetId(campaignController.cardset_id)) {
+					foreach (var item in cardItemDatabase.GetCardByCardsetId(cardset.cardset_id)) {
 						cardItemDatabase.DeleteItem (item.card_id);
 					}
 					// Remove matches this exact object, so the message sender must be an item of
 					// the current listviewSource.
-					this.listviewSource.Remove (campaignController);
+					this.listviewSource.Remove (cardset);
 				} catch(Exception e) {}
 			});
 
