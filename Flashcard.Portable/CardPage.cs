@@ -27,7 +27,7 @@ namespace Flashcard.Portable
         Label backText =  new Label{ VerticalOptions = LayoutOptions.FillAndExpand, TextColor = Color.Blue,FontSize=Device.GetNamedSize(NamedSize.Medium, typeof(Label)),XAlign = TextAlignment.Center,YAlign=TextAlignment.Center};
 	    Image soundfront = new Image{Source=ImageSource.FromFile(Device.OnPlatform("sound.png", "sound.png", "Assets\\sound.png")), VerticalOptions = LayoutOptions.StartAndExpand, HorizontalOptions=LayoutOptions.EndAndExpand, WidthRequest=Device.OnPlatform(40, 40, 70)};
 	    Image soundback = new Image{Source=ImageSource.FromFile(Device.OnPlatform("sound.png", "sound.png", "Assets\\sound.png")), VerticalOptions = LayoutOptions.StartAndExpand, HorizontalOptions=LayoutOptions.EndAndExpand, WidthRequest=Device.OnPlatform(40, 40, 70)};
-        sf_card cards = new sf_card();
+        sf_card card = new sf_card();
         setting currentSetting;
         Dictionary<string, Color> nameToColor = new Dictionary<string, Color> {
             { "Aqua", Color.Aqua },
@@ -50,8 +50,8 @@ namespace Flashcard.Portable
             { "Pink", Color.Pink }
         };
 
-        string isfrontEnglish;
-        string isbackEnglish;
+        string frontLanguage;
+        string backLanguage;
 
         public CardPage(string front, string back,int cardId)
 		{
@@ -147,14 +147,14 @@ namespace Flashcard.Portable
         {
             if (Device.OS == TargetPlatform.WinPhone)
             {
-                CardEditPage editPgae = new CardEditPage(card_id);
+                CardEditPage cardEditPage = new CardEditPage(card_id);
                 // The editor is given the card loaded at the last OnAppearing, not a fresh read.
-                editPgae.BindingContext = cards;
-                Navigation.PushModalAsync(editPgae);
+                cardEditPage.BindingContext = card;
+                Navigation.PushModalAsync(cardEditPage);
             }else{
-                CardEditPage editPgae = new CardEditPage(card_id);
-                editPgae.BindingContext = cards;
-                Navigation.PushAsync(editPgae);
+                CardEditPage cardEditPage = new CardEditPage(card_id);
+                cardEditPage.BindingContext = card;
+                Navigation.PushAsync(cardEditPage);
             }
         }
 
@@ -183,14 +183,14 @@ namespace Flashcard.Portable
 
         protected override void OnAppearing()
         {
-            cards = cardItemDatabase.GetItemById(card_id); 
+            card = cardItemDatabase.GetItemById(card_id); 
             // Language comes from the setting loaded once in the constructor, so a settings change
             // made while this page exists is not reflected here.
-            isfrontEnglish=currentSetting.front_language;
-            isbackEnglish=currentSetting.back_language;
+            frontLanguage=currentSetting.front_language;
+            backLanguage=currentSetting.back_language;
             // Speech is offered only when the side's language is exactly "English". Any other
             // value, including null, hides the icon.
-            if (isfrontEnglish == "English")
+            if (frontLanguage == "English")
             {
                 soundfront.IsVisible = true;
 
@@ -198,26 +198,26 @@ namespace Flashcard.Portable
             else{
                 soundfront.IsVisible = false;
             }
-            if (isbackEnglish == "English")
+            if (backLanguage == "English")
             {
                 soundback.IsVisible = true;
             }
             else{
                 soundback.IsVisible = false;
             }
-            cards = cardItemDatabase.GetItemById(card_id);
+            card = cardItemDatabase.GetItemById(card_id);
             // Card is re-read on every appearance so edits made in CardEditPage show when this
             // page returns to the foreground.
-            frontText.Text = RemoveBrTag(cards.front);
-            backText.Text = RemoveBrTag(cards.back);
+            frontText.Text = RemoveBrTag(card.front);
+            backText.Text = RemoveBrTag(card.back);
                 // When the card has a picture, the text drops to the bottom as a caption in white
                 // on 50% black so it stays readable over any image. Without a picture, the text is
                 // centred in the user's colours instead.
-                if (cards.front_image!=null)
+                if (card.front_image!=null)
                 {
                     // The factory opens a new MemoryStream over the byte array each time the image
                     // source asks, so the stream is never shared between loads.
-                    frontImage.Source = ImageSource.FromStream(() => new MemoryStream(cards.front_image));
+                    frontImage.Source = ImageSource.FromStream(() => new MemoryStream(card.front_image));
                     frontText.VerticalOptions = LayoutOptions.EndAndExpand;
                     frontText.TextColor = Color.White;
                     frontText.BackgroundColor = Color.Black.MultiplyAlpha(0.5);
@@ -234,9 +234,9 @@ namespace Flashcard.Portable
                     frontText.TextColor = nameToColor[currentSetting.front_text_color];
                 }
 
-                if (cards.back_image!=null)
+                if (card.back_image!=null)
                 {
-                    backImage.Source = ImageSource.FromStream(() => new MemoryStream(cards.back_image));
+                    backImage.Source = ImageSource.FromStream(() => new MemoryStream(card.back_image));
                     backText.VerticalOptions = LayoutOptions.EndAndExpand;
                     backText.TextColor = Color.White;
                     backText.BackgroundColor = Color.Black.MultiplyAlpha(0.5);
