@@ -27,11 +27,11 @@ namespace Flashcard.Portable
 			App.currentBackHintImage = null;
 			currentCardId = cardId;
 			//Get existing card values based on card id
-			var cardItems = cardItemDatabase.GetItemById(cardId);
-			App.currentFrontImage = cardItems.front_image;
-			App.currentFrontHintImage = cardItems.front_hint_image;
-			App.currentBackImage = cardItems.back_image;
-			App.currentBackHintImage = cardItems.back_hint_image;
+			var card = cardItemDatabase.GetItemById(cardId);
+			App.currentFrontImage = card.front_image;
+			App.currentFrontHintImage = card.front_hint_image;
+			App.currentBackImage = card.back_image;
+			App.currentBackHintImage = card.back_hint_image;
 			NavigationPage.SetHasNavigationBar (this, true);
 			RemoveBrTagConverter converter = new RemoveBrTagConverter ();
 			//Edit card form UI component initialization and controlling steps
