@@ -299,8 +299,7 @@ namespace Flashcard.Portable
 		//Update selected card with the edit form values
 		public void UpdateCard(int cardId)
 		{
-			sf_card cardItem = new sf_card ();
-			cardItem = cardItemDatabase.GetItemById (cardId);
+			sf_card cardItem = cardItemDatabase.GetItemById (cardId);
 			// Only a card with no recorded review is sent back to box 0. A card that has been
 			// reviewed keeps its box number when its text or images are edited.
 			if (string.IsNullOrEmpty (cardItem.last_review)) {
