@@ -24,7 +24,7 @@ namespace Flashcard.Portable
 		string currentFolderName;
 
 		CachedImage warning;
-		Label homeLbl, hierarchyLbl, cardsetNameLbl;
+		Label homeLbl, hierarchyLbl, folderNameLbl;
 		Label cardsetName;
 		Label cardsetDescriptionLbl, infoCardset;
 
@@ -85,7 +85,7 @@ namespace Flashcard.Portable
 				FontAttributes = FontAttributes.Bold,
 				FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
 			};
-			cardsetNameLbl = new Label
+			folderNameLbl = new Label
 			{
 				FontFamily = "HelveticaNeue-Medium",
 				FontAttributes = FontAttributes.Bold,
@@ -160,7 +160,7 @@ namespace Flashcard.Portable
 			quizBtn.Clicked += quizBtn_Clicked;
 			matchingBtn.Clicked += matchingBtn_Clicked;
 
-			cardsetNameLbl.Text = currentFolderName;
+			folderNameLbl.Text = currentFolderName;
 			cardsetName.Text = currentCardsetName;
 			cardsetDescriptionLbl.Text = "";
 
@@ -186,7 +186,7 @@ namespace Flashcard.Portable
 
 			grid.Children.Add(homeLbl, 0, 0);
 			grid.Children.Add(hierarchyLbl, 1, 0);
-			grid.Children.Add(cardsetNameLbl, 2, 0);
+			grid.Children.Add(folderNameLbl, 2, 0);
 
 			//STACK CONTAINER
 
@@ -290,7 +290,7 @@ namespace Flashcard.Portable
 
 			// Width is computed while the labels are not laid out yet, so homeLbl.Width and
 			// hierarchyLbl.Width are probably still unset here.
-			cardsetNameLbl.WidthRequest = App.ScreenWidth - homeLbl.Width - hierarchyLbl.Width - 25;
+			folderNameLbl.WidthRequest = App.ScreenWidth - homeLbl.Width - hierarchyLbl.Width - 25;
 		}
 
 		void editCardset_Tapped(object sender, EventArgs e)
@@ -513,8 +513,8 @@ namespace Flashcard.Portable
 				{
 					Navigation.PopAsync();
 				};
-				cardsetNameLbl.GestureRecognizers.Clear();
-				cardsetNameLbl.GestureRecognizers.Add(layout_tap);
+				folderNameLbl.GestureRecognizers.Clear();
+				folderNameLbl.GestureRecognizers.Add(layout_tap);
 
 				//Update Total forgot cards
 				var dataCardset = cardsetItemDatabase.GetItemById(App.currentCardsetID);
