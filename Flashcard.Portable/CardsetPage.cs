@@ -277,12 +277,12 @@ namespace Flashcard.Portable
 
 
 
-			var layout_tap = new TapGestureRecognizer();
-			layout_tap.Tapped += (s, e) =>
+			var home_tap = new TapGestureRecognizer();
+			home_tap.Tapped += (s, e) =>
 			{
 				OnHome(s, e);
 			};
-			homeLbl.GestureRecognizers.Add(layout_tap);
+			homeLbl.GestureRecognizers.Add(home_tap);
 
 			var cardsetName_tap = new TapGestureRecognizer();
 			cardsetName_tap.Tapped += editCardset_Tapped;
@@ -508,13 +508,13 @@ namespace Flashcard.Portable
 				infoCardset.GestureRecognizers.Clear();
 				infoCardset.GestureRecognizers.Add(infocardset_tap);
 
-				var layout_tap = new TapGestureRecognizer();
-				layout_tap.Tapped += (s, e) =>
+				var folderName_tap = new TapGestureRecognizer();
+				folderName_tap.Tapped += (s, e) =>
 				{
 					Navigation.PopAsync();
 				};
 				folderNameLbl.GestureRecognizers.Clear();
-				folderNameLbl.GestureRecognizers.Add(layout_tap);
+				folderNameLbl.GestureRecognizers.Add(folderName_tap);
 
 				//Update Total forgot cards
 				var dataCardset = cardsetItemDatabase.GetItemById(App.currentCardsetID);
