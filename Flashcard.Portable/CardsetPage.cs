@@ -378,7 +378,7 @@ namespace Flashcard.Portable
 
 		public Button CreateButtonGames(string text)
 		{
-			var btn = new Button
+			return new Button
 			{
 				Text = text,
 				WidthRequest = App.ScreenWidth / 2 - 15,
@@ -389,8 +389,6 @@ namespace Flashcard.Portable
 				BorderColor = Color.FromHex("ffcc33"),
 				BackgroundColor = Color.FromHex("ffcc33"),
 			};
-
-			return btn;
 		}
 
 		public Label CreateLabelBox()
