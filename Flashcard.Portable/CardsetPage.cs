@@ -13,8 +13,8 @@ namespace Flashcard.Portable
 {
 	public class CardsetPage : ContentPage
 	{
-		FolderItemDatabase folderItem;
-		CardItemDatabase cardItem;
+		FolderItemDatabase folderItemDatabase;
+		CardItemDatabase cardItemDatabase;
 		CardsetItemDatabase cardsetItemDatabase;
 
 
@@ -49,8 +49,8 @@ namespace Flashcard.Portable
 
 		public CardsetPage(bool isFromHome)
 		{
-			folderItem = new FolderItemDatabase();
-			cardItem = new CardItemDatabase();
+			folderItemDatabase = new FolderItemDatabase();
+			cardItemDatabase = new CardItemDatabase();
 			cardsetItemDatabase = new CardsetItemDatabase();
 
 			currentCardsetID = App.currentCardsetID;
@@ -409,7 +409,7 @@ namespace Flashcard.Portable
 		/// </summary>
 		async Task<int> CountBoxNumber()
 		{
-			var allCards = cardItem.GetCardByCardsetId(currentCardsetID);
+			var allCards = cardItemDatabase.GetCardByCardsetId(currentCardsetID);
 
 			box0Count = allCards.Where(x => x.box_number == 0 && x.last_review != null).Count();
 			neverStudy = allCards.Where(x => x.box_number == 0 && x.last_review == null).Count();
@@ -581,7 +581,7 @@ namespace Flashcard.Portable
 		void quizBtn_Clicked(object sender, EventArgs e)
 		{
 			List<sf_card> listCards = new List<sf_card>();
-			foreach (var item in cardItem.GetCardByCardsetId(currentCardsetID))
+			foreach (var item in cardItemDatabase.GetCardByCardsetId(currentCardsetID))
 			{
 				listCards.Add(item);
 			}
@@ -612,7 +612,7 @@ namespace Flashcard.Portable
 			{
 				// On WinPhone the study page loads cards itself by deck id. Other platforms get
 				// the cached list.
-				studyPage = new StudyModePageIOS(cardItem.GetCardByCardsetId(currentCardsetID), false, false);
+				studyPage = new StudyModePageIOS(cardItemDatabase.GetCardByCardsetId(currentCardsetID), false, false);
 				Navigation.PushAsync(studyPage);
 				return;
 			}
@@ -626,7 +626,7 @@ namespace Flashcard.Portable
 		{
 			List<sf_card> listCards = new List<sf_card>();
 
-			foreach (var item in cardItem.GetCardByCardsetId(currentCardsetID))
+			foreach (var item in cardItemDatabase.GetCardByCardsetId(currentCardsetID))
 			{
 				listCards.Add(item);
 			}
@@ -702,7 +702,7 @@ namespace Flashcard.Portable
 
 		public void OnStudy(object sender, EventArgs e)
 		{
-			var studyPage = new StudyModePageIOS(cardItem.GetCardByCardsetId(currentCardsetID), false, false);
+			var studyPage = new StudyModePageIOS(cardItemDatabase.GetCardByCardsetId(currentCardsetID), false, false);
 			Navigation.PushAsync(studyPage);
 		}
 	}

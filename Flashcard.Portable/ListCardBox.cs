@@ -8,7 +8,7 @@ namespace Flashcard.Portable
 {
     public class ListCardBox : ContentPage
     {
-        CardItemDatabase cardItem;
+        CardItemDatabase cardItemDatabase;
         CardsetItemDatabase cardsetItemDatabase;
         Button backPage;
         Label title;
@@ -24,7 +24,7 @@ namespace Flashcard.Portable
         public ListCardBox(IEnumerable<sf_card> itemCards)
         {
 
-            cardItem = new CardItemDatabase();
+            cardItemDatabase = new CardItemDatabase();
             cardsetItemDatabase = new CardsetItemDatabase();
          
             backPage = new Button
@@ -120,7 +120,7 @@ namespace Flashcard.Portable
             // it by card_id. Removal matches the sf_card instance that was sent with the message.
             MessagingCenter.Subscribe<sf_card>(this, "delete", (sf_card card) => {
                 this.cards.Remove(card);
-                this.cardItem.DeleteItem(card.card_id);
+                this.cardItemDatabase.DeleteItem(card.card_id);
                 App.cardsetFlag = true;
                 App.cardsetListFlag = true;
             });
@@ -170,7 +170,7 @@ namespace Flashcard.Portable
             // Reload this set's cards from the database rather than trusting the in-memory list,
             // so the count below reflects deletions made on this page. The -1 box number is passed
             // as it stands.
-            cards = new ObservableCollection<sf_card>(cardItem.GetCardsByCardsetIdAndBoxNum(cardset_id, -1, false, false));
+            cards = new ObservableCollection<sf_card>(cardItemDatabase.GetCardsByCardsetIdAndBoxNum(cardset_id, -1, false, false));
             if (isFromCardset)
             {
             
@@ -217,7 +217,7 @@ namespace Flashcard.Portable
         protected override bool OnBackButtonPressed()
         {
             // Mirrors backPage_Clicked so hardware back and the Back button end on the same page.
-            cards = new ObservableCollection<sf_card>(cardItem.GetCardsByCardsetIdAndBoxNum(cardset_id, -1, false, false));
+            cards = new ObservableCollection<sf_card>(cardItemDatabase.GetCardsByCardsetIdAndBoxNum(cardset_id, -1, false, false));
             if (isFromCardset)
             {
                 if (cards.Count > 0)
