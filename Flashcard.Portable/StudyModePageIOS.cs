@@ -776,8 +776,7 @@ namespace Flashcard.Portable
                 // place that filter runs, and it runs every time the page appears.
                 // Convert.ToDateTime uses the current culture and throws FormatException on text
                 // it cannot read.
-                var cardsExpired = itemCards.Where(x => Convert.ToDateTime(x.expired_date) < Convert.ToDateTime(timeNow));
-                itemCards = cardsExpired;
+                itemCards = itemCards.Where(x => Convert.ToDateTime(x.expired_date) < Convert.ToDateTime(timeNow));
             }
             else if (isAllExpired == true)
             {
@@ -1039,8 +1038,7 @@ namespace Flashcard.Portable
             label.TextColor = Color.White;
            
             label.BackgroundColor = Color.Black.MultiplyAlpha(0.5);
-            string result = RemoveBrTag(label.Text);
-            label.Text = result;
+            label.Text = RemoveBrTag(label.Text);
 
         }
         /// <summary>
@@ -1051,8 +1049,7 @@ namespace Flashcard.Portable
         {
             label.TextColor = textColor;
             grid.BackgroundColor = backgroundColor;
-            string result = RemoveBrTag(label.Text);
-            label.Text = result;
+            label.Text = RemoveBrTag(label.Text);
         }
         public void Speak(string text)
         {
