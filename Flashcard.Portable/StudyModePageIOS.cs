@@ -359,7 +359,7 @@ namespace Flashcard.Portable
                 ChangeLayoutWithoutImage(frontLbl, frontBackgroundColor, frontTextColor, grid);
             }
             // Add layout into Stack
-            var stackLeft = new StackLayout
+            var cardView = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 Children =
@@ -385,7 +385,7 @@ namespace Flashcard.Portable
                     }
                 }
             };
-            layout.Children.Add(stackLeft);
+            layout.Children.Add(cardView);
 
             // gesture change side
             var gestureFlip = new TapGestureRecognizer();
@@ -692,7 +692,7 @@ namespace Flashcard.Portable
                 UpdateListCard(true, card);
                 // The card's layout is removed before DisplayAlert, so the end-of-round check runs
                 // after the last card has left the screen.
-                layout.Children.Remove(stackLeft);
+                layout.Children.Remove(cardView);
                 DisplayAlert();
             };
             forgotBtn.Clicked += (object sender, EventArgs e) =>
@@ -700,7 +700,7 @@ namespace Flashcard.Portable
                 DependencyService.Get<ITextToSpeech>().StopSpeak();
                 if (isFirstCircle) UpdateDatabase(false, card);
                 UpdateListCard(false, card);
-                layout.Children.Remove(stackLeft);
+                layout.Children.Remove(cardView);
                 DisplayAlert();
             };
         }
