@@ -943,8 +943,8 @@ namespace Flashcard.Portable
             // the learner can study them again; once none are left, the session is finished.
             if (remainCard.Count > 0 && cardsCount == displayCard.Count)
             {
-                var result = await DisplayAlert("Have " + remainCard.Count + " cards forgot", string.Empty, "Keep study", "Cancel");
-                if (result)
+                var keepStudying = await DisplayAlert("Have " + remainCard.Count + " cards forgot", string.Empty, "Keep study", "Cancel");
+                if (keepStudying)
                 {
 
                     // The next round shows only the cards still in remainCard. cardsCount goes
