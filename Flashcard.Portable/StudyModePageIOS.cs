@@ -29,7 +29,7 @@ namespace Flashcard.Portable
         Button shuffleBtn;
         Button boxPickerBtn,textSizebtn;
         Dictionary<string, NamedSize> nameToNamedSize;
-        StackLayout result, layout, header;
+        StackLayout pageLayout, layout, header;
         Xamarin.Forms.ScrollView scrollView;
         FileImageSource forgotImg, flipImg, gotitImg;
         Dictionary<string, Color> nameToColor;
@@ -59,7 +59,7 @@ namespace Flashcard.Portable
                 {"Small",NamedSize.Small },{"Large",NamedSize.Large },{"Medium",NamedSize.Medium },{"Micro",NamedSize.Micro }
             };
             textSizebtn = new Button() { VerticalOptions = LayoutOptions.CenterAndExpand, Text="Size", HorizontalOptions = LayoutOptions.Fill,Font = Font.SystemFontOfSize(NamedSize.Medium) };
-            result = new StackLayout() { Orientation = StackOrientation.Vertical };
+            pageLayout = new StackLayout() { Orientation = StackOrientation.Vertical };
             layout = new StackLayout() { Padding = new Thickness(0, 0, 0, 0) };
             scrollView = new Xamarin.Forms.ScrollView();
             forgotImg = new FileImageSource() { File = Device.OnPlatform<string>("forgotBtn.png", "forgotBtn.png", "Assets\\forgotBtn.png") };
@@ -121,11 +121,11 @@ namespace Flashcard.Portable
                     }
                 }
             };
-            result.Children.Add(header);
+            pageLayout.Children.Add(header);
             scrollView.Content = layout;
-            result.Children.Add(scrollView);
+            pageLayout.Children.Add(scrollView);
             Task.Delay(500);
-            Content = result;
+            Content = pageLayout;
             boxPickerBtn.Clicked += boxPickerBtn_Clicked;
         }
         async void boxPickerBtn_Clicked(object sender, EventArgs e)
