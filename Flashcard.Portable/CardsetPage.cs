@@ -13,8 +13,8 @@ namespace Flashcard.Portable
 {
 	public class CardsetPage : ContentPage
 	{
-		FolderItemDatabase folderItem;
-		CardItemDatabase cardItem;
+		FolderItemDatabase folderItemDatabase;
+		CardItemDatabase cardItemDatabase;
 		CardsetItemDatabase cardsetItemDatabase;
 
 
@@ -24,7 +24,7 @@ namespace Flashcard.Portable
 		string currentFolderName;
 
 		CachedImage warning;
-		Label homeLbl, hierarchyLbl, cardsetNameLbl;
+		Label homeLbl, hierarchyLbl, folderNameLbl;
 		Label cardsetName;
 		Label cardsetDescriptionLbl, infoCardset;
 
@@ -49,8 +49,8 @@ namespace Flashcard.Portable
 
 		public CardsetPage(bool isFromHome)
 		{
-			folderItem = new FolderItemDatabase();
-			cardItem = new CardItemDatabase();
+			folderItemDatabase = new FolderItemDatabase();
+			cardItemDatabase = new CardItemDatabase();
 			cardsetItemDatabase = new CardsetItemDatabase();
 
 			currentCardsetID = App.currentCardsetID;
@@ -85,7 +85,7 @@ namespace Flashcard.Portable
 				FontAttributes = FontAttributes.Bold,
 				FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
 			};
-			cardsetNameLbl = new Label
+			folderNameLbl = new Label
 			{
 				FontFamily = "HelveticaNeue-Medium",
 				FontAttributes = FontAttributes.Bold,
@@ -160,7 +160,7 @@ namespace Flashcard.Portable
 			quizBtn.Clicked += quizBtn_Clicked;
 			matchingBtn.Clicked += matchingBtn_Clicked;
 
-			cardsetNameLbl.Text = currentFolderName;
+			folderNameLbl.Text = currentFolderName;
 			cardsetName.Text = currentCardsetName;
 			cardsetDescriptionLbl.Text = "";
 
@@ -186,7 +186,7 @@ namespace Flashcard.Portable
 
 			grid.Children.Add(homeLbl, 0, 0);
 			grid.Children.Add(hierarchyLbl, 1, 0);
-			grid.Children.Add(cardsetNameLbl, 2, 0);
+			grid.Children.Add(folderNameLbl, 2, 0);
 
 			//STACK CONTAINER
 
@@ -277,12 +277,12 @@ namespace Flashcard.Portable
 
 
 
-			var layout_tap = new TapGestureRecognizer();
-			layout_tap.Tapped += (s, e) =>
+			var home_tap = new TapGestureRecognizer();
+			home_tap.Tapped += (s, e) =>
 			{
 				OnHome(s, e);
 			};
-			homeLbl.GestureRecognizers.Add(layout_tap);
+			homeLbl.GestureRecognizers.Add(home_tap);
 
 			var cardsetName_tap = new TapGestureRecognizer();
 			cardsetName_tap.Tapped += editCardset_Tapped;
@@ -290,7 +290,7 @@ namespace Flashcard.Portable
 
 			// Width is computed while the labels are not laid out yet, so homeLbl.Width and
 			// hierarchyLbl.Width are probably still unset here.
-			cardsetNameLbl.WidthRequest = App.ScreenWidth - homeLbl.Width - hierarchyLbl.Width - 25;
+			folderNameLbl.WidthRequest = App.ScreenWidth - homeLbl.Width - hierarchyLbl.Width - 25;
 		}
 
 		void editCardset_Tapped(object sender, EventArgs e)
@@ -378,7 +378,7 @@ namespace Flashcard.Portable
 
 		public Button CreateButtonGames(string text)
 		{
-			var btn = new Button
+			return new Button
 			{
 				Text = text,
 				WidthRequest = App.ScreenWidth / 2 - 15,
@@ -389,8 +389,6 @@ namespace Flashcard.Portable
 				BorderColor = Color.FromHex("ffcc33"),
 				BackgroundColor = Color.FromHex("ffcc33"),
 			};
-
-			return btn;
 		}
 
 		public Label CreateLabelBox()
@@ -411,7 +409,7 @@ namespace Flashcard.Portable
 		/// </summary>
 		async Task<int> CountBoxNumber()
 		{
-			var allCards = cardItem.GetCardByCardsetId(currentCardsetID);
+			var allCards = cardItemDatabase.GetCardByCardsetId(currentCardsetID);
 
 			box0Count = allCards.Where(x => x.box_number == 0 && x.last_review != null).Count();
 			neverStudy = allCards.Where(x => x.box_number == 0 && x.last_review == null).Count();
@@ -508,13 +506,13 @@ namespace Flashcard.Portable
 				infoCardset.GestureRecognizers.Clear();
 				infoCardset.GestureRecognizers.Add(infocardset_tap);
 
-				var layout_tap = new TapGestureRecognizer();
-				layout_tap.Tapped += (s, e) =>
+				var folderName_tap = new TapGestureRecognizer();
+				folderName_tap.Tapped += (s, e) =>
 				{
 					Navigation.PopAsync();
 				};
-				cardsetNameLbl.GestureRecognizers.Clear();
-				cardsetNameLbl.GestureRecognizers.Add(layout_tap);
+				folderNameLbl.GestureRecognizers.Clear();
+				folderNameLbl.GestureRecognizers.Add(folderName_tap);
 
 				//Update Total forgot cards
 				var dataCardset = cardsetItemDatabase.GetItemById(App.currentCardsetID);
@@ -583,7 +581,7 @@ namespace Flashcard.Portable
 		void quizBtn_Clicked(object sender, EventArgs e)
 		{
 			List<sf_card> listCards = new List<sf_card>();
-			foreach (var item in cardItem.GetCardByCardsetId(currentCardsetID))
+			foreach (var item in cardItemDatabase.GetCardByCardsetId(currentCardsetID))
 			{
 				listCards.Add(item);
 			}
@@ -614,7 +612,7 @@ namespace Flashcard.Portable
 			{
 				// On WinPhone the study page loads cards itself by deck id. Other platforms get
 				// the cached list.
-				studyPage = new StudyModePageIOS(cardItem.GetCardByCardsetId(currentCardsetID), false, false);
+				studyPage = new StudyModePageIOS(cardItemDatabase.GetCardByCardsetId(currentCardsetID), false, false);
 				Navigation.PushAsync(studyPage);
 				return;
 			}
@@ -628,7 +626,7 @@ namespace Flashcard.Portable
 		{
 			List<sf_card> listCards = new List<sf_card>();
 
-			foreach (var item in cardItem.GetCardByCardsetId(currentCardsetID))
+			foreach (var item in cardItemDatabase.GetCardByCardsetId(currentCardsetID))
 			{
 				listCards.Add(item);
 			}
@@ -704,7 +702,7 @@ namespace Flashcard.Portable
 
 		public void OnStudy(object sender, EventArgs e)
 		{
-			var studyPage = new StudyModePageIOS(cardItem.GetCardByCardsetId(currentCardsetID), false, false);
+			var studyPage = new StudyModePageIOS(cardItemDatabase.GetCardByCardsetId(currentCardsetID), false, false);
 			Navigation.PushAsync(studyPage);
 		}
 	}

@@ -29,7 +29,7 @@ namespace Flashcard.Portable
         Button shuffleBtn;
         Button boxPickerBtn,textSizebtn;
         Dictionary<string, NamedSize> nameToNamedSize;
-        StackLayout result, layout, header;
+        StackLayout pageLayout, layout, header;
         Xamarin.Forms.ScrollView scrollView;
         FileImageSource forgotImg, flipImg, gotitImg;
         Dictionary<string, Color> nameToColor;
@@ -59,7 +59,7 @@ namespace Flashcard.Portable
                 {"Small",NamedSize.Small },{"Large",NamedSize.Large },{"Medium",NamedSize.Medium },{"Micro",NamedSize.Micro }
             };
             textSizebtn = new Button() { VerticalOptions = LayoutOptions.CenterAndExpand, Text="Size", HorizontalOptions = LayoutOptions.Fill,Font = Font.SystemFontOfSize(NamedSize.Medium) };
-            result = new StackLayout() { Orientation = StackOrientation.Vertical };
+            pageLayout = new StackLayout() { Orientation = StackOrientation.Vertical };
             layout = new StackLayout() { Padding = new Thickness(0, 0, 0, 0) };
             scrollView = new Xamarin.Forms.ScrollView();
             forgotImg = new FileImageSource() { File = Device.OnPlatform<string>("forgotBtn.png", "forgotBtn.png", "Assets\\forgotBtn.png") };
@@ -121,11 +121,11 @@ namespace Flashcard.Portable
                     }
                 }
             };
-            result.Children.Add(header);
+            pageLayout.Children.Add(header);
             scrollView.Content = layout;
-            result.Children.Add(scrollView);
+            pageLayout.Children.Add(scrollView);
             Task.Delay(500);
-            Content = result;
+            Content = pageLayout;
             boxPickerBtn.Clicked += boxPickerBtn_Clicked;
         }
         async void boxPickerBtn_Clicked(object sender, EventArgs e)
@@ -359,7 +359,7 @@ namespace Flashcard.Portable
                 ChangeLayoutWithoutImage(frontLbl, frontBackgroundColor, frontTextColor, grid);
             }
             // Add layout into Stack
-            var stackLeft = new StackLayout
+            var cardView = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 Children =
@@ -385,7 +385,7 @@ namespace Flashcard.Portable
                     }
                 }
             };
-            layout.Children.Add(stackLeft);
+            layout.Children.Add(cardView);
 
             // gesture change side
             var gestureFlip = new TapGestureRecognizer();
@@ -692,7 +692,7 @@ namespace Flashcard.Portable
                 UpdateListCard(true, card);
                 // The card's layout is removed before DisplayAlert, so the end-of-round check runs
                 // after the last card has left the screen.
-                layout.Children.Remove(stackLeft);
+                layout.Children.Remove(cardView);
                 DisplayAlert();
             };
             forgotBtn.Clicked += (object sender, EventArgs e) =>
@@ -700,7 +700,7 @@ namespace Flashcard.Portable
                 DependencyService.Get<ITextToSpeech>().StopSpeak();
                 if (isFirstCircle) UpdateDatabase(false, card);
                 UpdateListCard(false, card);
-                layout.Children.Remove(stackLeft);
+                layout.Children.Remove(cardView);
                 DisplayAlert();
             };
         }
@@ -776,8 +776,7 @@ namespace Flashcard.Portable
                 // place that filter runs, and it runs every time the page appears.
                 // Convert.ToDateTime uses the current culture and throws FormatException on text
                 // it cannot read.
-                var cardsExpired = itemCards.Where(x => Convert.ToDateTime(x.expired_date) < Convert.ToDateTime(timeNow));
-                itemCards = cardsExpired;
+                itemCards = itemCards.Where(x => Convert.ToDateTime(x.expired_date) < Convert.ToDateTime(timeNow));
             }
             else if (isAllExpired == true)
             {
@@ -944,8 +943,8 @@ namespace Flashcard.Portable
             // the learner can study them again; once none are left, the session is finished.
             if (remainCard.Count > 0 && cardsCount == displayCard.Count)
             {
-                var result = await DisplayAlert("Have " + remainCard.Count + " cards forgot", string.Empty, "Keep study", "Cancel");
-                if (result)
+                var keepStudying = await DisplayAlert("Have " + remainCard.Count + " cards forgot", string.Empty, "Keep study", "Cancel");
+                if (keepStudying)
                 {
 
                     // The next round shows only the cards still in remainCard. cardsCount goes
@@ -1039,8 +1038,7 @@ namespace Flashcard.Portable
             label.TextColor = Color.White;
            
             label.BackgroundColor = Color.Black.MultiplyAlpha(0.5);
-            string result = RemoveBrTag(label.Text);
-            label.Text = result;
+            label.Text = RemoveBrTag(label.Text);
 
         }
         /// <summary>
@@ -1051,8 +1049,7 @@ namespace Flashcard.Portable
         {
             label.TextColor = textColor;
             grid.BackgroundColor = backgroundColor;
-            string result = RemoveBrTag(label.Text);
-            label.Text = result;
+            label.Text = RemoveBrTag(label.Text);
         }
         public void Speak(string text)
         {
