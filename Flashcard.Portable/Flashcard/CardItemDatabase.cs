@@ -115,9 +115,7 @@ namespace Flashcard
 			lock (locker)
 			{
 				string query = "SELECT * FROM sf_card WHERE cardset_id = ? order by box_number ASC;";
-				IEnumerable<sf_card> tempList;
-				tempList = database.Query<sf_card>(query, cardsetId);
-				return tempList;
+				return database.Query<sf_card>(query, cardsetId);
 			}
 		}
 
