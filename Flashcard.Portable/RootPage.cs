@@ -78,7 +78,7 @@ namespace Flashcard.Portable
 
 			// "GoHome" selects the first menu item and "GoFeedback" below selects the last. Both
 			// depend on the order in which MenuPage adds its items.
-			MessagingCenter.Subscribe<sf_card>(this, "GoHome", delegate(sf_card campaignController)
+			MessagingCenter.Subscribe<sf_card>(this, "GoHome", delegate(sf_card sender)
 				{
 					try
 					{
@@ -90,7 +90,7 @@ namespace Flashcard.Portable
 					}
 				}
 			);
-			MessagingCenter.Subscribe<sf_card>(this, "GoFeedback", delegate(sf_card campaignController)
+			MessagingCenter.Subscribe<sf_card>(this, "GoFeedback", delegate(sf_card sender)
 				{
 					try
 					{
