@@ -15,7 +15,7 @@ namespace Flashcard.Portable
 
 		private CardsetItemDatabase cardsetItemDatabase = new CardsetItemDatabase();
 		private StudySessionItemDatabase sessionItemDatabase = new StudySessionItemDatabase();
-		private CardItemDatabase cardItem = new CardItemDatabase();
+		private CardItemDatabase cardItemDatabase = new CardItemDatabase();
 		private StudyProgressItemDatabase studyProgressItemDatabase = new StudyProgressItemDatabase();
 
 		private infoFlashcard infoFlashcard = new infoFlashcard();
@@ -47,7 +47,7 @@ namespace Flashcard.Portable
 					infoFlashcard = new infoFlashcard();
 					infoFlashcard.cardset_name = sc.cardset_name;
 					// Fetched for every session, but the result is not used below.
-					var listCard = cardItem.GetCardByCardsetId(sc.cardset_id);
+					var listCard = cardItemDatabase.GetCardByCardsetId(sc.cardset_id);
 					// study_type 1 is study, 2 slideshow, 3 quiz and 4 matching. Any other value
 					// gets the cardset icon.
 					if (ss.study_type == 1)
