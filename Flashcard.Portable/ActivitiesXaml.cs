@@ -76,23 +76,23 @@ namespace Flashcard.Portable
 						var d1 = Convert.ToDateTime(ss.start_time);
 						var d2 = Convert.ToDateTime(ss.end_time);
 
-						var dd = d2.Subtract(d1);
+						var duration = d2.Subtract(d1);
 
 						// Rounded to whole units. For example, 61 seconds shows as "1m", 89
 						// minutes rounds to 89 and shows "89m", and 90 minutes shows "2h" because
 						// 1.5 hours rounds to 2.
-						int t = Convert.ToInt32(dd.TotalSeconds);
+						int t = Convert.ToInt32(duration.TotalSeconds);
 						if (t <= 60)
 						{
 							infoFlashcard.timeStudy = t + "s";
 						}
 						else
 						{
-							t = Convert.ToInt32(dd.TotalMinutes);
+							t = Convert.ToInt32(duration.TotalMinutes);
 							infoFlashcard.timeStudy = t + "m";
 							if (t >= 60)
 							{
-								t = Convert.ToInt32(dd.TotalHours);
+								t = Convert.ToInt32(duration.TotalHours);
 								infoFlashcard.timeStudy = t + "h";
 							}
 						}
