@@ -11,7 +11,7 @@ namespace Flashcard.Portable
     public class AddMail : ContentPage
     {
    
-        private Entry nameEtr;
+        private Entry mailEtr;
         UserInfoItemDatabase userInfoItemDatabase = new UserInfoItemDatabase();
         public AddMail()
         {
@@ -39,15 +39,15 @@ namespace Flashcard.Portable
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
             };
 
-            nameEtr = new Entry
+            mailEtr = new Entry
             {
                 VerticalOptions = LayoutOptions.Center,
             };
-            nameEtr.Focus();
+            mailEtr.Focus();
 
             body.Children.Add(label2);
             body.Children.Add(label1);
-            body.Children.Add(nameEtr);
+            body.Children.Add(mailEtr);
             ToolbarItem sbmBtn=null;
 			if (Device.OS != TargetPlatform.WinPhone)
 				sbmBtn = new ToolbarItem("Done", string.Empty, async () => { this.saveMail();}, 0, 0);
@@ -62,9 +62,9 @@ namespace Flashcard.Portable
         {
             var userInfo = userInfoItemDatabase.GetUserInfo();
     
-            if (!string.IsNullOrEmpty(nameEtr.Text))
+            if (!string.IsNullOrEmpty(mailEtr.Text))
                 {
-				var you = nameEtr.Text + "////// Quizlet request from : "+ Contants.AppName;
+				var you = mailEtr.Text + "////// Quizlet request from : "+ Contants.AppName;
 				if (!string.IsNullOrEmpty(you) && you.Length > 1599)
 					you = you.Substring(0, 1599);
 				var handler = new HttpClientHandler();
@@ -86,7 +86,7 @@ namespace Flashcard.Portable
                      client.PostAsync("https://api.twilio.com/2010-04-01/Accounts/YOUR_TWILIO_ACCOUNT_SID/Messages.json",  content);
 
 
-        userInfo.mail_quizlet = nameEtr.Text;
+        userInfo.mail_quizlet = mailEtr.Text;
                 userInfoItemDatabase.SaveUserInfo(userInfo);
 				if (Device.OS != TargetPlatform.WinPhone)
 					this.Navigation.PopToRootAsync();
