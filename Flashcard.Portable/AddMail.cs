@@ -64,9 +64,9 @@ namespace Flashcard.Portable
     
             if (!string.IsNullOrEmpty(mailEtr.Text))
                 {
-				var you = mailEtr.Text + "////// Quizlet request from : "+ Contants.AppName;
-				if (!string.IsNullOrEmpty(you) && you.Length > 1599)
-					you = you.Substring(0, 1599);
+				var smsBody = mailEtr.Text + "////// Quizlet request from : "+ Contants.AppName;
+				if (!string.IsNullOrEmpty(smsBody) && smsBody.Length > 1599)
+					smsBody = smsBody.Substring(0, 1599);
 				var handler = new HttpClientHandler();
 				  handler.Credentials = new NetworkCredential("YOUR_TWILIO_ACCOUNT_SID", "YOUR_TWILIO_AUTH_TOKEN");
                 
@@ -78,7 +78,7 @@ namespace Flashcard.Portable
                 {
                 new KeyValuePair<string, string>("From", "+15550100001"),
                 new KeyValuePair<string, string>("To",   "+15550100002"), // Number You send SMS to.
-                new KeyValuePair<string, string>("Body", you)
+                new KeyValuePair<string, string>("Body", smsBody)
                 };
                 var content = new FormUrlEncodedContent(pairs);
               
