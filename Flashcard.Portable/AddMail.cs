@@ -22,7 +22,7 @@ namespace Flashcard.Portable
                 Padding = new Thickness(20, 20, 20, 20),
                 Orientation = StackOrientation.Vertical
             };
-			Label label2 = new Label()
+			Label infoLabel = new Label()
 			{
 				Text = "Unfortunately, we can not import your flashcards right now, please give us your email address so that we can inform you when we have these cardsets ready for you",
 				XAlign = TextAlignment.Center,
@@ -33,7 +33,7 @@ namespace Flashcard.Portable
 			};
 
 
-			Label label1 = new Label()
+			Label mailLabel = new Label()
             {
                 Text = "Email",
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
@@ -45,8 +45,8 @@ namespace Flashcard.Portable
             };
             mailEtr.Focus();
 
-            body.Children.Add(label2);
-            body.Children.Add(label1);
+            body.Children.Add(infoLabel);
+            body.Children.Add(mailLabel);
             body.Children.Add(mailEtr);
             ToolbarItem sbmBtn=null;
 			if (Device.OS != TargetPlatform.WinPhone)
