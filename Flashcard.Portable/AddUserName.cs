@@ -23,7 +23,7 @@ namespace Flashcard.Portable
 				FontSize = Device.GetNamedSize (NamedSize.Medium, typeof(Label)),
 				VerticalOptions = LayoutOptions.Center
 			};
-			var folderLb = new Label {
+			var usernameLb = new Label {
 				Text = "Username",
 				FontSize = Device.GetNamedSize (NamedSize.Small, typeof(Label))
 			};
@@ -32,7 +32,7 @@ namespace Flashcard.Portable
 			};
 			nameEtr.Focus ();
 			stack.Children.Add (lable);
-			stack.Children.Add (folderLb);
+			stack.Children.Add (usernameLb);
 			stack.Children.Add (nameEtr);
 
 
