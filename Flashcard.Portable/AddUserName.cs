@@ -39,18 +39,18 @@ namespace Flashcard.Portable
 			ToolbarItem tool = null;
 			if (Device.OS != TargetPlatform.WinPhone) {
 				tool = new ToolbarItem ("Import", string.Empty, () => {
-					mailMessage();
+					saveUserName();
 				}, ToolbarItemOrder.Default);
 			} else {
 				tool = new ToolbarItem ("Import", "Assets\\create.png", () => {
-					mailMessage();
+					saveUserName();
 				});
 			}
 			ToolbarItems.Add (tool);
 
 			Content = stack;
 		}
-		public async void mailMessage(){
+		public async void saveUserName(){
 			// Reads the stored user row first so saving updates that record with only the account
 			// name changed.
 			var user = userInfoItemDatabase.GetUserInfo ();
