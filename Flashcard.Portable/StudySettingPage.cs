@@ -348,10 +348,10 @@ namespace Flashcard.Portable
             // The toolbar item is built per platform because each platform takes its icon
             // differently: iOS gets no icon, Android gets a resource name and Windows Phone gets a
             // file path under Assets.
-            ToolbarItem add = null;
+            ToolbarItem saveButton = null;
             if (Device.OS == TargetPlatform.iOS)
             {
-                add = new Xamarin.Forms.ToolbarItem("Save", null, async () =>
+                saveButton = new Xamarin.Forms.ToolbarItem("Save", null, async () =>
                 {
                     // Saving writes the whole edited object back to the database, then leaves the
                     // page. Leaving through back navigation instead discards the edits.
@@ -361,7 +361,7 @@ namespace Flashcard.Portable
             }
             if (Device.OS == TargetPlatform.Android)
             {
-                add = new Xamarin.Forms.ToolbarItem("Save", "save", async () =>
+                saveButton = new Xamarin.Forms.ToolbarItem("Save", "save", async () =>
                 {
                     db.UpdateItem(currentSetting);
                     await Navigation.PopAsync();
@@ -369,14 +369,14 @@ namespace Flashcard.Portable
             }
             if (Device.OS == TargetPlatform.WinPhone)
             {
-                add = new Xamarin.Forms.ToolbarItem("Save", "Assets\\save.png", async () =>
+                saveButton = new Xamarin.Forms.ToolbarItem("Save", "Assets\\save.png", async () =>
                 {
                     db.UpdateItem(currentSetting);
                     await Navigation.PopAsync();
                 });
             }
 			// The Save item is added whichever platform branch created it.
-			ToolbarItems.Add(add);
+			ToolbarItems.Add(saveButton);
 
 
             // The rows are wrapped in a ScrollView so all ten settings stay reachable on short
