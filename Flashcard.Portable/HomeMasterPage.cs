@@ -25,9 +25,9 @@ namespace Flashcard.Portable
 				ToolbarItem itemImport = new ToolbarItem () {
 					Text = "Data Backup",Order=ToolbarItemOrder.Secondary, Command = new Command (() => {
 						// The user info record is read twice in a row and the result is not used.
-						UserInfoItemDatabase uIItemDatabase = new UserInfoItemDatabase();
-						uIItemDatabase.GetUserInfo();
-						uIItemDatabase.GetUserInfo();
+						UserInfoItemDatabase userInfoItemDatabase = new UserInfoItemDatabase();
+						userInfoItemDatabase.GetUserInfo();
+						userInfoItemDatabase.GetUserInfo();
 					}
 					)
 				};
