@@ -22,7 +22,7 @@ namespace Flashcard.Portable
 			}
 			// Secondary toolbar items are only added on Windows Phone.
 			if (Device.OS == TargetPlatform.WinPhone) {
-				ToolbarItem itemImport = new ToolbarItem () {
+				ToolbarItem itemBackup = new ToolbarItem () {
 					Text = "Data Backup",Order=ToolbarItemOrder.Secondary, Command = new Command (() => {
 						// The user info record is read twice in a row and the result is not used.
 						UserInfoItemDatabase userInfoItemDatabase = new UserInfoItemDatabase();
@@ -47,7 +47,7 @@ namespace Flashcard.Portable
 						Navigation.PushAsync(new AboutPage());
 					})
 				};
-				ToolbarItems.Add (itemImport);
+				ToolbarItems.Add (itemBackup);
 				ToolbarItems.Add (itemAdsRemove);
 				ToolbarItems.Add (itemSettings);
 				ToolbarItems.Add (itemContact);
