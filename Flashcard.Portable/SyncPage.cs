@@ -44,11 +44,11 @@ namespace Flashcard.Portable
 
 					// listbackup and the picker items are filled in the same order, so a picker
 					// index maps straight to its entry in listbackup.
-					var result = listbackup [backupPicker.SelectedIndex];
+					var backup = listbackup [backupPicker.SelectedIndex];
 
 					// The service is given only the text after the last '/', e.g.
 					// "a/b/x_2015-03-01-09-30" becomes "x_2015-03-01-09-30".
-					string id = result.Split('/').Last();
+					string id = backup.Split('/').Last();
 
 					// The overlay is already showing and IsSyncing is set, so the Home items
 					// ignore taps until EnableAllControls runs.
