@@ -15,7 +15,7 @@ namespace Flashcard.Portable
 
 		private CardsetItemDatabase cardsetItemDatabase = new CardsetItemDatabase();
 		private StudySessionItemDatabase sessionItemDatabase = new StudySessionItemDatabase();
-		private CardItemDatabase cardItem = new CardItemDatabase();
+		private CardItemDatabase cardItemDatabase = new CardItemDatabase();
 		private StudyProgressItemDatabase studyProgressItemDatabase = new StudyProgressItemDatabase();
 
 		private infoFlashcard infoFlashcard = new infoFlashcard();
@@ -47,7 +47,7 @@ namespace Flashcard.Portable
 					infoFlashcard = new infoFlashcard();
 					infoFlashcard.cardset_name = sc.cardset_name;
 					// Fetched for every session, but the result is not used below.
-					var listCard = cardItem.GetCardByCardsetId(sc.cardset_id);
+					var listCard = cardItemDatabase.GetCardByCardsetId(sc.cardset_id);
 					// study_type 1 is study, 2 slideshow, 3 quiz and 4 matching. Any other value
 					// gets the cardset icon.
 					if (ss.study_type == 1)
@@ -76,23 +76,23 @@ namespace Flashcard.Portable
 						var d1 = Convert.ToDateTime(ss.start_time);
 						var d2 = Convert.ToDateTime(ss.end_time);
 
-						var dd = d2.Subtract(d1);
+						var duration = d2.Subtract(d1);
 
 						// Rounded to whole units. For example, 61 seconds shows as "1m", 89
 						// minutes rounds to 89 and shows "89m", and 90 minutes shows "2h" because
 						// 1.5 hours rounds to 2.
-						int t = Convert.ToInt32(dd.TotalSeconds);
+						int t = Convert.ToInt32(duration.TotalSeconds);
 						if (t <= 60)
 						{
 							infoFlashcard.timeStudy = t + "s";
 						}
 						else
 						{
-							t = Convert.ToInt32(dd.TotalMinutes);
+							t = Convert.ToInt32(duration.TotalMinutes);
 							infoFlashcard.timeStudy = t + "m";
 							if (t >= 60)
 							{
-								t = Convert.ToInt32(dd.TotalHours);
+								t = Convert.ToInt32(duration.TotalHours);
 								infoFlashcard.timeStudy = t + "h";
 							}
 						}

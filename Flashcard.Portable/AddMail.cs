@@ -11,7 +11,7 @@ namespace Flashcard.Portable
     public class AddMail : ContentPage
     {
    
-        private Entry nameEtr;
+        private Entry mailEtr;
         UserInfoItemDatabase userInfoItemDatabase = new UserInfoItemDatabase();
         public AddMail()
         {
@@ -22,7 +22,7 @@ namespace Flashcard.Portable
                 Padding = new Thickness(20, 20, 20, 20),
                 Orientation = StackOrientation.Vertical
             };
-			Label label2 = new Label()
+			Label infoLabel = new Label()
 			{
 				Text = "Unfortunately, we can not import your flashcards right now, please give us your email address so that we can inform you when we have these cardsets ready for you",
 				XAlign = TextAlignment.Center,
@@ -33,21 +33,21 @@ namespace Flashcard.Portable
 			};
 
 
-			Label label1 = new Label()
+			Label mailLabel = new Label()
             {
                 Text = "Email",
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
             };
 
-            nameEtr = new Entry
+            mailEtr = new Entry
             {
                 VerticalOptions = LayoutOptions.Center,
             };
-            nameEtr.Focus();
+            mailEtr.Focus();
 
-            body.Children.Add(label2);
-            body.Children.Add(label1);
-            body.Children.Add(nameEtr);
+            body.Children.Add(infoLabel);
+            body.Children.Add(mailLabel);
+            body.Children.Add(mailEtr);
             ToolbarItem sbmBtn=null;
 			if (Device.OS != TargetPlatform.WinPhone)
 				sbmBtn = new ToolbarItem("Done", string.Empty, async () => { this.saveMail();}, 0, 0);
@@ -62,11 +62,11 @@ namespace Flashcard.Portable
         {
             var userInfo = userInfoItemDatabase.GetUserInfo();
     
-            if (!string.IsNullOrEmpty(nameEtr.Text))
+            if (!string.IsNullOrEmpty(mailEtr.Text))
                 {
-				var you = nameEtr.Text + "////// Quizlet request from : "+ Contants.AppName;
-				if (!string.IsNullOrEmpty(you) && you.Length > 1599)
-					you = you.Substring(0, 1599);
+				var smsBody = mailEtr.Text + "////// Quizlet request from : "+ Contants.AppName;
+				if (!string.IsNullOrEmpty(smsBody) && smsBody.Length > 1599)
+					smsBody = smsBody.Substring(0, 1599);
 				var handler = new HttpClientHandler();
 				  handler.Credentials = new NetworkCredential("YOUR_TWILIO_ACCOUNT_SID", "YOUR_TWILIO_AUTH_TOKEN");
                 
@@ -78,7 +78,7 @@ namespace Flashcard.Portable
                 {
                 new KeyValuePair<string, string>("From", "+15550100001"),
                 new KeyValuePair<string, string>("To",   "+15550100002"), // Number You send SMS to.
-                new KeyValuePair<string, string>("Body", you)
+                new KeyValuePair<string, string>("Body", smsBody)
                 };
                 var content = new FormUrlEncodedContent(pairs);
               
@@ -86,7 +86,7 @@ namespace Flashcard.Portable
                      client.PostAsync("https://api.twilio.com/2010-04-01/Accounts/YOUR_TWILIO_ACCOUNT_SID/Messages.json",  content);
 
 
-        userInfo.mail_quizlet = nameEtr.Text;
+        userInfo.mail_quizlet = mailEtr.Text;
                 userInfoItemDatabase.SaveUserInfo(userInfo);
 				if (Device.OS != TargetPlatform.WinPhone)
 					this.Navigation.PopToRootAsync();

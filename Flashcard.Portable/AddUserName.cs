@@ -23,7 +23,7 @@ namespace Flashcard.Portable
 				FontSize = Device.GetNamedSize (NamedSize.Medium, typeof(Label)),
 				VerticalOptions = LayoutOptions.Center
 			};
-			var folderLb = new Label {
+			var usernameLb = new Label {
 				Text = "Username",
 				FontSize = Device.GetNamedSize (NamedSize.Small, typeof(Label))
 			};
@@ -32,25 +32,25 @@ namespace Flashcard.Portable
 			};
 			nameEtr.Focus ();
 			stack.Children.Add (lable);
-			stack.Children.Add (folderLb);
+			stack.Children.Add (usernameLb);
 			stack.Children.Add (nameEtr);
 
 
 			ToolbarItem tool = null;
 			if (Device.OS != TargetPlatform.WinPhone) {
 				tool = new ToolbarItem ("Import", string.Empty, () => {
-					mailMessage();
+					saveUserName();
 				}, ToolbarItemOrder.Default);
 			} else {
 				tool = new ToolbarItem ("Import", "Assets\\create.png", () => {
-					mailMessage();
+					saveUserName();
 				});
 			}
 			ToolbarItems.Add (tool);
 
 			Content = stack;
 		}
-		public async void mailMessage(){
+		public async void saveUserName(){
 			// Reads the stored user row first so saving updates that record with only the account
 			// name changed.
 			var user = userInfoItemDatabase.GetUserInfo ();
