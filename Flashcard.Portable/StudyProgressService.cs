@@ -78,8 +78,8 @@ namespace Flashcard.Portable
             // cloud call.
             await Task.Factory.StartNew(() =>
             {
-                int resultCode = db.InsertItem(item);
-                item.study_id = resultCode;
+                int id = db.InsertItem(item);
+                item.study_id = id;
             });
 
             try
