@@ -50,11 +50,10 @@ namespace Flashcard.Portable {
 			return true;
 		}
 		public async Task<study_session> InsertStudySession (study_session item) {
-			var task = Task.Factory.StartNew (()=>{
+			await Task.Factory.StartNew (()=>{
 				int id = db.InsertItem (item);
 				item.session_id = id;
 			});
-			await task;
 
 			try{
 				// Cleared before the upload so the saved row is clean on success; the catch
