@@ -17,10 +17,10 @@ namespace Flashcard.Portable
        ICardsetService cardsetService;
        ICardService cardService;
        IStudyProgressService studyProgressService;
-       ICloudService cloudService;
        /// <summary>
        /// Never assigned in the constructor, so it stays null unless set elsewhere.
        /// </summary>
+       ICloudService cloudService;
        ISyncService syncService;
        IStudySessionService studySessionService;
                
