@@ -61,7 +61,7 @@ namespace Flashcard.Portable
        private async Task UpdateFolders()
        {
            folders.Clear();
-           foreach (var s in await folderService.GetFlows())
+           foreach (var s in await folderService.GetFolders())
            {
                this.folders.Add(s);
            }
